@@ -1,0 +1,12 @@
+/*
+ * Declares an empty class with only a public parameterless constructor.
+ */
+namespace browserClient
+{
+    class ClientManagerBeanInfo
+    {
+        public ClientManagerBeanInfo()
+		{
+		}
+	}
+}
