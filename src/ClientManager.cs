@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
 using mshtml;
-using SupportClass = browserClient.SupportClassesNET.SupportClass;
 
 namespace browserClient
 {
@@ -3278,9 +3277,9 @@ namespace browserClient
                 }
                 else
                 {
-                    for (i = 0; i < localMonths.GetLength(0); i++)
+                    for (i = 0; i < localDays.GetLength(0); i++)
                     {
-                        localMonths[i] = PICInterface.date_dow_str[i];
+                        localDays[i] = PICInterface.date_dow_str[i];
                     }
                 }
             }

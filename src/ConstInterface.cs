@@ -407,6 +407,80 @@ namespace browserClient
 		/// </summary>
 		public const int CS_CMD_SERVER_SECURITY_SCREEN = 88;
 
+		// Screen commands as the GUIManager queues them, on the CS_CMD numbering
+		public const int C_CMD_SELECT_ROW = CS_CMD_SELECT_ROW;
+		public const int C_CMD_SET_FOCUS = CS_CMD_FOCUS;
+		public const int C_CMD_SELECT = CS_CMD_SELECT;
+		public const int C_CMD_UNSELECT = CS_CMD_UN_SELECT;
+		public const int C_CMD_SET_CURR_WIN_NUM = CS_CMD_SET_CURR_WND;
+		public const int C_CMD_GET_ELEM_NAME = CS_CMD_GET_CTRL_IDS;
+		public const int C_CMD_BMI_BORDER = CS_CMD_SET_TABLE_VISIBILITY;
+		public const int C_CMD_SET_ATTR = CS_CMD_SET_BOOL_ATTR;
+		public const int C_CMD_SET_COMBO_OPTIONS = CS_CMD_SET_OPTIONS_TO_SELECT;
+		public const int C_CMD_SET_DISP_ROW = CS_CMD_DISPLY_ROW;
+		public const int C_CMD_SET_RADIO = CS_CMD_SET_RADIO_CHECKED;
+		public const int C_CMD_SET_FOCUS_RB = CS_CMD_SET_RADIO_FOCUS;
+		public const int C_CMD_STATUS = CS_CMD_WRITE_TO_STATUS;
+		public const int C_CMD_SET_IMG = CS_CMD_SET_IMG;
+		public const int C_CMD_MOUSE_SET = CS_CMD_SET_CURSOR;
+		public const int C_CMD_EXEC = CS_CMD_EXEC_GENERAL_JS_CMD;
+		public const int C_CMD_MSG_BOX = CS_CMD_WRITE_TO_MESSAGEBOX;
+		public const int C_CMD_SET_COMBO = CS_CMD_WRITE_TO_CTRL;
+		public const int C_CMD_SET_OPTIONS = CS_CMD_SET_NUMBER_TO_CTRL;
+		public const int C_CMD_GET_ID = CS_CMD_MAGIC_TABLE_IDS;
+		public const int C_CMD_OPEN_NEW_WIN = CS_CMD_DISPLY_HELP_URL;
+		public const int C_CMD_CONFIRM = CS_CMD_DISPLY_CONFIRM_BOX;
+		public const int C_CMD_GET_XML = CS_CMD_GET_XML;
+		public const int C_CMD_IS_RADIO = CS_CMD_IS_RADIO_CHECKED;
+		public const int C_CMD_MAIN_SET_MDI_SIZE = CS_CMD_SET_MINMAX_WIN;
+		public const int C_CMD_GET_WIN_DIMENSION = CS_CMD_GET_WIN_PROP;
+		public const int C_CMD_WIN_CTRL_GET_FOCUSED = CS_CMD_GET_CTRL_PROP;
+		public const int C_CMD_MOVE_IFIELD = CS_CMD_SET_CURSOR_IN_FIELD;
+		public const int C_CMD_MOVE_GROUP = CS_CMD_SET_CURSOR_IN_RADIO_FIELD;
+		public const int C_CMD_GET_CTRL_VAL = CS_CMD_GET_CTRL_VALUE;
+		public const int C_CMD_GET_RADIO_FOCUSED = CS_CMD_GET_RADIO_FOCUSED_IDX;
+		public const int C_CMD_GET_CLASS = CS_CMD_GET_CTRL_CSS_CLASS;
+		public const int C_CMD_GET_STYLE = CS_CMD_GET_CTRL_CSS_STYLE;
+		public const int C_CMD_IS_PARKABLE = CS_CMD_IS_PARKABLE;
+		public const int C_CMD_OPEN_WIN = CS_CMD_OPEN_WIN;
+		public const int C_CMD_REPLY_OPEN_WIN = CS_CMD_IS_LOAD_COMPLETE;
+		public const int C_CMD_GET_DATA_FOR_MODAL_WIN = CS_CMD_INIT_NEW_WINDOW;
+		public const int C_CMD_GET_TAG_IDS = CS_CMD_IS_ISLAND_LOAD_COMPLET;
+		public const int C_CMD_WAIT_READY = CS_CMD_ALL_ISLANDS_LOAD_COMPLET;
+		public const int C_CMD_OPEN_NEW_WIN_HTML = CS_CMD_OPEN_NEW_BROWSER_WINDOW;
+		public const int C_CMD_PATH_TO_FRAME = CS_CMD_GET_PATH_TO_FRAME;
+		public const int C_CMD_OPEN_NEW_WIN_URL = CS_CMD_OPEN_NEW_BROWSER_WINDOW_URL;
+		public const int C_CMD_OPEN_NEW_WIN_URL_CTRL = CS_CMD_OPEN_NEW_BROWSER_WINDOW_URL_CTRL;
+		public const int C_CMD_FRAME_EXISTS = CS_CMD_FRAME_EXISTS;
+		public const int C_CMD_OBTAIN_FOCUS = CS_CMD_OBTAIN_FOCUS;
+		public const int C_CMD_GET_WIN_DATA_XML = CS_CMD_GET_WIN_DATA_XML;
+		public const int C_CMD_SAVE_CTRL = CS_CMD_PUSH_CONTROL_TO_CLICK;
+		public const int C_CMD_SET_GLB = CS_CMD_SET_CURSOR_NOW;
+		public const int C_CMD_START_TIMER = CS_CMD_RUN_MAGIC_TIMER;
+		public const int C_CMD_DO_ABORT = CS_CMD_ABORT_URL;
+		public const int C_CMD_DO_ABORT_WND = CS_CMD_ABORT_HTML;
+		public const int C_CMD_DO_ABORT_WND_NOT_CLOSE = CS_CMD_ABORT_CLOSE;
+		public const int C_CMD_GET_FRAME_NAME = CS_CMD_GET_FRAME_NAME;
+		public const int C_CMD_GET_BODY_DIR = CS_CMD_GET_BODY_DIRECTION;
+		public const int C_CMD_MARK_TEXT = CS_CMD_MARKTEXT;
+		public const int C_CMD_MARKED_TEXT_SET = CS_CMD_MARKEDTEXT_SET;
+		public const int C_CMD_MARKED_TEXT_GET = CS_CMD_MARKEDTEXT_GET;
+		public const int C_CMD_GET_CARET_POS = CS_CMD_CARETPOS;
+		public const int C_CMD_CHANGE_KEY_PRESSED = CS_CMD_CHANGE_KEY_PRESSED;
+		public const int C_CMD_DOWNLOAD = CS_CMD_REPLACE_WIN_URL;
+		public const int C_CMD_GET_COOKIE = CS_CMD_GET_COOKIES;
+		public const int C_CMD_CLIPBOARD = CS_CMD_CLIPBOARD;
+		// Message id (XMLMsg) of the text shown while a new window loads
+		public const int MG_MSG_LOADING = 4941;
+		// The first argument of C_CMD_CLIPBOARD: 339 writes, anything else reads
+		public const int C_CMD_CLIPBOARD_WRITE = 339;
+		public const int C_CMD_CLIPBOARD_READ = 340;
+		// Expression opcodes that GUIManager.win_ctrl_get_focused_data hands to C_CMD_WIN_CTRL_GET_FOCUSED
+		public const int C_CMD_RELATIVE_COL = 244;
+		public const int C_CMD_RELTIVE_LINE = 245;
+		public const int C_CMD_GET_CURSOR_POS = 248;
+		public const int C_CMD_GET_SLCT_SIZE = 249;
+
 		// Window location functions
 		public const int CS_WND_LOC_MOVETO = 1;
 		public const int CS_WND_LOC_MOVEBY = 2;

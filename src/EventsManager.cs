@@ -1,8 +1,3 @@
-using com.torrimex.unipaas.application;
-using com.torrimex.unipaas.f9;
-using com.torrimex.unipaas.management.data;
-using com.torrimex.util;
-using txtcontrol;
 
 namespace browserClient
 {

@@ -1,0 +1,34 @@
+// Stands in for the browser's page model: the body element; its client area is the window's.
+using System;
+
+namespace mshtml
+{
+	public class HTMLBodyElement : HTMLElement, IHTMLBodyElement
+	{
+		internal HTMLBodyElement(HTMLDocument doc) : base(doc, "BODY")
+		{
+		}
+
+		public String background
+		{
+			get { return attrs.ContainsKey("background") ? Convert.ToString(attrs["background"]) : ""; }
+			set { attrs["background"] = value; }
+		}
+
+		public String bgColor
+		{
+			get { return attrs.ContainsKey("bgcolor") ? Convert.ToString(attrs["bgcolor"]) : ""; }
+			set { attrs["bgcolor"] = value; }
+		}
+
+		public override int clientWidth
+		{
+			get { return doc.win.width; }
+		}
+
+		public override int clientHeight
+		{
+			get { return doc.win.height; }
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the browser's interop assembly Microsoft.mshtml: the document interface IHTMLTableRow.
+namespace mshtml
+{
+	public interface IHTMLTableRow
+	{
+	}
+}
