@@ -42,6 +42,52 @@ namespace browserClient
 			return fieldsTab;
 		}
 
+		/// <summary>
+		/// Reads the dataview tag at the parser's index: <dataview curr_rec include_first include_last
+		/// has_main_tbl> with the data controls' values (dc_vals) and the records (rec), which take the
+		/// place of those the view had. The record curr_rec, or else the first, becomes current.
+		/// </summary>
+		protected internal virtual void fillData()
+		{
+			XMLparser xmlParser = clientManager.getXMLParser();
+			int currRecId = int.MinValue;
+			ArrayList attrs = MGData.getAttributes(xmlParser);
+			for (int i = 0; i < attrs.Count; i += 2)
+			{
+				String attr = (String)attrs[i], val = (String)attrs[i + 1];
+				if (attr.Equals(ConstInterface.MG_ATTR_CURR_REC))
+					currRecId = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_INCLUDE_FIRST))
+					includesFirst_ = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_INCLUDE_LAST))
+					includesLast_ = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_HAS_MAIN_TBL))
+					hasMainTbl = XMLparser.getBoolean(val);
+				else
+					clientManager.writeErrorToLog("There is no such attr. to <dataview> tag, insert case to DataView.fillData for " + attr);
+			}
+			records.Clear();
+			currRec = null;
+			currRecIdx = int.MinValue;
+			for (String tag = xmlParser.getNextTag(); ConstInterface.MG_TAG_DC_VALS.Equals(tag) || ConstInterface.MG_TAG_REC.Equals(tag); tag = xmlParser.getNextTag())
+			{
+				if (tag.Equals(ConstInterface.MG_TAG_DC_VALS))
+				{
+					DcValues dcVals = new DcValues(clientManager, true);
+					dcValsCollection[dcVals.fillData()] = dcVals;
+				}
+				else
+				{
+					Record rec = new Record(0, getFieldsCount(), null);
+					rec.fillData(clientManager);
+					records.Add(rec);
+				}
+			}
+			xmlParser.setCurrIndex2EndOfTag();
+			if (records.Count > 0)
+				setCurrRecByIdx(currRecId == int.MinValue ? 0 : getRecIdx(currRecId), false, true, false);
+		}
+
 		protected internal virtual Record getCurrRec()
 		{
 			return currRec;
@@ -165,10 +211,50 @@ namespace browserClient
 			topRecIdx = oldTopRecIdx;
 		}
 
+		private int getFieldsCount()
+		{
+			int count = 0;
+			while (fieldsTab.getField(count) != null)
+				count++;
+			return count;
+		}
+
+		/// <summary>
+		/// Adds a new record after the current one (in front of it when inFront) and makes it
+		/// current, the suffix of the record left running first when doSuffix. Its fields take their
+		/// defaults and then their init expressions.
+		/// </summary>
 		/// <returns> the index the new record got, or -1 when none was added</returns>
 		protected internal virtual int addRecord(bool doSuffix, bool inFront)
 		{
-			throw new NotImplementedException("DataView.addRecord: not written yet");
+			int newId = -1;
+			for (int i = 0; i < records.Count; i++)
+				newId = Math.Min(newId, ((Record)records[i]).getId() - 1);
+			Record rec = new Record(newId, getFieldsCount(), currRec);
+			for (int i = 0; fieldsTab.getField(i) != null; i++)
+			{
+				Field fld = fieldsTab.getField(i);
+				rec.setFieldValue(i, fld.getDefaultValue() ?? fld.getMagicDefaultValue(), fld.isNullDefault(), false);
+				rec.clearFlag(i, Record.FLAG_MODIFIED);
+			}
+
+			int newIdx = (currRec == null ? 0 : (inFront ? currRecIdx : currRecIdx + 1));
+			records.Insert(newIdx, rec);
+			if (currRec != null && newIdx <= currRecIdx)
+				currRecIdx++;
+			try
+			{
+				setCurrRecByIdx(newIdx, doSuffix, false, true);
+			}
+			catch (RecordOutOfDataViewException)
+			{
+				records.Remove(rec);
+				if (currRec != null && newIdx <= currRecIdx)
+					currRecIdx--;
+				return -1;
+			}
+			currRecCompute(false);
+			return newIdx;
 		}
 
 		/// <summary> Removes the current record; the one after it (or the last) becomes current.</summary>
@@ -201,12 +287,30 @@ namespace browserClient
 
 		protected internal virtual void cancelEdit()
 		{
-			throw new NotImplementedException("DataView.cancelEdit: not written yet");
+			cancelEdit(false, false);
 		}
 
+		/// <summary>
+		/// Cancels the edit of the current record: a new record is removed, another gets back the
+		/// values of its original. Unless onlyCurrRec it also leaves the modified records; unless
+		/// keepModified it is no longer modified.
+		/// </summary>
 		protected internal virtual void cancelEdit(bool onlyCurrRec, bool keepModified)
 		{
-			throw new NotImplementedException("DataView.cancelEdit: not written yet");
+			if (!onlyCurrRec)
+				modifiedRecs.Remove(currRec);
+			if (currRec.isNewRec())
+			{
+				removeCurrRec();
+				return;
+			}
+			for (int i = 0; fieldsTab.getField(i) != null; i++)
+			{
+				currRec.setFieldValue(i, originalRec.getFieldValue(i), originalRec.isNull(i), false);
+				currRec.clearFlag(i, Record.FLAG_MODIFIED);
+			}
+			if (!keepModified)
+				currRec.resetModified();
 		}
 
 		/// <summary> The record left is the current one.</summary>
@@ -244,19 +348,74 @@ namespace browserClient
 			return false;
 		}
 
+		/// <summary>
+		/// Writes the modified records into the message to the server, in the form of the data's
+		/// records with their modes, and empties the modified records; a record sent has no mode.
+		/// </summary>
+		protected internal virtual void buildXML(System.Text.StringBuilder message)
+		{
+			if (modifiedRecs.Count == 0)
+				return;
+			Environment environment = clientManager.getEnvironment();
+			message.Append("\n" + ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_DATAVIEW + " " + ConstInterface.MG_ATTR_TASKID + "=\"" + task.getTaskId() + "\"" + ConstInterface.TAG_CLOSE);
+			for (int i = 0; i < modifiedRecs.Count; i++)
+			{
+				Record rec = (Record)modifiedRecs[i];
+				message.Append("\n" + ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_REC + " " + ConstInterface.MG_ATTR_ID + "=\"" + rec.getId() + "\"");
+				if (rec.getMode() != ConstInterface.OP_NONE)
+					message.Append(" " + ConstInterface.MG_ATTR_MODE + "=\"" + rec.getMode() + "\"");
+				message.Append(ConstInterface.TAG_CLOSE);
+				for (int j = 0; fieldsTab.getField(j) != null; j++)
+				{
+					message.Append(ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_FLD + " " + ConstInterface.MG_ATTR_VALUE + "=\"");
+					if (rec.getFieldValue(j) != null)
+						Record.valToXml(message, rec.getFieldValue(j), fieldsTab.getField(j).getType(), environment.getDebugLevel(), environment.getSignificantNumSize() * 2);
+					message.Append("\"" + (rec.isNull(j) ? " " + ConstInterface.MG_ATTR_NULL + "=\"1\"" : "") + ConstInterface.TAG_TERM);
+				}
+				message.Append("</" + ConstInterface.MG_TAG_REC + ConstInterface.TAG_CLOSE);
+				rec.clearMode();
+			}
+			message.Append("\n</" + ConstInterface.MG_TAG_DATAVIEW + ConstInterface.TAG_CLOSE);
+			modifiedRecs.Clear();
+		}
+
 		protected internal virtual DcValues getDcValues(int dcId)
 		{
 			return (DcValues)dcValsCollection[dcId];
 		}
 
+		/// <summary>
+		/// Computes the current record: its fields with init expressions take their values; with
+		/// realOnly the fields of the table keep theirs and only the virtual ones are computed.
+		/// </summary>
 		protected internal virtual void currRecCompute(bool realOnly)
 		{
-			throw new NotImplementedException("DataView.currRecCompute: not written yet");
+			currRec.setInCompute(true);
+			try
+			{
+				for (int i = 0; fieldsTab.getField(i) != null; i++)
+					if (!realOnly || fieldsTab.getField(i).isVirtual())
+						fieldsTab.getField(i).compute();
+			}
+			finally
+			{
+				currRec.setInCompute(false);
+			}
 		}
 
+		/// <summary> Computes the current records of the tasks in the form's subforms and shows them.</summary>
 		protected internal virtual void computeSubForms()
 		{
-			throw new NotImplementedException("DataView.computeSubForms: not written yet");
+			Form form = task.getForm();
+			for (int i = 0; form != null && form.getCtrl(i) != null; i++)
+			{
+				Task subTask = form.getCtrl(i).isSubform() ? form.getCtrl(i).getSubformTask() : null;
+				if (subTask != null && subTask.getDataView().getCurrRec() != null)
+				{
+					subTask.getDataView().currRecCompute(true);
+					subTask.getForm().refreshDisplay('C');
+				}
+			}
 		}
 	}
 }

@@ -19,6 +19,7 @@ namespace browserClient
 		protected char forceExit_;
 		protected String userDefinedFuncName;
 		protected int userDefinedFuncRetExp;
+		protected String publicName;
 
 		protected internal Event()
 		{
@@ -37,6 +38,7 @@ namespace browserClient
 			forceExit_ = evt.forceExit_;
 			userDefinedFuncName = evt.userDefinedFuncName;
 			userDefinedFuncRetExp = evt.userDefinedFuncRetExp;
+			publicName = evt.publicName;
 		}
 
 		protected internal virtual char getType()
@@ -71,6 +73,16 @@ namespace browserClient
 			kbdItm = kbdItm_;
 		}
 
+		protected internal virtual int getSeconds()
+		{
+			return seconds;
+		}
+
+		protected internal virtual Expression getExpression()
+		{
+			return exp;
+		}
+
 		protected internal virtual void setExpression(Expression exp_)
 		{
 			type = ConstInterface.EVENT_TYPE_EXPRESSION;
@@ -97,9 +109,30 @@ namespace browserClient
 			return userDefinedFuncRetExp;
 		}
 
+		/// <returns> true when evt is an event of the same type that its type tells apart the same way</returns>
 		protected internal virtual bool equals(Event evt)
 		{
-			throw new NotImplementedException("Event.equals: not written yet");
+			if (evt == null || evt.type != type)
+				return false;
+			switch (type)
+			{
+				case ConstInterface.EVENT_TYPE_INTERNAL:
+					return evt.internalCode == internalCode;
+				case ConstInterface.EVENT_TYPE_SYSTEM:
+					return kbdItm != null && evt.kbdItm != null && kbdItm.equals(evt.kbdItm);
+				case ConstInterface.EVENT_TYPE_TIMER:
+					return evt.seconds == seconds;
+				case ConstInterface.EVENT_TYPE_EXPRESSION:
+					return evt.exp == exp;
+				case ConstInterface.EVENT_TYPE_USER:
+					return evt.userEvt == userEvt;
+				case ConstInterface.EVENT_TYPE_PUBLIC:
+					return String.Equals(evt.publicName, publicName);
+				case ConstInterface.EVENT_TYPE_USER_FUNC:
+					return String.Equals(evt.userDefinedFuncName, userDefinedFuncName);
+				default:
+					return true;
+			}
 		}
 	}
 }

@@ -2715,7 +2715,7 @@ namespace browserClient
                 return;
             }
             char val = (char)(val1.mgNumVal_.NUM_2_LONG());
-            resVal.strVal_ = "\0" + val;
+            resVal.strVal_ = "" + val;
         }
 
         private void eval_op_asc(ExpVal resVal, ExpVal val1)
@@ -4210,7 +4210,7 @@ namespace browserClient
                 result = field.getNullValue();
                 if (result == null)
                 {
-                    field.getMagicDefaultValue();
+                    result = field.getMagicDefaultValue();
                 }
             }
 

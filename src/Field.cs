@@ -4,6 +4,7 @@
  * record.
  */
 using System;
+using System.Collections;
 using System.Text;
 
 namespace browserClient
@@ -29,8 +30,76 @@ namespace browserClient
 		private int cachedFldId;
 		private int linkId = -1;
 		private Range loc;
+		private int[] recomputeBy; // the fields whose change computes this one again
 		private Control ctrl;
 		private Expression initExp;
+
+		/// <summary>
+		/// Reads the fldh tag at the parser's index: field id_ of task_. A vector's defaultvalue is the
+		/// default of its cells.
+		/// </summary>
+		protected internal virtual void fillData(Task task_, int id_)
+		{
+			XMLparser xmlParser = task_.getClientManager().getXMLParser();
+			String defVal = null;
+			task = task_;
+			id = id_;
+			ArrayList attrs = MGData.getAttributes(xmlParser);
+			for (int i = 0; i < attrs.Count; i += 2)
+			{
+				String attr = (String)attrs[i], val = (String)attrs[i + 1];
+				if (attr.Equals(ConstInterface.MG_ATTR_NAME))
+					name = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_TYPE))
+					type = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_PICTURE))
+					picture = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_DEFAULTVALUE))
+					defVal = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_NULLVALUE))
+					nullValue = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_NULLDISPLAY))
+					nullDisplay = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_NULLDEFAULT))
+					nullDefault = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_NULLALLOWED))
+					nullAllowed_ = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_VIRTUAL))
+					virtual_ = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_DB_MODIFIABLE))
+					dbModifiable = XMLparser.getBoolean(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_INIT))
+					initExp = task.getExpById(XMLparser.getInt(val));
+				else if (attr.Equals(ConstInterface.MG_ATTR_VEC_CELLS_ATTR))
+					cellsType = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_BLOB_CONTENT))
+					contentType = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_LINK))
+					linkId = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_CHACHED_FLD_ID))
+					cachedFldId = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_LOCATE))
+				{
+					String[] bounds = val.Split(',');
+					loc = new Range(this, bounds[0].Trim().Length == 0 ? -1 : XMLparser.getInt(bounds[0]),
+						bounds.Length < 2 || bounds[1].Trim().Length == 0 ? -1 : XMLparser.getInt(bounds[1]));
+				}
+				else if (attr.Equals(ConstInterface.MG_ATTR_RECOMPUTEBY))
+				{
+					String[] flds = XMLparser.tokenize(val, ",");
+					recomputeBy = new int[flds.Length];
+					for (int j = 0; j < flds.Length; j++)
+						recomputeBy[j] = XMLparser.getInt(flds[j]);
+				}
+				else
+					task.getClientManager().writeErrorToLog("There is no such attr. to <fldh> tag, insert case to Field.fillData for " + attr);
+			}
+			memo = (type == ConstInterface.DATA_TYPE_MEMO);
+			if (type == ConstInterface.DATA_TYPE_BLOB_VECTOR)
+				cellDefaultValue = defVal;
+			else
+				defaultValue = defVal;
+		}
 
 		/// <returns> the empty value of a type: blank text, zero, no date, midnight, false or an empty blob</returns>
 		protected internal static String getMagicDefaultValue(char dataType)
@@ -122,6 +191,11 @@ namespace browserClient
 			return nullDisplay != null;
 		}
 
+		internal String getNullDisplay()
+		{
+			return nullDisplay;
+		}
+
 		protected internal virtual bool isNullDefault()
 		{
 			return nullDefault;
@@ -210,9 +284,19 @@ namespace browserClient
 		protected internal virtual String getInitExpVal()
 		{
 			if (initExp == null)
-				return defaultValue;
+				return defaultValue ?? getMagicDefaultValue();
 			return initExp.evaluate(type, new PIC(picture, type, task.getClientManager(), task.getCompIdx()).getSize(),
 				IsContentUnicode(), cellsType);
+		}
+
+		/// <summary> A field with an init expression takes its value in the current record.</summary>
+		internal void compute()
+		{
+			if (initExp == null)
+				return;
+			String val = getInitExpVal();
+			getRec().setFieldValue(id, val, val == null, false);
+			getRec().clearFlag(id, Record.FLAG_MODIFIED);
 		}
 
 		/// <returns> the cell at idx (1 based) of the vector, null for a null cell or one past its end</returns>
@@ -254,8 +338,57 @@ namespace browserClient
 			rec.setFieldValue(id, newValue, isNull, false);
 			if (setRecordModified)
 				rec.setModified();
+			if (recompute)
+				this.recompute();
 			if (recompute && task.getForm() != null)
 				task.getForm().refreshOnExpressions();
+		}
+
+		/// <summary>
+		/// Computes again, in the order of the fields, those whose recompute_by names this one, and
+		/// shows them: a link field by its link (all of the link's fields and its found flag at once),
+		/// any other by its init expression. Each field computed starts the recompute of its own.
+		/// </summary>
+		private void recompute()
+		{
+			FieldsTable fieldsTab = task.getDataView().getFieldsTab();
+			Record rec = getRec();
+			ArrayList linksDone = new ArrayList();
+			bool inRecompute = rec.inRecompute();
+			rec.setInRecompute(true);
+			try
+			{
+				for (int i = 0; fieldsTab.getField(i) != null; i++)
+				{
+					Field fld = fieldsTab.getField(i);
+					if (fld.recomputeBy == null || Array.IndexOf(fld.recomputeBy, id) < 0)
+						continue;
+					if (fld.linkId < 0)
+					{
+						String val = fld.getInitExpVal();
+						fld.setValueAndStartRcmp(val, val == null, true, false);
+						fld.updateDisplay();
+					}
+					else if (!linksDone.Contains(fld.linkId))
+					{
+						linksDone.Add(fld.linkId);
+						Link link = task.getLink(fld.linkId);
+						link.getLinkedRecord(rec);
+						ArrayList linkFlds = fieldsTab.getLinkFileds(fld.linkId);
+						if (link.getRetField() != null)
+							linkFlds.Add(link.getRetField());
+						foreach (Field linkFld in linkFlds)
+						{
+							linkFld.updateDisplay();
+							linkFld.recompute();
+						}
+					}
+				}
+			}
+			finally
+			{
+				rec.setInRecompute(inRecompute);
+			}
 		}
 
 		/// <summary> The control shows the value anew at its next refresh; clearFlags clears the field's flags in the record.</summary>

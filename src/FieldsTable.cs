@@ -1,5 +1,5 @@
 /*
- * The fields of a task's data view, in the order of the data.
+ * The fields of a task's data view, in the order of the data: <dvheader><fldh .../>...</dvheader>.
  */
 using System;
 using System.Collections;
@@ -21,6 +21,20 @@ namespace browserClient
 			if (id < 0 || id >= fields.Count)
 				return null;
 			return (Field)fields[id];
+		}
+
+		/// <summary> Reads the dvheader tag at the parser's index, the fields of task.</summary>
+		protected internal virtual void fillData(Task task)
+		{
+			XMLparser xmlParser = task.getClientManager().getXMLParser();
+			xmlParser.setCurrIndex2EndOfTag();
+			while (ConstInterface.MG_TAG_FLDH.Equals(xmlParser.getNextTag()))
+			{
+				Field fld = new Field();
+				fld.fillData(task, fields.Count);
+				fields.Add(fld);
+			}
+			xmlParser.setCurrIndex2EndOfTag();
 		}
 
 		/// <returns> the fields that the link fills</returns>

@@ -19,5 +19,10 @@ namespace browserClient
 		{
 			return (EventHandler)handlers[idx];
 		}
+
+		protected internal virtual void add(EventHandler handler)
+		{
+			handlers.Add(handler);
+		}
 	}
 }

@@ -3,6 +3,7 @@
  * tied to.
  */
 using System;
+using System.Collections;
 
 namespace browserClient
 {
@@ -25,10 +26,23 @@ namespace browserClient
 			clientManager = clientManager_;
 		}
 
-		/// <summary> Reads the item whose tag the parser is at.</summary>
+		/// <summary> Reads the item whose tag the parser is at: <kbditm keycode="34" modifier="C" actionid="67"/>.</summary>
 		protected internal virtual void fillData()
 		{
-			throw new NotImplementedException("KeyboardItem.fillData: not written yet");
+			ArrayList attrs = MGData.getAttributes(clientManager.getXMLParser());
+			modifier = ConstInterface.MODIFIER_NONE;
+			for (int i = 0; i < attrs.Count; i += 2)
+			{
+				String attr = (String)attrs[i], val = (String)attrs[i + 1];
+				if (attr.Equals(ConstInterface.MG_ATTR_KEYCODE))
+					keyCode = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_MODIFIER))
+					modifier = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_ACTIONID))
+					actionId = XMLparser.getInt(val);
+				else
+					clientManager.writeErrorToLog("in KeyboardItem.fillData(): unknown attribute: " + attr);
+			}
 		}
 
 		protected internal virtual int getKeyCode()

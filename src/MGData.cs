@@ -5,8 +5,14 @@
  * commands go through the events manager's queues, which every worker and the browser's thread
  * share. A modal window's thread waits for its parent's startSon, and the parent waits in
  * waitForSon until the son's thread calls sonFinished.
+ * The data (its full form is in /tmp/formats.md) is a row of tags, optionally inside <xml id="MGDATA">:
+ * context (id, ver, subver), httpreq (val), env, colortable, kbdmap, compmainprg (ctl_idx list),
+ * userevents, helptable, flwmtr_config, the tasks, eventsqueue and command. A container tag always
+ * has its end tag; booleans are "1" or "0".
  */
 using System;
+using System.Collections;
+using System.Text;
 using System.Threading;
 
 namespace browserClient
@@ -18,8 +24,11 @@ namespace browserClient
 		private readonly MGData parent;
 		private readonly bool modal;
 		private TasksTable tasksTab = null;
-		private HandlersTable expHandlers = null;
-		private HandlersTable timerHandlers = null;
+		private HandlersTable expHandlers = new HandlersTable();
+		private HandlersTable timerHandlers = new HandlersTable();
+		private KeyboardMappingTable kbdMap = null;
+		private ArrayList userEvents = new ArrayList();
+		private ArrayList helpItems = new ArrayList();
 		private CommandsTable clientCmdsTab = new CommandsTable();
 		private CommandsTable serverCmdsTab = new CommandsTable();
 		private WaitEvent sonStarted = new WaitEvent();
@@ -41,7 +50,142 @@ namespace browserClient
 		/// <summary> Reads the window's data from the parser's current position.</summary>
 		protected internal virtual void fillData(bool isServerResponse, Task callingTask)
 		{
-			throw new NotImplementedException("MGData.fillData: not written yet");
+			XMLparser xmlParser = clientManager.getXMLParser();
+			while (initInnerObjects(xmlParser, xmlParser.getNextTag(), callingTask))
+				;
+			if (!isServerResponse)
+				setCtrlsHtmlIds();
+		}
+
+		private bool initInnerObjects(XMLparser xmlParser, String foundTagName, Task callingTask)
+		{
+			EventsManager eventsManager = clientManager.getEventsManager();
+			if (foundTagName == null)
+				return false;
+			if (foundTagName.Equals(ConstInterface.MG_TAG_XML))
+				xmlParser.setCurrIndex2EndOfTag();
+			else if (foundTagName.Equals("/" + ConstInterface.MG_TAG_XML))
+			{
+				xmlParser.setCurrIndex2EndOfTag();
+				return false;
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_CONTEXT))
+			{
+				ArrayList attrs = getAttributes(xmlParser);
+				for (int i = 0; i < attrs.Count; i += 2)
+				{
+					String attr = (String)attrs[i], val = (String)attrs[i + 1];
+					if (attr.Equals(ConstInterface.MG_ATTR_ID))
+						eventsManager.setContextId(val);
+					else if (attr.Equals(ConstInterface.MG_ATTR_VER))
+						eventsManager.setVer(XMLparser.getInt(val));
+					else if (attr.Equals(ConstInterface.MG_ATTR_SUBVER))
+						eventsManager.setSubVer(XMLparser.getInt(val));
+					else
+						clientManager.writeErrorToLog("in MGData.initInnerObjects(): unknown attribute of <context>: " + attr);
+				}
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_HTTPREQ))
+			{
+				eventsManager.setHttpReq(xmlParser.ChangeSpecial((String)getAttributes(xmlParser)[1]));
+				clientManager.startServer();
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_ENV))
+				clientManager.getEnvironment().fillData();
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_COLORTABLE))
+				clientManager.getColorTable().fillData();
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_KBDMAP))
+			{
+				kbdMap = new KeyboardMappingTable(clientManager);
+				kbdMap.fillData();
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_COMPMAINPRG))
+			{
+				CompMainPrgTable compMainPrgTab = new CompMainPrgTable();
+				compMainPrgTab.fillData(clientManager);
+				eventsManager.setCompMainPrgTab(compMainPrgTab);
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_USER_EVENTS))
+			{
+				xmlParser.setCurrIndex2EndOfTag();
+				while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
+				{
+					RunTimeEvent evt = new RunTimeEvent((Control)null, clientManager);
+					evt.fillData(null);
+					userEvents.Add(evt);
+				}
+				xmlParser.setCurrIndex2EndOfTag();
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_HELPTABLE))
+			{
+				xmlParser.setCurrIndex2EndOfTag();
+				while (ConstInterface.MG_TAG_HELPITEM.Equals(xmlParser.getNextTag()))
+					helpItems.Add(xmlParser.ChangeSpecial((String)getAttributes(xmlParser)[1]));
+				xmlParser.setCurrIndex2EndOfTag();
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_FLWMTR_CONFIG))
+				eventsManager.getFlowMonitorQueue().fillData();
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_TASK))
+			{
+				if (tasksTab == null)
+					tasksTab = new TasksTable();
+				new Task(clientManager).fillData(this, callingTask);
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_TASKURL))
+				xmlParser.evaluatedTaskURL(id, callingTask, clientManager.getGUIManager());
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_EVENTS_QUEUE))
+			{
+				xmlParser.setCurrIndex2EndOfTag();
+				while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
+				{
+					RunTimeEvent evt = new RunTimeEvent((Control)null, clientManager);
+					evt.fillData(null);
+					eventsManager.addToTail(evt);
+				}
+				xmlParser.setCurrIndex2EndOfTag();
+			}
+			else if (foundTagName.Equals(ConstInterface.MG_TAG_COMMAND))
+				clientCmdsTab.fillData(clientManager);
+			else
+			{
+				clientManager.writeErrorToLog("There is no such tag in MGData.initInnerObjects(): " + foundTagName);
+				xmlParser.setCurrIndex2EndOfTag();
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Reads the attributes of the tag at the parser's index and moves the index past the tag.
+		/// </summary>
+		/// <returns> the attributes' names and values, one after the other</returns>
+		internal static ArrayList getAttributes(XMLparser xmlParser)
+		{
+			int endOfTag = xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_CLOSE, xmlParser.getCurrIndex());
+			String tag = xmlParser.getXMLsubstring(endOfTag).Trim().TrimEnd('/');
+			int attrsIdx = tag.IndexOfAny(new char[]{' ', '\t', '\r', '\n'});
+			xmlParser.setCurrIndex(endOfTag + 1);
+			return (attrsIdx < 0 ? new ArrayList() : XMLparser.getTokens(tag.Substring(attrsIdx), ConstInterface.XML_ATTR_DELIM));
+		}
+
+		/// <summary> Gives the controls of the window's forms the numbers the page knows them by.</summary>
+		private void setCtrlsHtmlIds()
+		{
+			StringBuilder names = new StringBuilder();
+			ArrayList ctrls = new ArrayList();
+			for (int i = 0; tasksTab != null && i < tasksTab.getSize(); i++)
+			{
+				Form form = tasksTab.getTask(i).getForm();
+				for (int j = 0; form != null && form.getCtrl(j) != null; j++)
+				{
+					ctrls.Add(form.getCtrl(j));
+					names.Append(form.getCtrl(j).getHtmlNames());
+				}
+			}
+			if (ctrls.Count == 0)
+				return;
+			String[] ids = XMLparser.tokenize(clientManager.getGUIManager().getCtrlIds(names.ToString(), id), ConstInterface.COM_DELIMITER);
+			for (int i = 0; i < ctrls.Count; i++)
+				((Control)ctrls[i]).setHtmlId(ids);
 		}
 
 		/// <summary> Starts the window's worker thread.</summary>
@@ -130,6 +274,30 @@ namespace browserClient
 		{
 			Task task = getFirstTask();
 			return task != null && task.isAborting();
+		}
+
+		/// <returns> the keyboard map that came with the window's data, or null</returns>
+		protected internal virtual KeyboardMappingTable getKbdMap()
+		{
+			return kbdMap;
+		}
+
+		/// <returns> the user event at idx (0 up) of the window's data</returns>
+		protected internal virtual Event getUserEvent(int idx)
+		{
+			return (Event)userEvents[idx];
+		}
+
+		/// <returns> the place of the user event evt in the window's data, or -1</returns>
+		protected internal virtual int getUserEventIdx(Event evt)
+		{
+			return userEvents.IndexOf(evt);
+		}
+
+		/// <returns> the help item idx (1 up) of the window's data, or null when there is none</returns>
+		protected internal virtual String getHelpItem(int idx)
+		{
+			return (idx < 1 || idx > helpItems.Count ? null : (String)helpItems[idx - 1]);
 		}
 
 		protected internal virtual TasksTable getTaskTab()

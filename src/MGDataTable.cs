@@ -158,19 +158,45 @@ namespace browserClient
 				mgDatas[idx] = null;
 		}
 
+		/// <summary> Each task whose data asked for a recovery carries it out.</summary>
 		protected internal virtual void processRecovery()
 		{
-			throw new NotImplementedException("MGDataTable.processRecovery: not written yet");
+			startTasksIteration();
+			for (Task task = getNextTask(); task != null; task = getNextTask())
+				if (task.getRecovery() != ' ')
+					task.processRecovery();
 		}
 
+		/// <summary>
+		/// Writes the message to the server: the header, the modified records of every task and
+		/// the server commands of every window, the queued events, the flow monitor's records and
+		/// myMsg when given.
+		/// </summary>
 		protected internal virtual void buildXML(System.Text.StringBuilder message, System.Text.StringBuilder myMsg)
 		{
-			throw new NotImplementedException("MGDataTable.buildXML: not written yet");
+			appendHeaderXML(message);
+			for (int i = 0; i < mgDatas.Count; i++)
+			{
+				MGData mgd = getMGData(i);
+				TasksTable tasksTab = (mgd == null) ? null : mgd.getTaskTab();
+				for (int j = 0; tasksTab != null && j < tasksTab.getSize(); j++)
+					tasksTab.getTask(j).getDataView().buildXML(message);
+				if (mgd != null)
+					mgd.getServerCmdsTab().buildXML(message);
+			}
+			EventsManager eventsManager = clientManager.getEventsManager();
+			eventsManager.buildXML(message);
+			if (!eventsManager.getFlowMonitorQueue().isEmpty())
+				eventsManager.getFlowMonitorQueue().buildXML(message);
+			if (myMsg != null)
+				message.Append(myMsg);
 		}
 
+		/// <summary> The header of a message: the context it belongs to.</summary>
 		protected internal virtual void appendHeaderXML(System.Text.StringBuilder message)
 		{
-			throw new NotImplementedException("MGDataTable.appendHeaderXML: not written yet");
+			message.Append("\n" + ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_CONTEXT + " " + ConstInterface.MG_ATTR_ID + "=\"" +
+				clientManager.getEventsManager().getContextId() + "\"" + ConstInterface.TAG_TERM);
 		}
 	}
 }

@@ -4,6 +4,7 @@
  * sent to the server, in compute).
  */
 using System;
+using System.Collections;
 using System.Text;
 
 namespace browserClient
@@ -30,6 +31,63 @@ namespace browserClient
 		private int[] flags;
 		/// <summary> the flags the fields have had since the history was last cleared</summary>
 		private int[] flagsHistory;
+
+		/// <summary> A new record, in the insert mode, of size fields; its choices are those of rec when given.</summary>
+		protected internal Record(int id_, int size, Record rec)
+		{
+			id = id_;
+			fieldsData = new String[size];
+			nullFlags = new bool[size];
+			if (rec != null && rec.dcRefs != null)
+				dcRefs = (int[])rec.dcRefs.Clone();
+			mode = ConstInterface.OP_INSERT;
+			newRec = true;
+		}
+
+		/// <summary>
+		/// Reads the rec tag at the parser's index, a record of the data (no mode and not new unless the
+		/// tag says so): <rec id="1" mode="u" db_pos="p" dc_refs="0,-2"><fld val="v" null="1"/>...</rec>,
+		/// one fld a field; dc_refs gives the data control of each control by its ditidx.
+		/// </summary>
+		protected internal virtual void fillData(ClientManager clientManager)
+		{
+			XMLparser xmlParser = clientManager.getXMLParser();
+			ArrayList attrs = MGData.getAttributes(xmlParser);
+			mode = ConstInterface.OP_NONE;
+			newRec = false;
+			for (int i = 0; i < attrs.Count; i += 2)
+			{
+				String attr = (String)attrs[i], val = (String)attrs[i + 1];
+				if (attr.Equals(ConstInterface.MG_ATTR_ID))
+					id = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_MODE))
+				{
+					mode = val[0];
+					newRec = (mode == ConstInterface.OP_INSERT);
+				}
+				else if (attr.Equals(ConstInterface.MG_ATTR_DBPOS))
+					dbPosVal = val;
+				else if (attr.Equals(ConstInterface.MG_ATTR_DC_REFS))
+				{
+					String[] refs = XMLparser.tokenize(val, ",");
+					dcRefs = new int[refs.Length];
+					for (int j = 0; j < refs.Length; j++)
+						dcRefs[j] = XMLparser.getInt(refs[j]);
+				}
+				else
+					clientManager.writeErrorToLog("There is no such attr. to <rec> tag, insert case to Record.fillData for " + attr);
+			}
+			for (int fld = 0; ConstInterface.MG_TAG_FLD.Equals(xmlParser.getNextTag()); fld++)
+			{
+				attrs = MGData.getAttributes(xmlParser);
+				for (int i = 0; i < attrs.Count; i += 2)
+					if (((String)attrs[i]).Equals(ConstInterface.MG_ATTR_VALUE))
+						fieldsData[fld] = xmlParser.ChangeSpecial((String)attrs[i + 1]);
+					else if (((String)attrs[i]).Equals(ConstInterface.MG_ATTR_NULL))
+						nullFlags[fld] = XMLparser.getBoolean((String)attrs[i + 1]);
+			}
+			xmlParser.setCurrIndex2EndOfTag();
+		}
 
 		/// <summary>
 		/// Writes a value as the server's message carries it: a number, date or time as the hex of
@@ -142,9 +200,19 @@ namespace browserClient
 			return inCompute_;
 		}
 
+		internal void setInCompute(bool val)
+		{
+			inCompute_ = val;
+		}
+
 		protected internal virtual bool inRecompute()
 		{
 			return inRecompute_;
+		}
+
+		internal void setInRecompute(bool val)
+		{
+			inRecompute_ = val;
 		}
 
 		protected internal virtual bool getForceSaveOrg()

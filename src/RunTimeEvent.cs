@@ -4,6 +4,7 @@
  * flags that steer its handling (quit, forced delete, immediate, reversible exit, real refresh).
  */
 using System;
+using System.Collections;
 using System.Text;
 
 namespace browserClient
@@ -59,30 +60,131 @@ namespace browserClient
 			isRealRefresh = rtEvt.isRealRefresh;
 		}
 
-		/// <summary> Reads the event whose tag the parser is at.</summary>
+		/// <summary>
+		/// Reads the event whose tag the parser is at: <event type internalevent keycode modifier seconds
+		/// exp user force_exit name returnexp taskid/>; its expression is one of task_, its user event one
+		/// of the window's user events (by place), taskid sets its task.
+		/// </summary>
 		protected internal virtual void fillData(Task task_)
 		{
-			throw new NotImplementedException("RunTimeEvent.fillData: not written yet");
+			XMLparser xmlParser = clientManager.getXMLParser();
+			int keyCode = 0;
+			char modifier = ConstInterface.MODIFIER_NONE;
+			if (task_ != null)
+				task = task_;
+			ArrayList attrs = MGData.getAttributes(xmlParser);
+			for (int i = 0; i < attrs.Count; i += 2)
+			{
+				String attr = (String)attrs[i], val = (String)attrs[i + 1];
+				if (attr.Equals(ConstInterface.MG_ATTR_TYPE))
+					type = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_INTERNALEVENT))
+					internalCode = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_KEYCODE))
+					keyCode = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_MODIFIER))
+					modifier = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_SECONDS))
+					seconds = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_EXP))
+					exp = task.getExpById(XMLparser.getInt(val));
+				else if (attr.Equals(ConstInterface.MG_ATTR_USER))
+					userEvt = task.getMGData().getUserEvent(XMLparser.getInt(val));
+				else if (attr.Equals(ConstInterface.MG_ATTR_FORCE_EXIT))
+					forceExit_ = val[0];
+				else if (attr.Equals(ConstInterface.MG_ATTR_NAME))
+					userDefinedFuncName = xmlParser.ChangeSpecial(val);
+				else if (attr.Equals(ConstInterface.MG_TAG_USR_DEF_FUC_RET_EXP_ID))
+					userDefinedFuncRetExp = XMLparser.getInt(val);
+				else if (attr.Equals(ConstInterface.MG_ATTR_TASKID))
+					task = clientManager.getMgDataTab().getTaskByID(val);
+				else
+					clientManager.writeErrorToLog("There is no such attr. to <event> tag, insert case to RunTimeEvent.fillData for " + attr);
+			}
+			if (type == ConstInterface.EVENT_TYPE_SYSTEM)
+				kbdItm = new KeyboardItem(keyCode, modifier, clientManager);
 		}
 
+		/// <summary> Writes the event into the message to the server, in the form fillData reads.</summary>
 		protected internal virtual void buildXML(StringBuilder message)
 		{
-			throw new NotImplementedException("RunTimeEvent.buildXML: not written yet");
+			message.Append("\n" + ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_EVENT);
+			appendAttr(message, ConstInterface.MG_ATTR_TYPE, "" + type);
+			switch (type)
+			{
+				case ConstInterface.EVENT_TYPE_INTERNAL:
+					appendAttr(message, ConstInterface.MG_ATTR_INTERNALEVENT, "" + internalCode);
+					break;
+				case ConstInterface.EVENT_TYPE_SYSTEM:
+					appendAttr(message, ConstInterface.MG_ATTR_KEYCODE, "" + kbdItm.getKeyCode());
+					if (kbdItm.getModifier() != ConstInterface.MODIFIER_NONE)
+						appendAttr(message, ConstInterface.MG_ATTR_MODIFIER, "" + kbdItm.getModifier());
+					break;
+				case ConstInterface.EVENT_TYPE_TIMER:
+					appendAttr(message, ConstInterface.MG_ATTR_SECONDS, "" + seconds);
+					break;
+				case ConstInterface.EVENT_TYPE_EXPRESSION:
+					appendAttr(message, ConstInterface.MG_ATTR_EXP, "" + exp.getId());
+					break;
+				case ConstInterface.EVENT_TYPE_USER:
+					appendAttr(message, ConstInterface.MG_ATTR_USER, "" + task.getMGData().getUserEventIdx(userEvt));
+					break;
+				case ConstInterface.EVENT_TYPE_USER_FUNC:
+					appendAttr(message, ConstInterface.MG_ATTR_NAME, clientManager.getXMLParser().ChangeToSpecial(userDefinedFuncName));
+					appendAttr(message, ConstInterface.MG_TAG_USR_DEF_FUC_RET_EXP_ID, "" + userDefinedFuncRetExp);
+					break;
+			}
+			if (task != null)
+				appendAttr(message, ConstInterface.MG_ATTR_TASKID, task.getTaskId());
+			message.Append(ConstInterface.TAG_TERM);
 		}
 
+		private static void appendAttr(StringBuilder message, String name, String value)
+		{
+			message.Append(" " + name + "=" + ConstInterface.XML_ATTR_DELIM + value + ConstInterface.XML_ATTR_DELIM);
+		}
+
+		/// <returns> the break level of the event (ConstInterface.BRK_LEVEL_*): a task, record or control
+		/// level for the internal events of a task's levels, else the handler level of its type; unless
+		/// realOnly, a control level is followed by a space and the control's name</returns>
 		protected internal virtual String getBrkLevel(bool realOnly)
 		{
-			throw new NotImplementedException("RunTimeEvent.getBrkLevel: not written yet");
+			String level;
+			switch (type)
+			{
+				case ConstInterface.EVENT_TYPE_INTERNAL:
+					switch (internalCode)
+					{
+						case 1001: return ConstInterface.BRK_LEVEL_TASK_PREFIX;
+						case 1002: return ConstInterface.BRK_LEVEL_TASK_SUFFIX;
+						case 1003: return ConstInterface.BRK_LEVEL_REC_PREFIX;
+						case 1004: return ConstInterface.BRK_LEVEL_REC_SUFFIX;
+						case 1005: level = ConstInterface.BRK_LEVEL_CTRL_PREFIX; break;
+						case 1006: level = ConstInterface.BRK_LEVEL_CTRL_SUFFIX; break;
+						case 1007: level = ConstInterface.BRK_LEVEL_CTRL_VERIFICATION; break;
+						case 1008: return ConstInterface.BRK_LEVEL_VARIABLE;
+						default: return ConstInterface.BRK_LEVEL_HANDLER_INTERNAL;
+					}
+					return (realOnly || ctrl == null) ? level : level + " " + ctrl.getName();
+				case ConstInterface.EVENT_TYPE_SYSTEM: return ConstInterface.BRK_LEVEL_HANDLER_SYSTEM;
+				case ConstInterface.EVENT_TYPE_TIMER: return ConstInterface.BRK_LEVEL_HANDLER_TIMER;
+				case ConstInterface.EVENT_TYPE_EXPRESSION: return ConstInterface.BRK_LEVEL_HANDLER_EXPRESSION;
+				case ConstInterface.EVENT_TYPE_USER_FUNC: return ConstInterface.BRK_LEVEL_USER_FUNCTION;
+				default: return ConstInterface.BRK_LEVEL_HANDLER_USER;
+			}
 		}
 
+		/// <returns> true for the tab key, alone or with shift</returns>
 		protected internal virtual bool isTabMovement()
 		{
-			throw new NotImplementedException("RunTimeEvent.isTabMovement: not written yet");
+			return type == ConstInterface.EVENT_TYPE_SYSTEM && kbdItm != null && kbdItm.getKeyCode() == 9 &&
+				(kbdItm.getModifier() == ConstInterface.MODIFIER_NONE || kbdItm.getModifier() == ConstInterface.MODIFIER_SHIFT);
 		}
 
+		/// <summary> The event carries the public name of the task it is raised in.</summary>
 		protected internal virtual void setPublicName()
 		{
-			throw new NotImplementedException("RunTimeEvent.setPublicName: not written yet");
+			publicName = (task == null) ? null : task.getPublicName();
 		}
 
 		protected internal virtual Task getTask()

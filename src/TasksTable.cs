@@ -24,5 +24,10 @@ namespace browserClient
 		{
 			return (Task)tasks[idx];
 		}
+
+		protected internal virtual void addTask(Task task)
+		{
+			tasks.Add(task);
+		}
 	}
 }

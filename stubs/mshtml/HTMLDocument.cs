@@ -29,22 +29,16 @@ namespace mshtml
 
 		private void load(String html)
 		{
-			root = null;
 			active = selected = null;
 			List<Object> nodes = HTMLParser.parse(this, html);
-			foreach (Object node in nodes)
-			{
-				if (node is HTMLElement && ((HTMLElement)node).tagName == "HTML")
-					root = (HTMLElement)node;
-			}
-			if (root == null)
-			{
-				root = new HTMLElement(this, "HTML");
-				foreach (Object node in nodes)
-					root.add(node, -1);
-			}
+			HTMLElement found = (HTMLElement)nodes.Find(node => node is HTMLElement && ((HTMLElement)node).tagName == "HTML");
+			root = found ?? new HTMLElement(this, "HTML");
+			if (found == null)
+				nodes.ForEach(node => root.add(node, -1));
 			if (body == null)
 				root.add(new HTMLBodyElement(this), -1);
+			if (found != null)
+				nodes.FindAll(node => node != found).ForEach(node => ((HTMLElement)body).add(node, -1));
 			HTMLElement title = elements().Find(el => el.tagName == "TITLE");
 			titleText = title == null ? "" : title.innerText.Trim();
 		}
@@ -56,13 +50,13 @@ namespace mshtml
 			return list;
 		}
 
-		// the element takes the focus: blur and focus follow as events
+		// the element takes the focus (and the selection): blur and focus follow as events
 		internal void setActive(HTMLElement el)
 		{
 			if (active == el)
 				return;
 			HTMLElement previous = active;
-			active = el;
+			active = selected = el;
 			if (previous != null)
 				win.post(new HTMLEventObj("blur", previous));
 			win.post(new HTMLEventObj("focus", el));

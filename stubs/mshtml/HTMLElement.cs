@@ -179,7 +179,7 @@ namespace mshtml
 			}
 		}
 
-		public virtual String innerText
+		public String innerText
 		{
 			get
 			{

@@ -28,7 +28,7 @@ namespace mshtml
 			set
 			{
 				attrs["checked"] = value;
-				if (value && type == "radio" && doc != null)
+				if (value && type == "radio")
 				{
 					foreach (HTMLElement el in doc.elements())
 					{
@@ -40,7 +40,7 @@ namespace mshtml
 			}
 		}
 
-		public bool readOnly
+		private bool readOnly
 		{
 			get { return attrs.ContainsKey("readonly") && isTrue(attrs["readonly"]); }
 		}

@@ -143,7 +143,10 @@ namespace mshtml
 						value = html.Substring(start, pos - start);
 					}
 				}
-				el.setAttribute(name, WebUtility.HtmlDecode(value), 0);
+				if (name.Equals("style", StringComparison.OrdinalIgnoreCase))
+					el.style.cssText = WebUtility.HtmlDecode(value);
+				else
+					el.attrs[name] = WebUtility.HtmlDecode(value);
 			}
 			return false;
 		}

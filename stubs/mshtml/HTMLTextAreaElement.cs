@@ -16,7 +16,7 @@ namespace mshtml
 			set { attrs["value"] = value; }
 		}
 
-		public bool readOnly
+		private bool readOnly
 		{
 			get { return attrs.ContainsKey("readonly") && isTrue(attrs["readonly"]); }
 		}

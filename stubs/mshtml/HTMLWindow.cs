@@ -87,10 +87,12 @@ namespace mshtml
 		//=======================================================================
 		// what the browser asks of the model
 		//=======================================================================
+		// loads the page at url (relative to the window's page, or its parent's or opener's) into the window
 		public void navigate(String url, String post)
 		{
 			Uri baseUri;
-			if (doc != null && !url.StartsWith("about:") && Uri.TryCreate(doc.url, UriKind.Absolute, out baseUri) && !baseUri.IsFile)
+			HTMLWindow from = doc != null ? this : parentWin ?? openerWin;
+			if (from != null && !url.StartsWith("about:") && Uri.TryCreate(from.doc.url, UriKind.Absolute, out baseUri))
 				url = new Uri(baseUri, url).ToString();
 			String html = url == "about:blank" ? "" : url.StartsWith("about:") ? url.Substring(6) : home.fetchPage(url, post);
 			new HTMLDocument(this, url, html);
