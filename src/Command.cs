@@ -150,8 +150,6 @@ namespace browserClient
 					taskId = value;
 				else if (attr.Equals(ConstInterface.MG_ATTR_FRAME))
 					frame = value;
-				else if (attr.Equals(ConstInterface.MG_ATTR_VALUE))
-					val = xmlParser.ChangeSpecial(value);
 				else
 					clientManager.writeErrorToLog("in Command.fillData() unknown attribute: " + attr);
 			}
@@ -183,7 +181,8 @@ namespace browserClient
 					break;
 
 				case ConstInterface.CMD_TYPE_RESULT:
-					throw new NotImplementedException("Command.execute: result not written yet");
+					// a result answers a call made for an expression (exp); no call of the client waits for one
+					break;
 
 				default:
 					clientManager.writeErrorToLog("in Command.execute() unknown command type " + type);

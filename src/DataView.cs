@@ -151,7 +151,8 @@ namespace browserClient
 		/// <summary>
 		/// Makes the record at newIdx current (MG_DATAVIEW_FIRST_RECORD and MG_DATAVIEW_LAST_RECORD
 		/// name the first and the last). When doSuffix is set and the current record is not to be
-		/// ignored, the record suffix runs on the record left first, and the form is told so.
+		/// ignored, the record suffix runs on the record left first, and the form is told so; a task
+		/// in create mode that moves so to a record of its data goes into modify mode.
 		/// </summary>
 		/// <exception cref="RecordOutOfDataViewException">no record at newIdx, or the suffix failed</exception>
 		protected internal virtual void setCurrRecByIdx(int newIdx, bool doSuffix, bool ignoreCurrRec, bool executeTriggers)
@@ -175,6 +176,8 @@ namespace browserClient
 					task.getForm().setSuffixDone();
 				if (eventsManager.stopExecution())
 					throw new RecordOutOfDataViewException(RecordOutOfDataViewException.REC_SUFFIX_FAILED);
+				if (task.getMode() == ConstInterface.TASK_MODE_CREATE && !newRec.isNewRec())
+					task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 			}
 
 			currRec = newRec;

@@ -1,7 +1,7 @@
 /*
  * An event as the application defines it: its type (ConstInterface.EVENT_TYPE_*) and what tells it
  * apart within its type (the internal event code, the key, the timer's seconds, the expression, the
- * user event, the user defined function), with the force exit of a user event.
+ * user event, the public name, the user defined function), with the force exit of a user event.
  */
 using System;
 

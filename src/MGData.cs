@@ -5,10 +5,10 @@
  * commands go through the events manager's queues, which every worker and the browser's thread
  * share. A modal window's thread waits for its parent's startSon, and the parent waits in
  * waitForSon until the son's thread calls sonFinished.
- * The data (its full form is in /tmp/formats.md) is a row of tags, optionally inside <xml id="MGDATA">:
- * context (id, ver, subver), httpreq (val), env, colortable, kbdmap, compmainprg (ctl_idx list),
- * userevents, helptable, flwmtr_config, the tasks, eventsqueue and command. A container tag always
- * has its end tag; booleans are "1" or "0".
+ * The data is a row of tags, optionally inside <xml id="MGDATA">: context (id, ver, subver), httpreq
+ * (val), env, colortable, kbdmap, compmainprg (ctl_idx list), userevents, helptable, flwmtr_config,
+ * the tasks, eventsqueue and command. A container tag always has its end tag; booleans are "1" or
+ * "0"; texts carry XMLparser.ChangeSpecial's escapes; values are in the form records keep them.
  */
 using System;
 using System.Collections;
@@ -129,7 +129,7 @@ namespace browserClient
 			{
 				if (tasksTab == null)
 					tasksTab = new TasksTable();
-				new Task(clientManager).fillData(this, callingTask);
+				(getTaskOfTag(xmlParser) ?? new Task(clientManager)).fillData(this, callingTask);
 			}
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_TASKURL))
 				xmlParser.evaluatedTaskURL(id, callingTask, clientManager.getGUIManager());
@@ -165,6 +165,18 @@ namespace browserClient
 			int attrsIdx = tag.IndexOfAny(new char[]{' ', '\t', '\r', '\n'});
 			xmlParser.setCurrIndex(endOfTag + 1);
 			return (attrsIdx < 0 ? new ArrayList() : XMLparser.getTokens(tag.Substring(attrsIdx), ConstInterface.XML_ATTR_DELIM));
+		}
+
+		/// <returns> the task of the window whose id the task tag at the parser's index gives, or null</returns>
+		internal Task getTaskOfTag(XMLparser xmlParser)
+		{
+			int tagIdx = xmlParser.getCurrIndex();
+			ArrayList attrs = getAttributes(xmlParser);
+			xmlParser.setCurrIndex(tagIdx);
+			for (int i = 0; i < attrs.Count; i += 2)
+				if (((String)attrs[i]).Equals(ConstInterface.MG_ATTR_ID))
+					return getTask((String)attrs[i + 1]);
+			return null;
 		}
 
 		/// <summary> Gives the controls of the window's forms the numbers the page knows them by.</summary>

@@ -4,7 +4,7 @@
  * state of its flow (parked, clicked and verified controls, record prefix and suffix, direction).
  * Its data: <task id taskid public_name ctl_idx mainprg isPrg nullArithmetic mainlevel recovery>
  * holding exptable, prop, dvheader, form, dataview, eventhandlers, links and its sub-tasks, in
- * this order (the full form is in /tmp/formats.md).
+ * this order (an id is read before it is referred to).
  */
 using System;
 using System.Collections;
@@ -82,17 +82,21 @@ namespace browserClient
 		}
 
 		/// <summary>
-		/// Reads the task whose tag the parser is at, with its sub-tasks, into the window's data mgData_
-		/// as a sub-task of parent_ (null for none).
+		/// Reads the task whose tag the parser is at, with its sub-tasks. A new task joins the window's
+		/// data mgData_ as a sub-task of parent_ (null for none); a task of the window reads what the
+		/// tag brings anew.
 		/// </summary>
 		protected internal virtual void fillData(MGData mgData_, Task parent_)
 		{
 			XMLparser xmlParser = clientManager.getXMLParser();
-			mgData = mgData_;
-			parent = parent_;
-			mgData.getTaskTab().addTask(this);
-			if (parent != null)
-				parent.subTasks.addTask(this);
+			if (mgData == null)
+			{
+				mgData = mgData_;
+				parent = parent_;
+				mgData.getTaskTab().addTask(this);
+				if (parent != null)
+					parent.subTasks.addTask(this);
+			}
 			ArrayList attrs = MGData.getAttributes(xmlParser);
 			for (int i = 0; i < attrs.Count; i += 2)
 				initElement((String)attrs[i], (String)attrs[i + 1]);
@@ -176,7 +180,7 @@ namespace browserClient
 				xmlParser.setCurrIndex2EndOfTag();
 			}
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_TASK))
-				new Task(clientManager).fillData(mgData, this);
+				(mgData.getTaskOfTag(xmlParser) ?? new Task(clientManager)).fillData(mgData, this);
 			else if (foundTagName.Equals("/" + ConstInterface.MG_TAG_TASK))
 			{
 				xmlParser.setCurrIndex2EndOfTag();

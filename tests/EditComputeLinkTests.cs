@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using browser;
+using browserClient;
+using mshtml;
+using Xunit;
+
+// Jobs 4 (edit a field), 5 (compute) and 13 (cached tables, links and choice lists) on the sample
+// page, through the browser stand-in and ClientManager.
+public class EditComputeLinkTests
+{
+	private readonly Browser browser = new Browser();
+	private String page;
+
+	// the sample page without its log, with the changes given as pairs of (text, replacement)
+	private void open(params String[] changes)
+	{
+		String dir = Path.GetDirectoryName(new Uri(typeof(EditComputeLinkTests).Assembly.CodeBase).LocalPath);
+		String text = File.ReadAllText(Path.Combine(dir, "../../../../stubs/appserver/sample/page.xhtml"));
+		text = text.Replace("var MG_LOG_LEVEL = \"QC\";", "var MG_LOG_LEVEL = \"\";");
+		for (int i = 0; i < changes.Length; i += 2)
+		{
+			Assert.Contains(changes[i], text);
+			text = text.Replace(changes[i], changes[i + 1]);
+		}
+		browser.open("http://127.0.0.1/page.xhtml", text);
+		page = browser.describe();
+	}
+
+	private void act(String line)
+	{
+		page = browser.act(line);
+	}
+
+	// what the page shows in the control, or on the status line for "status"
+	private String shown(String name)
+	{
+		foreach (String line in page.Split('\n'))
+			if (line.StartsWith(name + ": "))
+				return line.Substring(name.Length + 2);
+			else if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
+				return line.Substring(name.Length + 4);
+		return null;
+	}
+
+	private String value(int fld)
+	{
+		return browser.getClientManager().getMgDataTab().getMGData(0).getTask("2").getField(fld).getValue(false);
+	}
+
+	private double number(int fld)
+	{
+		return new NUM_TYPE(value(fld), browser.getClientManager()).to_double();
+	}
+
+	[Fact]
+	public void AGoodValueIsStoredAndShownThroughThePictureAndABadOneBringsBackTheOldValue()
+	{
+		open();
+		act("type amount 200.5");
+		Assert.Equal("      200.50", shown("amount"));
+		Assert.Equal(200.5, number(1));
+		act("type orderdate 1/3/2024");
+		Assert.Equal("01/03/2024", shown("orderdate"));
+		Assert.Equal((new DateTime(2024, 3, 1) - DateTime.MinValue).Days + 1, number(2));
+
+		act("type amount 12x");
+		Assert.Equal("Illegal value in number field", shown("status"));
+		Assert.Equal("      200.50", shown("amount"));
+		Assert.Equal(200.5, number(1));
+		act("type orderdate 31/02/2024");
+		Assert.Equal("Illegal value in date field", shown("status"));
+		Assert.Equal("01/03/2024", shown("orderdate"));
+		Assert.Equal((new DateTime(2024, 3, 1) - DateTime.MinValue).Days + 1, number(2));
+	}
+
+	[Fact]
+	public void AChangedFieldComputesTheVirtualFieldAndThePropertyThatDependOnIt()
+	{
+		open();
+		Assert.Equal("Save", shown("save"));
+		act("type amount 200");
+		Assert.Equal("234.00", shown("total").Trim());
+		Assert.Equal(234, number(6));
+		act("type amount 0");
+		Assert.Equal("0.00", shown("total").Trim());
+		Assert.Equal("Save (disabled)", shown("save"));
+	}
+
+	[Fact]
+	public void ALinkFillsTheFieldsFromTheCachedRecordOfTheKeyAndAChoiceListShowsItsValues()
+	{
+		open("<option value=\"-1\">United Kingdom</option><option value=\"-2\">France</option><option value=\"-3\">Israel</option>", "");
+		act("type custcode 103");
+		Assert.Equal("CEDAR TRADING", shown("custname"));
+		Assert.Equal("HAIFA", shown("city"));
+		Assert.StartsWith("[x]", shown("found"));
+		act("type custcode 999");
+		Assert.Equal("(none)", shown("custname"));
+		Assert.Equal("(none)", shown("city"));
+		Assert.StartsWith("[ ]", shown("found"));
+		Assert.Equal("0", value(11));
+
+		IHTMLSelectElement country = (IHTMLSelectElement)browser.getClientManager().getGUIManager().getWindowsArrayElement(0).getWinRef().document.all.item("country", 0);
+		String[] texts = new String[country.length];
+		for (int i = 0; i < texts.Length; i++)
+			texts[i] = ((IHTMLElement)country.item(i, 0)).innerText;
+		Assert.Equal(new String[] { "United Kingdom", "France", "Israel" }, texts);
+		Assert.Equal("-1", shown("country"));
+		act("click MG_VCR 70 5");
+		Assert.Equal("-2", shown("country"));
+	}
+}

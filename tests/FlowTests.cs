@@ -1,0 +1,177 @@
+using System;
+using System.IO;
+using browser;
+using browserClient;
+using Xunit;
+
+// Jobs 3, 6 and 7 (park and move, navigate records, create, delete and cancel) on the sample page,
+// through the browser stand-in and ClientManager, and the rules they rest on.
+public class FlowTests
+{
+	// MG_VCR is one control of six buttons 20 pixels wide, MG_EDIT one of three
+	private const String VCR_FIRST = "click MG_VCR 10 5", VCR_PREV = "click MG_VCR 50 5", VCR_NEXT = "click MG_VCR 70 5", VCR_LAST = "click MG_VCR 110 5";
+	private const String EDIT_CREATE = "click MG_EDIT 10 5", EDIT_DELETE = "click MG_EDIT 30 5";
+
+	private readonly Browser browser = new Browser();
+	private String page;
+
+	// the sample page without its log, with the changes given as pairs of (text, replacement)
+	private void open(params String[] changes)
+	{
+		String dir = Path.GetDirectoryName(new Uri(typeof(FlowTests).Assembly.CodeBase).LocalPath);
+		String text = File.ReadAllText(Path.Combine(dir, "../../../../stubs/appserver/sample/page.xhtml"));
+		text = text.Replace("var MG_LOG_LEVEL = \"QC\";", "var MG_LOG_LEVEL = \"\";");
+		for (int i = 0; i < changes.Length; i += 2)
+		{
+			Assert.Contains(changes[i], text);
+			text = text.Replace(changes[i], changes[i + 1]);
+		}
+		browser.open("http://127.0.0.1/page.xhtml", text);
+		page = browser.describe();
+	}
+
+	private void act(params String[] lines)
+	{
+		foreach (String line in lines)
+			page = browser.act(line);
+	}
+
+	private String valueOf(String name)
+	{
+		foreach (String line in page.Split('\n'))
+			if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
+				return line.Substring(name.Length + 4);
+		return null;
+	}
+
+	private String focused()
+	{
+		foreach (String line in page.Split('\n'))
+			if (line.StartsWith("* "))
+				return line.Substring(2, line.IndexOf(':') - 2);
+		return null;
+	}
+
+	private Task orders()
+	{
+		return browser.getClientManager().getMgDataTab().getMGData(0).getTask("2");
+	}
+
+	/* ------------------------------ job 3: park and move ------------------------------ */
+
+	[Fact]
+	public void FocusOnAFieldParksThere()
+	{
+		open();
+		act("click orderdate");
+		Assert.Equal("orderdate", focused());
+		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
+		Assert.Equal("orderdate", orders().getCurrField().getName());
+	}
+
+	[Fact]
+	public void TabParksOnTheNextParkableControl()
+	{
+		open();
+		Assert.Equal("customer", focused());
+		act("key tab");
+		Assert.Equal("amount", focused());
+		Assert.Equal("amount", orders().getLastParkedCtrl().getName());
+		act("key tab");
+		Assert.Equal("orderdate", focused());
+	}
+
+	[Fact]
+	public void AControlThatCannotBeParkedOnIsSkipped()
+	{
+		open("<prop id=\"46\" val=\"amount\"/>", "<prop id=\"46\" val=\"amount\"/><prop id=\"62\" val=\"0\"/>");
+		act("key tab");
+		Assert.Equal("orderdate", focused());
+		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
+	}
+
+	/* ------------------------------ job 6: navigate records ------------------------------ */
+
+	[Fact]
+	public void TheNextRecordKeyAndTheVcrMoveToTheNextRecordAndShowIt()
+	{
+		open();
+		Assert.Equal("ALICE SMITH", valueOf("customer"));
+		act("key down");
+		Assert.Equal("BOB JONES", valueOf("customer"));
+		Assert.Equal("980.00", valueOf("amount").Trim());
+		act(VCR_NEXT);
+		Assert.Equal("CARMEN LEVI", valueOf("customer"));
+		Assert.Equal(2, orders().getDataView().getCurrRecIdx());
+	}
+
+	[Fact]
+	public void AtTheLastRecordTheMoveStopsThere()
+	{
+		// a task that may not create records
+		open("<prop id=\"204\" val=\"1\"/>", "<prop id=\"204\" val=\"1\"/><prop id=\"202\" val=\"0\"/>");
+		act(VCR_LAST);
+		Assert.Equal("DAVID COHEN", valueOf("customer"));
+		act(VCR_NEXT, "key down");
+		Assert.Equal("DAVID COHEN", valueOf("customer"));
+		Assert.Equal(3, orders().getDataView().getCurrRecIdx());
+		Assert.Equal(4, orders().getDataView().getSize());
+	}
+
+	[Fact]
+	public void AtTheFirstRecordTheMoveBackStopsThere()
+	{
+		open();
+		act(VCR_PREV, "key up");
+		Assert.Equal("ALICE SMITH", valueOf("customer"));
+		Assert.Equal(0, orders().getDataView().getCurrRecIdx());
+		act(VCR_LAST, VCR_FIRST);
+		Assert.Equal("ALICE SMITH", valueOf("customer"));
+		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
+	}
+
+	/* ------------------------------ job 7: create, delete, cancel ------------------------------ */
+
+	[Fact]
+	public void MgEditCreatesARecordThatTheTableThenShows()
+	{
+		open();
+		act(EDIT_CREATE);
+		Assert.Equal("", valueOf("customer"));
+		Assert.Equal(5, orders().getDataView().getSize());
+		act("type customer Zed", "key tab");
+		Assert.Equal("ZED", valueOf("row_customer_1"));
+		Assert.Equal("BOB JONES", valueOf("row_customer_2"));
+		Assert.Equal("ZED", orders().getDataView().getCurrRec().getFieldValue(0).Trim());
+	}
+
+	[Fact]
+	public void DeleteRemovesTheRecordAfterTheConfirmation()
+	{
+		open();
+		act(VCR_NEXT, "confirm no", EDIT_DELETE);
+		Assert.Contains("Confirm delete -> Cancel", page);
+		Assert.Equal("BOB JONES", valueOf("customer"));
+		Assert.Equal(4, orders().getDataView().getSize());
+		act("confirm yes", EDIT_DELETE);
+		Assert.Contains("Confirm delete -> OK", page);
+		Assert.Equal("CARMEN LEVI", valueOf("customer"));
+		Assert.Equal("CARMEN LEVI", valueOf("row_customer_1"));
+		Assert.DoesNotContain("BOB JONES", page);
+		Assert.Equal(3, orders().getDataView().getSize());
+	}
+
+	[Fact]
+	public void MgCancelBringsBackTheValuesTheRecordHadBeforeItsEdits()
+	{
+		open();
+		act("type customer Changed", "key tab", "type amount 77", "key tab");
+		Assert.Equal("CHANGED", valueOf("row_customer_0"));
+		act("click MG_CANCEL");
+		Assert.Equal("ALICE SMITH", valueOf("customer"));
+		Assert.Equal("1250.50", valueOf("amount").Trim());
+		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
+		Assert.Equal("Alice Smith", orders().getDataView().getCurrRec().getFieldValue(0).Trim());
+		Assert.Equal("customer", focused());
+	}
+}
