@@ -53,14 +53,28 @@ namespace browserClient
 				((Property)props[i]).refreshDisplay(forceRefresh);
 		}
 
+		/// <summary> A control with state classes but no default class (261) gets the class of its page element as that default.</summary>
 		protected internal virtual void fillCSSClass(Control ctrl)
 		{
-			throw new NotImplementedException("PropTable.fillCSSClass: not written yet");
+			if (getPropById(261) == null)
+				props.Add(new Property(261, ctrl, Property.PARENT_TYPE_CONTROL, clientManager.getGUIManager().getCurrClass(ctrl), clientManager));
 		}
 
+		/// <summary>
+		/// The style of the control's page element goes before the styles of each of its style properties;
+		/// without a default style (264) that style alone is the default.
+		/// </summary>
 		protected internal virtual void fillCSSStyle(Control ctrl)
 		{
-			throw new NotImplementedException("PropTable.fillCSSStyle: not written yet");
+			String style = clientManager.getGUIManager().getCurrStyle(ctrl);
+			if (getPropById(264) == null)
+				props.Add(new Property(264, ctrl, Property.PARENT_TYPE_CONTROL, style, clientManager));
+			for (int id = 264; id <= 266; id++)
+			{
+				Property prop = getPropById(id);
+				if (prop != null)
+					prop.setExternalStyle(style);
+			}
 		}
 	}
 }

@@ -72,6 +72,9 @@ public class EditComputeLinkTests
 		Assert.Equal("Illegal value in date field", shown("status"));
 		Assert.Equal("01/03/2024", shown("orderdate"));
 		Assert.Equal((new DateTime(2024, 3, 1) - DateTime.MinValue).Days + 1, number(2));
+		act("type amount 60000");
+		Assert.Equal("The value is not in the range", shown("status"));
+		Assert.Equal("      200.50", shown("amount"));
 	}
 
 	[Fact]

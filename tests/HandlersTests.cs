@@ -16,7 +16,7 @@ public class HandlersTests
 		"<input type=\"button\" name=\"skip\" number=\"4\" tsk=\"2\" value=\"Skip\" />\n" +
 		"<input type=\"button\" name=\"first\" number=\"5\" tsk=\"2\" value=\"First\" />\n" +
 		"<input type=\"button\" name=\"loop\" number=\"6\" tsk=\"2\" value=\"Loop\" />\n" +
-		"<xml id=\"MGDATA\">" + DATA + "</xml>\n</body></html>";
+		"<xml id=\"MGDATA\">" + DATA + "</xml>\n<xml id=\"XMLMsg\"><empty><!--<msgs></msgs>--></empty></xml>\n</body></html>";
 
 	// expressions as the data carries them: count + 1, and count < 3
 	private const String COUNT = "010000000000" + "0000" + "0200";
@@ -58,11 +58,11 @@ public class HandlersTests
 		"</eventhandlers></task></task>";
 
 	private const String BUTTONS =
-		"<control type=\"B\"><prop id=\"46\" val=\"go\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q0\\q/\\g\"/></control>" +
-		"<control type=\"B\"><prop id=\"46\" val=\"stop\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q1\\q/\\g\"/></control>" +
-		"<control type=\"B\"><prop id=\"46\" val=\"skip\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q2\\q/\\g\"/></control>" +
-		"<control type=\"B\"><prop id=\"46\" val=\"first\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q3\\q/\\g\"/></control>" +
-		"<control type=\"B\"><prop id=\"46\" val=\"loop\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q4\\q/\\g\"/></control>";
+		"<control type=\"B\"><prop id=\"83\" val=\"A\"/><prop id=\"82\" val=\"10\"/><prop id=\"46\" val=\"go\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q0\\q/\\g\"/></control>" +
+		"<control type=\"B\"><prop id=\"83\" val=\"A\"/><prop id=\"82\" val=\"10\"/><prop id=\"46\" val=\"stop\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q1\\q/\\g\"/></control>" +
+		"<control type=\"B\"><prop id=\"83\" val=\"A\"/><prop id=\"82\" val=\"10\"/><prop id=\"46\" val=\"skip\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q2\\q/\\g\"/></control>" +
+		"<control type=\"B\"><prop id=\"83\" val=\"A\"/><prop id=\"82\" val=\"10\"/><prop id=\"46\" val=\"first\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q3\\q/\\g\"/></control>" +
+		"<control type=\"B\"><prop id=\"83\" val=\"A\"/><prop id=\"82\" val=\"10\"/><prop id=\"46\" val=\"loop\"/><prop id=\"234\" val=\"\\levent type\\e\\qU\\q user\\e\\q4\\q/\\g\"/></control>";
 
 	private readonly Browser browser = new Browser();
 

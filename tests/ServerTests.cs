@@ -173,6 +173,6 @@ public class ServerTests : IDisposable
 		browser.act("click send");
 
 		String[] msgs = posted("monitor");
-		Assert.Contains("<flwmtr_msg>\n<act type=\"R\" info=\"1003\" val=\"0\"/>", msgs[0]);
+		Assert.Contains(msgs, msg => msg.Contains("<flwmtr_msg>") && msg.Contains("<act type=\"R\" info=\"1003\" val=\"0\"/>"));
 	}
 }

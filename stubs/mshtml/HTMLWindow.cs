@@ -343,6 +343,14 @@ namespace mshtml
 			return engine.run(code);
 		}
 
+		// the page's script function newWin(name, features): opens the window and keeps it in newWinRef
+		public Object newWin(String name, String features)
+		{
+			IHTMLWindow2 w = open("", name, features, false);
+			newWinRef = w;
+			return w;
+		}
+
 		public void changeSubtreeVisibility(Object element, Object visible)
 		{
 			List<HTMLElement> list = new List<HTMLElement>();
