@@ -202,8 +202,15 @@ namespace browserClient
 
 		/// <summary> Starts the window's worker thread.</summary>
 		/// <returns> true when the window is modal</returns>
+		// The main window and each modal window get a worker thread of their own; a window that is not
+		// modal is started by its opener's thread (GUIManager.openWin) and served by it.
 		protected internal virtual bool startThread()
 		{
+			if (id != 0 && !modal && getParentMGdata() != null)
+			{
+				thread = getParentMGdata().thread;
+				return modal;
+			}
 			thread = new Thread(new ThreadStart(clientManager.Run));
 			thread.Name = ConstInterface.MG_THREAD + id;
 			thread.IsBackground = true;

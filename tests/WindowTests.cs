@@ -28,11 +28,11 @@ public class WindowTests : IDisposable
 <xml id=""XMLMsg""><empty><!--<msgs></msgs>--></empty></xml>
 </body></html>";
 
-	// the server's reply: the called task's page, a modal window
+	// the server's reply: the called task's page, modal or not
 	private const String CALLED = @"<html><head><title>Called</title><script id=""MGscript"">var numberWnd;</script></head><body>
 <input type=""text"" name=""note"" number=""0"" tsk=""3"" value="""" />
 <input type=""button"" name=""MG_EXIT"" value=""Exit"" />
-<xml id=""MGWINDATA""><modal>1</modal><location>10,10,400,300</location></xml>
+<xml id=""MGWINDATA""><modal>MODAL</modal><location>10,10,400,300</location></xml>
 <xml id=""MGDATA""><task id=""3"" ctl_idx=""0"" isPrg=""1""><prop id=""197"" val=""M""/>
 <dvheader><fldh name=""note"" type=""A"" picture=""10"" db_modifiable=""1""/></dvheader>
 <form name=""N""><control type=""T""><prop id=""46"" val=""note""/><prop id=""83"" val=""A""/><prop id=""82"" val=""10""/><prop id=""43"" val=""0,0""/></control></form>
@@ -47,7 +47,6 @@ public class WindowTests : IDisposable
 	public WindowTests()
 	{
 		Directory.CreateDirectory(Path.Combine(folder, "replies"));
-		File.WriteAllText(Path.Combine(folder, "replies", "10.xhtml"), CALLED);
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -63,9 +62,12 @@ public class WindowTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	[Fact]
-	public void ACalledTaskOpensInASecondWindowAndClosingItReturnsToTheCaller()
+	[Theory]
+	[InlineData("1")]
+	[InlineData("0")]
+	public void ACalledTaskOpensInASecondWindowAndClosingItReturnsToTheCaller(String modal)
 	{
+		File.WriteAllText(Path.Combine(folder, "replies", "10.xhtml"), CALLED.Replace("MODAL", modal));
 		Assert.Contains("* name: caller", browser.describe());
 		browser.act("click call");
 		String called = browser.act("wait 1");

@@ -16,16 +16,12 @@ namespace appserver
 	{
 		private readonly HttpListener listener = new HttpListener();
 		private readonly String folder;
-		private readonly String[] replies;
 		private readonly int port;
 		private int nextReply;
 
 		public AppServer(int port, String folder)
 		{
 			this.folder = Path.GetFullPath(folder);
-			String repliesDir = Path.Combine(this.folder, "replies");
-			replies = Directory.Exists(repliesDir) ? Directory.GetFiles(repliesDir) : new String[0];
-			Array.Sort(replies, StringComparer.Ordinal);
 			this.port = port;
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		}
@@ -88,6 +84,9 @@ namespace appserver
 				Console.WriteLine(posted);
 				lock (this)
 				{
+					String repliesDir = Path.Combine(folder, "replies");
+					String[] replies = Directory.Exists(repliesDir) ? Directory.GetFiles(repliesDir) : new String[0];
+					Array.Sort(replies, StringComparer.Ordinal);
 					if (nextReply < replies.Length)
 						body = File.ReadAllBytes(replies[nextReply++]);
 				}
