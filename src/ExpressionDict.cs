@@ -376,7 +376,6 @@ namespace browserClient
 			null,
 			null,
 			null,
-			null,
 			new ExpDesc( 'B' , 0 , -2 , -2 , @" U" , true ) ,
 			new ExpDesc( 'B' , 0 , 0 , 0 , @"" , false ) ,
 			new ExpDesc( 'A' , 0 , 0 , 0 , @"" , false ) ,

@@ -177,4 +177,13 @@ public class ExpressionTests
 		Assert.Equal(65, number(op(94, str("A"))));
 		Assert.Equal(1234.5, number(op(104, op(103, num("1234.5"), num("10")))));
 	}
+
+	[Fact]
+	public void LoopCounterAndIn()
+	{
+		task.setLoopCounter(3);
+		Assert.Equal(3, number(op(401)));
+		Assert.True(boolean(varOp(462, num("2"), num("1"), num("2"))));
+		Assert.False(boolean(varOp(462, num("5"), num("1"), num("2"))));
+	}
 }

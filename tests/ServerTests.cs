@@ -122,20 +122,27 @@ public class ServerTests : IDisposable
 		{
 			for (int i = 0; i < 300; i++)
 			{
-				foreach (System.Windows.Forms.Form form in Application.OpenForms)
+				Thread.Sleep(100);
+				try
 				{
-					if (form is ProxyForm)
+					foreach (System.Windows.Forms.Form form in Application.OpenForms)
 					{
-						form.Invoke((MethodInvoker)delegate
+						if (form is ProxyForm && form.IsHandleCreated)
 						{
-							form.Controls["username"].Text = user;
-							form.Controls["password"].Text = password;
-							((Button)form.Controls[ok ? "ok" : "cancel"]).PerformClick();
-						});
-						return;
+							form.Invoke((MethodInvoker)delegate
+							{
+								form.Controls["username"].Text = user;
+								form.Controls["password"].Text = password;
+								((Button)form.Controls[ok ? "ok" : "cancel"]).PerformClick();
+							});
+							return;
+						}
 					}
 				}
-				Thread.Sleep(100);
+				catch (InvalidOperationException)
+				{
+					// the list of forms changed while it was read: look again
+				}
 			}
 		}) { IsBackground = true }.Start();
 	}
