@@ -805,10 +805,13 @@ namespace browserClient
 			return recovery;
 		}
 
-		/// <summary> Carries out the recovery that the task's data asked for.</summary>
+		/// <summary> Carries out the recovery that the task's data asked for: the current record gets
+		/// back the values it had before its edits, and shows them.</summary>
 		protected internal virtual void processRecovery()
 		{
-			throw new NotImplementedException("Task.processRecovery: not written yet");
+			recovery = ' ';
+			dataView.cancelEdit(true, false);
+			refreshDisplay(true);
 		}
 
 		/// <returns> true when the form has subforms whose tasks have started, to be computed for a new record</returns>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using browserClient;
 using Xunit;
+using static ExpressionData;
 
 // Job 5: the expression functions that the client computes, one test a family, each on an
 // expression encoded as the data carries it (operator code, then its arguments; low byte first).
@@ -26,14 +27,6 @@ public class ExpressionTests
 		task = new Task(cm);
 	}
 
-	private static List<byte> op(int code, params List<byte>[] args)
-	{
-		List<byte> b = new List<byte> { (byte)code, (byte)(code >> 8), 0, 0, 0, 0 };
-		foreach (List<byte> arg in args)
-			b.AddRange(arg);
-		return b;
-	}
-
 	// an operator with a list of arguments of its own length (MIN, MAX)
 	private static List<byte> varOp(int code, params List<byte>[] args)
 	{
@@ -46,24 +39,7 @@ public class ExpressionTests
 
 	private List<byte> num(String val)
 	{
-		NUM_TYPE n = new NUM_TYPE(cm);
-		n.num_4_a_std(val);
-		List<byte> b = op(5);
-		b.Add((byte)n.data_.Length);
-		b.Add(0);
-		foreach (sbyte s in n.data_)
-			b.Add((byte)s);
-		return b;
-	}
-
-	private static List<byte> str(String val)
-	{
-		List<byte> b = op(3);
-		b.AddRange(BitConverter.GetBytes(val.Length));
-		b.AddRange(Encoding.Unicode.GetBytes(val));
-		b.AddRange(BitConverter.GetBytes(val.Length));
-		b.AddRange(Encoding.ASCII.GetBytes(val));
-		return b;
+		return ExpressionData.num(cm, val);
 	}
 
 	private static List<byte> logical(bool val)
@@ -76,10 +52,7 @@ public class ExpressionTests
 
 	private ExpressionEvaluator.ExpVal eval(List<byte> exp, char type)
 	{
-		sbyte[] bytes = new sbyte[exp.Count];
-		for (int i = 0; i < bytes.Length; i++)
-			bytes[i] = (sbyte)exp[i];
-		return ExpressionEvaluator.eval(bytes, type, task);
+		return ExpressionData.eval(exp, type, task);
 	}
 
 	private String text(List<byte> exp)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using browserClient;
 using Xunit;
+using static ExpressionData;
 
 // Issue 5: numbers, pictures, dates and display formats, through ExpressionEvaluator, the calls
 // that Control makes to DisplayConvertor, and ClientManager, on a page of the browser stand-in.
@@ -34,43 +35,14 @@ public class ValuesTests
 
 	/* ---------------- expressions, encoded as the data carries them (low byte first) ---------------- */
 
-	private static List<byte> op(int code, params List<byte>[] args)
-	{
-		List<byte> b = new List<byte>();
-		foreach (List<byte> arg in args)
-			b.AddRange(arg);
-		b.InsertRange(0, new byte[] { (byte)code, (byte)(code >> 8), 0, 0, 0, 0 });
-		return b;
-	}
-
 	private List<byte> num(String val)
 	{
-		NUM_TYPE n = new NUM_TYPE(cm);
-		n.num_4_a_std(val);
-		List<byte> b = op(5);
-		b.Add((byte)n.data_.Length);
-		b.Add(0);
-		foreach (sbyte s in n.data_)
-			b.Add((byte)s);
-		return b;
-	}
-
-	private static List<byte> str(String val)
-	{
-		List<byte> b = op(3);
-		b.AddRange(BitConverter.GetBytes(val.Length));
-		b.AddRange(Encoding.Unicode.GetBytes(val));
-		b.AddRange(BitConverter.GetBytes(val.Length));
-		b.AddRange(Encoding.ASCII.GetBytes(val));
-		return b;
+		return ExpressionData.num(cm, val);
 	}
 
 	private String eval(List<byte> exp)
 	{
-		sbyte[] bytes = new sbyte[exp.Count];
-		for (int i = 0; i < bytes.Length; i++)
-			bytes[i] = (sbyte)exp[i];
-		ExpressionEvaluator.ExpVal val = ExpressionEvaluator.eval(bytes, 'A', task);
+		ExpressionEvaluator.ExpVal val = ExpressionData.eval(exp, 'A', task);
 		return val.isNull_ ? null : val.strVal_;
 	}
 
