@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using browser;
 using mshtml;
 using Xunit;
@@ -13,9 +12,7 @@ public class CssStateTests
 
 	public CssStateTests()
 	{
-		String dir = Path.GetDirectoryName(new Uri(typeof(CssStateTests).Assembly.CodeBase).LocalPath);
-		String text = File.ReadAllText(Path.Combine(dir, "../../../../stubs/appserver/sample/page.xhtml"));
-		browser.open("http://127.0.0.1/page.xhtml", text.Replace("var MG_LOG_LEVEL = \"QC\";", "var MG_LOG_LEVEL = \"\";"));
+		browser.open("http://127.0.0.1/page.xhtml", SamplePage.read());
 		win = (HTMLWindow)browser.getClientManager().getGUIManager().getWindowsArrayElement(0).getWinRef();
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using browser;
 using browserClient;
 using mshtml;
@@ -12,18 +11,10 @@ public class EditComputeLinkTests
 	private readonly Browser browser = new Browser();
 	private String page;
 
-	// the sample page without its log, with the changes given as pairs of (text, replacement)
+	// the sample page, with the changes given as pairs of (text, replacement)
 	private void open(params String[] changes)
 	{
-		String dir = Path.GetDirectoryName(new Uri(typeof(EditComputeLinkTests).Assembly.CodeBase).LocalPath);
-		String text = File.ReadAllText(Path.Combine(dir, "../../../../stubs/appserver/sample/page.xhtml"));
-		text = text.Replace("var MG_LOG_LEVEL = \"QC\";", "var MG_LOG_LEVEL = \"\";");
-		for (int i = 0; i < changes.Length; i += 2)
-		{
-			Assert.Contains(changes[i], text);
-			text = text.Replace(changes[i], changes[i + 1]);
-		}
-		browser.open("http://127.0.0.1/page.xhtml", text);
+		browser.open("http://127.0.0.1/page.xhtml", SamplePage.read(changes));
 		page = browser.describe();
 	}
 
