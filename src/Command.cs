@@ -121,7 +121,7 @@ namespace browserClient
 			message.Append(ConstInterface.TAG_TERM);
 		}
 
-		private static void appendAttr(StringBuilder message, String name, String value)
+		internal static void appendAttr(StringBuilder message, String name, String value)
 		{
 			if (value != null)
 				message.Append(" " + name + "=" + ConstInterface.XML_ATTR_DELIM + value + ConstInterface.XML_ATTR_DELIM);
@@ -130,16 +130,7 @@ namespace browserClient
 		/// <summary> Reads the command whose tag the parser is at, and leaves the parser after it.</summary>
 		protected internal virtual void fillData()
 		{
-			XMLparser xmlParser = clientManager.getXMLParser();
-			int endContext = xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_TERM, xmlParser.getCurrIndex());
-			if (endContext == -1)
-			{
-				clientManager.writeErrorToLog("in Command.fillData() out of string bounds");
-				return;
-			}
-			String tag = xmlParser.getXMLsubstring(endContext);
-			xmlParser.add2CurrIndex(tag.IndexOf(ConstInterface.MG_TAG_COMMAND) + ConstInterface.MG_TAG_COMMAND.Length);
-			System.Collections.ArrayList tokens = XMLparser.getTokens(xmlParser.getXMLsubstring(endContext), ConstInterface.XML_ATTR_DELIM);
+			System.Collections.ArrayList tokens = MGData.getAttributes(clientManager.getXMLParser());
 			for (int i = 0; i < tokens.Count; i += 2)
 			{
 				String attr = (String)tokens[i];
@@ -153,7 +144,6 @@ namespace browserClient
 				else
 					clientManager.writeErrorToLog("in Command.fillData() unknown attribute: " + attr);
 			}
-			xmlParser.setCurrIndex(endContext + ConstInterface.TAG_TERM.Length);
 		}
 
 		/// <summary> Runs a command that came from the server; exp is the expression the server call was made for, if any.</summary>

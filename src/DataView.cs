@@ -78,7 +78,7 @@ namespace browserClient
 				}
 				else
 				{
-					Record rec = new Record(0, getFieldsCount(), null);
+					Record rec = new Record(0, fieldsTab.getSize(), null);
 					rec.fillData(clientManager);
 					records.Add(rec);
 				}
@@ -214,14 +214,6 @@ namespace browserClient
 			topRecIdx = oldTopRecIdx;
 		}
 
-		private int getFieldsCount()
-		{
-			int count = 0;
-			while (fieldsTab.getField(count) != null)
-				count++;
-			return count;
-		}
-
 		/// <summary>
 		/// Adds a new record after the current one (in front of it when inFront) and makes it
 		/// current, the suffix of the record left running first when doSuffix. Its fields take their
@@ -233,7 +225,7 @@ namespace browserClient
 			int newId = -1;
 			for (int i = 0; i < records.Count; i++)
 				newId = Math.Min(newId, ((Record)records[i]).getId() - 1);
-			Record rec = new Record(newId, getFieldsCount(), currRec);
+			Record rec = new Record(newId, fieldsTab.getSize(), currRec);
 			for (int i = 0; fieldsTab.getField(i) != null; i++)
 			{
 				Field fld = fieldsTab.getField(i);

@@ -12,7 +12,7 @@ namespace browserClient
 {
 	internal class DisplayConvertor
 	{
-		private const int INVALID = 1000000000;
+		internal const int INVALID = 1000000000;
 		private readonly ClientManager clientManager;
 
 		internal class DateBreakParams
@@ -53,8 +53,7 @@ namespace browserClient
 					str = time_2_a(new NUM_TYPE(mgVal, clientManager).NUM_2_ULONG(), pic, false);
 					break;
 				case 'B':
-					str = logicals(range)[toBoolean(mgVal) ? 0 : 1];
-					str = str.Length > pic.getMaskLength() ? str.Substring(0, pic.getMaskLength()) : str.PadRight(pic.getMaskLength());
+					str = cut(logicals(range)[toBoolean(mgVal) ? 0 : 1], pic.getMaskLength()).PadRight(pic.getMaskLength());
 					break;
 				case 'O':
 				case 'V':
@@ -400,8 +399,7 @@ namespace browserClient
 
 		private static String name(String[] names, int idx, int len)
 		{
-			String str = idx >= 0 && idx < names.Length && names[idx] != null ? names[idx].Trim() : "";
-			return str.Length > len ? str.Substring(0, len) : str.PadRight(len);
+			return cut(idx >= 0 && idx < names.Length && names[idx] != null ? names[idx].Trim() : "", len).PadRight(len);
 		}
 
 		/// <summary>reads up to len digits after any blanks; a part the user left out reads 0</summary>

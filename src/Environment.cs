@@ -40,15 +40,7 @@ namespace browserClient
 		protected internal virtual void fillData()
 		{
 			XMLparser xmlParser = clientManager.getXMLParser();
-			int index = xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_TERM, xmlParser.getCurrIndex());
-			if (index == -1)
-			{
-				clientManager.writeErrorToLog("in Environment.fillData() out of string bounds");
-				return;
-			}
-			string envTagStr = xmlParser.getXMLsubstring(index);
-			xmlParser.add2CurrIndex(envTagStr.IndexOf(ConstInterface.MG_TAG_ENV) + ConstInterface.MG_TAG_ENV.Length);
-			ArrayList tokensVector = XMLparser.getTokens(xmlParser.getXMLsubstring(index), ConstInterface.XML_ATTR_DELIM);
+			ArrayList tokensVector = MGData.getAttributes(xmlParser);
 			EnvironmentDetails details = new EnvironmentDetails();
 			int compIdx = 0;
 
@@ -97,7 +89,6 @@ namespace browserClient
 					clientManager.writeErrorToLog("in Environment.fillData(): unknown attribute: " + attribute);
 			}
 			environments[compIdx] = details;
-			xmlParser.setCurrIndex(index + ConstInterface.TAG_TERM.Length);
 		}
 
 		/// <summary> the ANSI encoding</summary>

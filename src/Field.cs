@@ -26,7 +26,6 @@ namespace browserClient
 		private bool nullAllowed_;
 		private bool virtual_;
 		private bool dbModifiable;
-		private bool memo;
 		private int cachedFldId;
 		private int linkId = -1;
 		private Range loc;
@@ -94,7 +93,6 @@ namespace browserClient
 				else
 					task.getClientManager().writeErrorToLog("There is no such attr. to <fldh> tag, insert case to Field.fillData for " + attr);
 			}
-			memo = (type == ConstInterface.DATA_TYPE_MEMO);
 			if (type == ConstInterface.DATA_TYPE_BLOB_VECTOR)
 				cellDefaultValue = defVal;
 			else
@@ -163,7 +161,7 @@ namespace browserClient
 
 		protected internal virtual bool isTypeMemo()
 		{
-			return memo;
+			return type == ConstInterface.DATA_TYPE_MEMO;
 		}
 
 		protected internal virtual String getPicture()
@@ -285,7 +283,13 @@ namespace browserClient
 		{
 			if (initExp == null)
 				return defaultValue ?? getMagicDefaultValue();
-			return initExp.evaluate(type, new PIC(picture, type, task.getClientManager(), task.getCompIdx()).getSize(),
+			return evaluate(initExp);
+		}
+
+		/// <returns> the value of exp as a value of this field, null when it is null</returns>
+		internal String evaluate(Expression exp)
+		{
+			return exp.evaluate(type, new PIC(picture, type, task.getClientManager(), task.getCompIdx()).getSize(),
 				IsContentUnicode(), cellsType);
 		}
 

@@ -15,6 +15,11 @@ namespace browserClient
 			fields = new ArrayList();
 		}
 
+		protected internal virtual int getSize()
+		{
+			return fields.Count;
+		}
+
 		/// <returns> the field with the id (its place in the table), or null when there is none</returns>
 		protected internal virtual Field getField(int id)
 		{

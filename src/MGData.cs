@@ -106,16 +106,7 @@ namespace browserClient
 				eventsManager.setCompMainPrgTab(compMainPrgTab);
 			}
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_USER_EVENTS))
-			{
-				xmlParser.setCurrIndex2EndOfTag();
-				while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
-				{
-					RunTimeEvent evt = new RunTimeEvent((Control)null, clientManager);
-					evt.fillData(null);
-					userEvents.Add(evt);
-				}
-				xmlParser.setCurrIndex2EndOfTag();
-			}
+				userEvents.AddRange(readEvents(xmlParser));
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_HELPTABLE))
 			{
 				xmlParser.setCurrIndex2EndOfTag();
@@ -135,14 +126,8 @@ namespace browserClient
 				xmlParser.evaluatedTaskURL(id, callingTask, clientManager.getGUIManager());
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_EVENTS_QUEUE))
 			{
-				xmlParser.setCurrIndex2EndOfTag();
-				while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
-				{
-					RunTimeEvent evt = new RunTimeEvent((Control)null, clientManager);
-					evt.fillData(null);
+				foreach (RunTimeEvent evt in readEvents(xmlParser))
 					eventsManager.addToTail(evt);
-				}
-				xmlParser.setCurrIndex2EndOfTag();
 			}
 			else if (foundTagName.Equals(ConstInterface.MG_TAG_COMMAND))
 				clientCmdsTab.fillData(clientManager);
@@ -152,6 +137,21 @@ namespace browserClient
 				xmlParser.setCurrIndex2EndOfTag();
 			}
 			return true;
+		}
+
+		/// <returns> the events inside the container tag at the parser's index</returns>
+		private ArrayList readEvents(XMLparser xmlParser)
+		{
+			ArrayList events = new ArrayList();
+			xmlParser.setCurrIndex2EndOfTag();
+			while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
+			{
+				RunTimeEvent evt = new RunTimeEvent((Control)null, clientManager);
+				evt.fillData(null);
+				events.Add(evt);
+			}
+			xmlParser.setCurrIndex2EndOfTag();
+			return events;
 		}
 
 		/// <summary>

@@ -38,16 +38,10 @@ namespace browserClient
 		protected internal virtual void fillData()
 		{
 			XMLparser xmlParser = clientManager.getXMLParser();
-			int endContext = xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_CLOSE, xmlParser.getCurrIndex());
-			bool hasChildren = xmlParser.getXMLdata()[endContext - 1] != '/';
-			if (!hasChildren)
-				endContext--;
-			String tag = xmlParser.getXMLsubstring(endContext);
-			xmlParser.add2CurrIndex(tag.IndexOf(ConstInterface.MG_TAG_OPER) + ConstInterface.MG_TAG_OPER.Length);
-			ArrayList tokens = XMLparser.getTokens(xmlParser.getXMLsubstring(endContext), ConstInterface.XML_ATTR_DELIM);
+			bool hasChildren = xmlParser.getXMLdata()[xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_CLOSE, xmlParser.getCurrIndex()) - 1] != '/';
+			ArrayList tokens = MGData.getAttributes(xmlParser);
 			for (int i = 0; i < tokens.Count; i += 2)
 				initElement((String)tokens[i], (String)tokens[i + 1]);
-			xmlParser.setCurrIndex(xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_CLOSE, endContext) + 1);
 			if (!hasChildren)
 				return;
 			while (ConstInterface.MG_TAG_EVENT.Equals(xmlParser.getNextTag()))
@@ -109,8 +103,7 @@ namespace browserClient
 
 				case ConstInterface.MG_OPER_UPDATE:
 					Field fld = task.getField(fldId);
-					String val = exp.evaluate(fld.getType(), new PIC(fld.getPicture(), fld.getType(), clientManager, task.getCompIdx()).getSize(),
-						fld.IsContentUnicode(), fld.getCellsType());
+					String val = fld.evaluate(exp);
 					bool isNull = val == null;
 					if (isNull)
 						val = fld.getNullValue() ?? fld.getMagicDefaultValue();

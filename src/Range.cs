@@ -31,12 +31,8 @@ namespace browserClient
 
 		private String evaluate(int expId)
 		{
-			Task task = fld.getTask();
-			Expression exp = (expId < 0 ? null : task.getExpById(expId));
-			if (exp == null)
-				return null;
-			return exp.evaluate(fld.getType(), new PIC(fld.getPicture(), fld.getType(), task.getClientManager(), task.getCompIdx()).getSize(),
-				fld.IsContentUnicode(), fld.getCellsType());
+			Expression exp = (expId < 0 ? null : fld.getTask().getExpById(expId));
+			return (exp == null ? null : fld.evaluate(exp));
 		}
 
 		/// <returns> whether the record's value in the field's cached column lies between the computed bounds</returns>

@@ -109,39 +109,34 @@ namespace browserClient
 		protected internal virtual void buildXML(StringBuilder message)
 		{
 			message.Append("\n" + ConstInterface.TAG_OPEN + ConstInterface.MG_TAG_EVENT);
-			appendAttr(message, ConstInterface.MG_ATTR_TYPE, "" + type);
+			Command.appendAttr(message, ConstInterface.MG_ATTR_TYPE, "" + type);
 			switch (type)
 			{
 				case ConstInterface.EVENT_TYPE_INTERNAL:
-					appendAttr(message, ConstInterface.MG_ATTR_INTERNALEVENT, "" + internalCode);
+					Command.appendAttr(message, ConstInterface.MG_ATTR_INTERNALEVENT, "" + internalCode);
 					break;
 				case ConstInterface.EVENT_TYPE_SYSTEM:
-					appendAttr(message, ConstInterface.MG_ATTR_KEYCODE, "" + kbdItm.getKeyCode());
+					Command.appendAttr(message, ConstInterface.MG_ATTR_KEYCODE, "" + kbdItm.getKeyCode());
 					if (kbdItm.getModifier() != ConstInterface.MODIFIER_NONE)
-						appendAttr(message, ConstInterface.MG_ATTR_MODIFIER, "" + kbdItm.getModifier());
+						Command.appendAttr(message, ConstInterface.MG_ATTR_MODIFIER, "" + kbdItm.getModifier());
 					break;
 				case ConstInterface.EVENT_TYPE_TIMER:
-					appendAttr(message, ConstInterface.MG_ATTR_SECONDS, "" + seconds);
+					Command.appendAttr(message, ConstInterface.MG_ATTR_SECONDS, "" + seconds);
 					break;
 				case ConstInterface.EVENT_TYPE_EXPRESSION:
-					appendAttr(message, ConstInterface.MG_ATTR_EXP, "" + exp.getId());
+					Command.appendAttr(message, ConstInterface.MG_ATTR_EXP, "" + exp.getId());
 					break;
 				case ConstInterface.EVENT_TYPE_USER:
-					appendAttr(message, ConstInterface.MG_ATTR_USER, "" + task.getMGData().getUserEventIdx(userEvt));
+					Command.appendAttr(message, ConstInterface.MG_ATTR_USER, "" + task.getMGData().getUserEventIdx(userEvt));
 					break;
 				case ConstInterface.EVENT_TYPE_USER_FUNC:
-					appendAttr(message, ConstInterface.MG_ATTR_NAME, clientManager.getXMLParser().ChangeToSpecial(userDefinedFuncName));
-					appendAttr(message, ConstInterface.MG_TAG_USR_DEF_FUC_RET_EXP_ID, "" + userDefinedFuncRetExp);
+					Command.appendAttr(message, ConstInterface.MG_ATTR_NAME, clientManager.getXMLParser().ChangeToSpecial(userDefinedFuncName));
+					Command.appendAttr(message, ConstInterface.MG_TAG_USR_DEF_FUC_RET_EXP_ID, "" + userDefinedFuncRetExp);
 					break;
 			}
 			if (task != null)
-				appendAttr(message, ConstInterface.MG_ATTR_TASKID, task.getTaskId());
+				Command.appendAttr(message, ConstInterface.MG_ATTR_TASKID, task.getTaskId());
 			message.Append(ConstInterface.TAG_TERM);
-		}
-
-		private static void appendAttr(StringBuilder message, String name, String value)
-		{
-			message.Append(" " + name + "=" + ConstInterface.XML_ATTR_DELIM + value + ConstInterface.XML_ATTR_DELIM);
 		}
 
 		/// <returns> the break level of the event (ConstInterface.BRK_LEVEL_*): a task, record or control

@@ -381,18 +381,13 @@ namespace browserClient
 
 		protected internal virtual Property getProp(int propId)
 		{
-			if (propTab != null)
-				return propTab.getPropById(propId);
-			return null;
+			return propTab.getPropById(propId);
 		}
 
 		protected internal virtual bool checkProp(int propId, bool defaultRetVal)
 		{
-			bool retVal = defaultRetVal;
 			Property prop = getProp(propId);
-			if (prop != null)
-				retVal = prop.getValueBoolean();
-			return retVal;
+			return (prop == null ? defaultRetVal : prop.getValueBoolean());
 		}
 
 		protected internal virtual void setProp(int propId, char val)
@@ -441,14 +436,6 @@ namespace browserClient
 			return currField.getId();
 		}
 
-		private int getFieldsCount()
-		{
-			int count = 0;
-			while (getField(count) != null)
-				count++;
-			return count;
-		}
-
 		protected internal virtual Field getFieldByName(String name)
 		{
 			return ctl_itm_2_parent_vee(getIndexOfFieldByName(name) - 1);
@@ -475,7 +462,7 @@ namespace browserClient
 			for (int gen = getTaskDepth(false) - 1; gen >= 0 && itm >= 0; gen--)
 			{
 				Task task = getTaskAncestor(gen);
-				int count = task.getFieldsCount();
+				int count = task.dataView.getFieldsTab().getSize();
 				if (itm < count)
 					return task.getField(itm);
 				itm -= count;
@@ -487,7 +474,7 @@ namespace browserClient
 		protected internal virtual int ctl_itm_4_parent_vee(int parentIdx, int idx)
 		{
 			for (Task task = getTaskAncestor(parentIdx + 1); task != null; task = task.getParent())
-				idx += task.getFieldsCount();
+				idx += task.dataView.getFieldsTab().getSize();
 			return idx;
 		}
 

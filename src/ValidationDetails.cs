@@ -10,7 +10,6 @@ namespace browserClient
 {
 	internal class ValidationDetails
 	{
-		private const int INVALID = 1000000000; // what DisplayConvertor gives for a bad date or time
 		private readonly ClientManager clientManager;
 		private String oldValue;
 		private String value;
@@ -81,11 +80,11 @@ namespace browserClient
 					String wholes = (dec < 0 ? str : str.Substring(0, dec)).Replace("-", "").TrimStart('0');
 					return (wholes.Length > pic.getWholes() ? MsgInterface.STR_ERR_NUM : 0);
 				case 'D':
-					if (!charsFit(format.IndexOf("MMM") >= 0 || format.IndexOf("WW") >= 0) || displayConvertor.a_2_date(value, format, ctrl.getTask().getCompIdx()) >= INVALID)
+					if (!charsFit(format.IndexOf("MMM") >= 0 || format.IndexOf("WW") >= 0) || displayConvertor.a_2_date(value, format, ctrl.getTask().getCompIdx()) >= DisplayConvertor.INVALID)
 						return MsgInterface.STR_ERR_DATE;
 					return 0;
 				case 'T':
-					if (!charsFit(false) || displayConvertor.a_2_time(value, pic, false) >= INVALID)
+					if (!charsFit(false) || displayConvertor.a_2_time(value, pic, false) >= DisplayConvertor.INVALID)
 						return MsgInterface.STR_ERR_TIME;
 					return 0;
 				default:
