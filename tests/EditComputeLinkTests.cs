@@ -26,12 +26,7 @@ public class EditComputeLinkTests
 	// what the page shows in the control, or on the status line for "status"
 	private String shown(String name)
 	{
-		foreach (String line in page.Split('\n'))
-			if (line.StartsWith(name + ": "))
-				return line.Substring(name.Length + 2);
-			else if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
-				return line.Substring(name.Length + 4);
-		return null;
+		return PageText.valueOf(page, name);
 	}
 
 	private String value(int fld)

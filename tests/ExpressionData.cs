@@ -4,9 +4,21 @@ using System.Text;
 using browserClient;
 
 // Expressions encoded as the data carries them (operator code, low byte first, then its arguments),
-// evaluated through ExpressionEvaluator, for the expression and values tests.
-internal static class ExpressionData
+// evaluated through ExpressionEvaluator in a task of the client that the page starts, for the
+// expression and values tests.
+public abstract class ExpressionData
 {
+	internal readonly ClientManager cm;
+	internal readonly Task task;
+
+	protected ExpressionData(String page)
+	{
+		browser.Browser browser = new browser.Browser();
+		browser.open("http://127.0.0.1/page.xhtml", page);
+		cm = browser.getClientManager();
+		task = new Task(cm);
+	}
+
 	internal static List<byte> op(int code, params List<byte>[] args)
 	{
 		List<byte> b = new List<byte> { (byte)code, (byte)(code >> 8), 0, 0, 0, 0 };
@@ -15,7 +27,7 @@ internal static class ExpressionData
 		return b;
 	}
 
-	internal static List<byte> num(ClientManager cm, String val)
+	internal List<byte> num(String val)
 	{
 		NUM_TYPE n = new NUM_TYPE(cm);
 		n.num_4_a_std(val);
@@ -37,7 +49,7 @@ internal static class ExpressionData
 		return b;
 	}
 
-	internal static ExpressionEvaluator.ExpVal eval(List<byte> exp, char type, Task task)
+	internal ExpressionEvaluator.ExpVal eval(List<byte> exp, char type)
 	{
 		sbyte[] bytes = new sbyte[exp.Count];
 		for (int i = 0; i < bytes.Length; i++)

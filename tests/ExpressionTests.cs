@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using browserClient;
 using Xunit;
-using static ExpressionData;
 
 // Job 5: the expression functions that the client computes, one test a family, each on an
 // expression encoded as the data carries it (operator code, then its arguments; low byte first).
-public class ExpressionTests
+public class ExpressionTests : ExpressionData
 {
 	private const String PAGE = "<html><head><script>var MG_LOG_LEVEL = \"\";</script></head><body>\n" +
 		"<object id=\"MGBC_ASSEMBLY\" classid=\"clsid:AD191333-0020-0000-0001-F5962F9A5893\"></object>\n<xml id=\"MGDATA\"></xml>\n" +
@@ -16,15 +14,8 @@ public class ExpressionTests
 		"<msg id=\"903\">Sunday    Monday    Tuesday   Wednesday Thursday  Friday    Saturday</msg>\n" +
 		"</msgs>--></empty></xml>\n</body></html>";
 
-	private readonly ClientManager cm;
-	private readonly Task task;
-
-	public ExpressionTests()
+	public ExpressionTests() : base(PAGE)
 	{
-		browser.Browser page = new browser.Browser();
-		page.open("http://127.0.0.1/page.xhtml", PAGE);
-		cm = page.getClientManager();
-		task = new Task(cm);
 	}
 
 	// an operator with a list of arguments of its own length (MIN, MAX)
@@ -37,22 +28,12 @@ public class ExpressionTests
 		return b;
 	}
 
-	private List<byte> num(String val)
-	{
-		return ExpressionData.num(cm, val);
-	}
-
 	private static List<byte> logical(bool val)
 	{
 		List<byte> b = op(8);
 		b.Add((byte)(val ? 1 : 0));
 		b.Add(0);
 		return b;
-	}
-
-	private ExpressionEvaluator.ExpVal eval(List<byte> exp, char type)
-	{
-		return ExpressionData.eval(exp, type, task);
 	}
 
 	private String text(List<byte> exp)

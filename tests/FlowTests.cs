@@ -29,10 +29,7 @@ public class FlowTests
 
 	private String valueOf(String name)
 	{
-		foreach (String line in page.Split('\n'))
-			if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
-				return line.Substring(name.Length + 4);
-		return null;
+		return PageText.valueOf(page, name);
 	}
 
 	private String focused()

@@ -71,13 +71,10 @@ public class HandlersTests
 		browser.open("http://127.0.0.1/page.xhtml", PAGE);
 	}
 
-	// the value that the page's description gives the control name
+	// the value that the page's description gives the control name, without its padding
 	private static String valueOf(String page, String name)
 	{
-		foreach (String line in page.Split('\n'))
-			if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
-				return line.Substring(name.Length + 4).Trim();
-		return null;
+		return PageText.valueOf(page, name).Trim();
 	}
 
 	private static int count(String page, String text)

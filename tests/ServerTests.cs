@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using appserver;
@@ -45,7 +44,6 @@ public class ServerTests : IDisposable
 	private readonly StringWriter printed = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 	private AppServer server;
-	private int port;
 
 	public ServerTests()
 	{
@@ -66,12 +64,8 @@ public class ServerTests : IDisposable
 	{
 		for (int i = 0; i < replies.Length; i++)
 			File.WriteAllText(Path.Combine(folder, "replies", (10 + i) + ".xml"), replies[i]);
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		server = new AppServer(port, folder);
-		new Thread(server.run) { IsBackground = true }.Start();
+		int port;
+		server = TestServer.start(folder, out port);
 		Browser browser = new Browser();
 		browser.open("http://127.0.0.1:" + port + "/page.xhtml", String.Format(PAGE, path, flowMonitor));
 		return browser;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using browserClient;
 using Xunit;
-using static ExpressionData;
 
 // Issue 5: numbers, pictures, dates and display formats, through ExpressionEvaluator, the calls
 // that Control makes to DisplayConvertor, and ClientManager, on a page of the browser stand-in.
-public class ValuesTests
+public class ValuesTests : ExpressionData
 {
 	// A page whose message table names the months and days in French, so that the names shown
 	// can only come from the page.
@@ -20,29 +18,18 @@ public class ValuesTests
 		"<msg id=\"903\">Dimanche  Lundi     Mardi     Mercredi  Jeudi     Vendredi  Samedi</msg>\n" +
 		"</msgs>--></empty></xml>\n</body></html>";
 
-	private readonly ClientManager cm;
-	private readonly Task task;
 	private readonly DisplayConvertor dc;
 
-	public ValuesTests()
+	public ValuesTests() : base(PAGE)
 	{
-		browser.Browser page = new browser.Browser();
-		page.open("http://127.0.0.1/page.xhtml", PAGE);
-		cm = page.getClientManager();
-		task = new Task(cm);
 		dc = cm.getDisplayConvertor();
 	}
 
 	/* ---------------- expressions, encoded as the data carries them (low byte first) ---------------- */
 
-	private List<byte> num(String val)
-	{
-		return ExpressionData.num(cm, val);
-	}
-
 	private String eval(List<byte> exp)
 	{
-		ExpressionEvaluator.ExpVal val = ExpressionData.eval(exp, 'A', task);
+		ExpressionEvaluator.ExpVal val = eval(exp, 'A');
 		return val.isNull_ ? null : val.strVal_;
 	}
 

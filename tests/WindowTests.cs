@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using appserver;
 using browser;
 using Xunit;
@@ -47,12 +44,8 @@ public class WindowTests : IDisposable
 	public WindowTests()
 	{
 		Directory.CreateDirectory(Path.Combine(folder, "replies"));
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		server = new AppServer(port, folder);
-		new Thread(server.run) { IsBackground = true }.Start();
+		int port;
+		server = TestServer.start(folder, out port);
 		browser.open("http://127.0.0.1:" + port + "/page.xhtml", PAGE);
 	}
 

@@ -82,14 +82,11 @@ namespace appserver
 				String posted = new StreamReader(req.InputStream, req.ContentEncoding).ReadToEnd();
 				Console.WriteLine("appserver: POST " + req.Url.PathAndQuery);
 				Console.WriteLine(posted);
-				lock (this)
-				{
-					String repliesDir = Path.Combine(folder, "replies");
-					String[] replies = Directory.Exists(repliesDir) ? Directory.GetFiles(repliesDir) : new String[0];
-					Array.Sort(replies, StringComparer.Ordinal);
-					if (nextReply < replies.Length)
-						body = File.ReadAllBytes(replies[nextReply++]);
-				}
+				String repliesDir = Path.Combine(folder, "replies");
+				String[] replies = Directory.Exists(repliesDir) ? Directory.GetFiles(repliesDir) : new String[0];
+				Array.Sort(replies, StringComparer.Ordinal);
+				if (nextReply < replies.Length)
+					body = File.ReadAllBytes(replies[nextReply++]);
 			}
 			else
 			{

@@ -11,7 +11,7 @@ namespace mshtml
 
 		public String href
 		{
-			get { return attrs.ContainsKey("href") ? Convert.ToString(attrs["href"]) : ""; }
+			get { return attr("href"); }
 		}
 	}
 }

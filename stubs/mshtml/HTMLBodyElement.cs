@@ -11,13 +11,13 @@ namespace mshtml
 
 		public String background
 		{
-			get { return attrs.ContainsKey("background") ? Convert.ToString(attrs["background"]) : ""; }
+			get { return attr("background"); }
 			set { attrs["background"] = value; }
 		}
 
 		public String bgColor
 		{
-			get { return attrs.ContainsKey("bgcolor") ? Convert.ToString(attrs["bgcolor"]) : ""; }
+			get { return attr("bgcolor"); }
 			set { attrs["bgcolor"] = value; }
 		}
 

@@ -89,7 +89,7 @@ namespace mshtml
 
 		public FramesCollection frames
 		{
-			get { return new HTMLFramesCollection(elements().FindAll(el => el is HTMLIFrameElement).ConvertAll(el => (HTMLIFrameElement)el)); }
+			get { return new HTMLFramesCollection((HTMLElementCollection)all.tags("IFRAME")); }
 		}
 
 		public IHTMLElement body
@@ -158,9 +158,7 @@ namespace mshtml
 
 		public void attachEvent(String eventName, Object pdisp)
 		{
-			if (!handlers.ContainsKey(eventName))
-				handlers[eventName] = new List<Object>();
-			handlers[eventName].Add(pdisp);
+			HTMLWindow.attach(handlers, eventName, pdisp);
 		}
 
 		public void appendChild(IHTMLDOMNode newChild)

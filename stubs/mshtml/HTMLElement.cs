@@ -89,6 +89,19 @@ namespace mshtml
 			return value is bool ? (bool)value : value != null && !(value is DBNull) && !"false".Equals(value);
 		}
 
+		// the attribute as text, "" when the element has none
+		internal String attr(String name)
+		{
+			Object value;
+			return attrs.TryGetValue(name, out value) ? Convert.ToString(value) : "";
+		}
+
+		internal bool flag(String name)
+		{
+			Object value;
+			return attrs.TryGetValue(name, out value) && isTrue(value);
+		}
+
 		internal static int toPixels(String size)
 		{
 			int n;
@@ -122,7 +135,7 @@ namespace mshtml
 
 		public String id
 		{
-			get { return attrs.ContainsKey("id") ? attrs["id"].ToString() : ""; }
+			get { return attr("id"); }
 		}
 
 		public String tagName
@@ -132,19 +145,19 @@ namespace mshtml
 
 		public String className
 		{
-			get { return attrs.ContainsKey("class") ? attrs["class"].ToString() : ""; }
+			get { return attr("class"); }
 			set { attrs["class"] = value; }
 		}
 
 		public String title
 		{
-			get { return attrs.ContainsKey("title") ? attrs["title"].ToString() : ""; }
+			get { return attr("title"); }
 			set { attrs["title"] = value; }
 		}
 
 		public String dir
 		{
-			get { return attrs.ContainsKey("dir") ? attrs["dir"].ToString() : ""; }
+			get { return attr("dir"); }
 		}
 
 		public String readyState
@@ -154,7 +167,7 @@ namespace mshtml
 
 		public bool disabled
 		{
-			get { return attrs.ContainsKey("disabled") && isTrue(attrs["disabled"]); }
+			get { return flag("disabled"); }
 			set { attrs["disabled"] = value; }
 		}
 
@@ -290,9 +303,7 @@ namespace mshtml
 
 		public void attachEvent(String eventName, Object pdisp)
 		{
-			if (!handlers.ContainsKey(eventName))
-				handlers[eventName] = new List<Object>();
-			handlers[eventName].Add(pdisp);
+			HTMLWindow.attach(handlers, eventName, pdisp);
 		}
 
 		public void detachEvent(String eventName, Object pdisp)

@@ -1,34 +1,27 @@
 // Stands in for the browser's frames collection: the windows of a document's iframes, found by
 // position or by the frame's name or id.
 using System;
-using System.Collections.Generic;
 
 namespace mshtml
 {
 	public class HTMLFramesCollection : FramesCollection
 	{
-		private readonly List<HTMLIFrameElement> frames;
+		private readonly HTMLElementCollection frames;
 
-		internal HTMLFramesCollection(List<HTMLIFrameElement> frames)
+		internal HTMLFramesCollection(HTMLElementCollection frames)
 		{
 			this.frames = frames;
 		}
 
 		public int length
 		{
-			get { return frames.Count; }
+			get { return frames.length; }
 		}
 
 		public Object item(ref Object pvarIndex)
 		{
-			if (pvarIndex is int)
-				return (int)pvarIndex >= 0 && (int)pvarIndex < frames.Count ? frames[(int)pvarIndex].window() : null;
-			foreach (HTMLIFrameElement frame in frames)
-			{
-				if (frame.id == (String)pvarIndex || Equals(frame.getAttribute("name", 0), pvarIndex))
-					return frame.window();
-			}
-			return null;
+			HTMLIFrameElement frame = (HTMLIFrameElement)frames.item(pvarIndex, 0);
+			return frame == null ? null : frame.window();
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace mshtml
 
 		public String src
 		{
-			get { return attrs.ContainsKey("src") ? Convert.ToString(attrs["src"]) : ""; }
+			get { return attr("src"); }
 			set { attrs["src"] = value; }
 		}
 	}

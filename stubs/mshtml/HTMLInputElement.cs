@@ -13,18 +13,18 @@ namespace mshtml
 
 		public String type
 		{
-			get { return attrs.ContainsKey("type") ? attrs["type"].ToString().ToLowerInvariant() : "text"; }
+			get { return attrs.ContainsKey("type") ? attr("type").ToLowerInvariant() : "text"; }
 		}
 
 		public String value
 		{
-			get { return attrs.ContainsKey("value") ? Convert.ToString(attrs["value"]) : (type == "checkbox" || type == "radio" ? "on" : ""); }
+			get { return attrs.ContainsKey("value") ? attr("value") : (type == "checkbox" || type == "radio" ? "on" : ""); }
 			set { attrs["value"] = value; }
 		}
 
 		public bool @checked
 		{
-			get { return attrs.ContainsKey("checked") && isTrue(attrs["checked"]); }
+			get { return flag("checked"); }
 			set
 			{
 				attrs["checked"] = value;
@@ -40,11 +40,6 @@ namespace mshtml
 			}
 		}
 
-		private bool readOnly
-		{
-			get { return attrs.ContainsKey("readonly") && isTrue(attrs["readonly"]); }
-		}
-
 		public override Object getAttribute(String strAttributeName, int lFlags)
 		{
 			switch (strAttributeName.ToLowerInvariant())
@@ -56,7 +51,7 @@ namespace mshtml
 				case "checked":
 					return @checked;
 				case "readonly":
-					return readOnly;
+					return flag("readonly");
 			}
 			return base.getAttribute(strAttributeName, lFlags);
 		}
@@ -71,9 +66,7 @@ namespace mshtml
 
 		public void select()
 		{
-			selStart = 0;
-			selEnd = value.Length;
-			doc.setSelection(this);
+			createTextRange().select();
 		}
 
 		public IHTMLTxtRange createTextRange()

@@ -12,13 +12,13 @@ namespace mshtml
 
 		public bool selected
 		{
-			get { return attrs.ContainsKey("selected") && isTrue(attrs["selected"]); }
+			get { return flag("selected"); }
 			set { attrs["selected"] = value; }
 		}
 
 		public String value
 		{
-			get { return attrs.ContainsKey("value") ? Convert.ToString(attrs["value"]) : innerText; }
+			get { return attrs.ContainsKey("value") ? attr("value") : innerText; }
 		}
 
 		public override Object getAttribute(String strAttributeName, int lFlags)

@@ -3,8 +3,8 @@ namespace mshtml
 {
 	public class HTMLScreen : IHTMLScreen
 	{
-		internal const int WIDTH = 1280;
-		internal const int HEIGHT = 1024;
+		private const int WIDTH = 1280;
+		private const int HEIGHT = 1024;
 
 		public int availWidth
 		{

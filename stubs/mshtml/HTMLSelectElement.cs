@@ -11,17 +11,11 @@ namespace mshtml
 		{
 		}
 
-		internal List<HTMLOptionElement> options()
+		private List<HTMLOptionElement> options()
 		{
-			List<HTMLOptionElement> list = new List<HTMLOptionElement>();
 			List<HTMLElement> all = new List<HTMLElement>();
 			collect(all);
-			foreach (HTMLElement el in all)
-			{
-				if (el is HTMLOptionElement)
-					list.Add((HTMLOptionElement)el);
-			}
-			return list;
+			return all.FindAll(el => el is HTMLOptionElement).ConvertAll(el => (HTMLOptionElement)el);
 		}
 
 		public String type

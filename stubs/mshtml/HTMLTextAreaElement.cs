@@ -12,13 +12,7 @@ namespace mshtml
 
 		public String value
 		{
-			get { return attrs.ContainsKey("value") ? Convert.ToString(attrs["value"]) : innerText; }
-			set { attrs["value"] = value; }
-		}
-
-		private bool readOnly
-		{
-			get { return attrs.ContainsKey("readonly") && isTrue(attrs["readonly"]); }
+			get { return attrs.ContainsKey("value") ? attr("value") : innerText; }
 		}
 
 		public override Object getAttribute(String strAttributeName, int lFlags)
@@ -30,7 +24,7 @@ namespace mshtml
 				case "value":
 					return value;
 				case "readonly":
-					return readOnly;
+					return flag("readonly");
 			}
 			return base.getAttribute(strAttributeName, lFlags);
 		}

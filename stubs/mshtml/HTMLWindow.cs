@@ -109,6 +109,12 @@ namespace mshtml
 
 		public void attachEvent(String eventName, Object pdisp)
 		{
+			attach(handlers, eventName, pdisp);
+		}
+
+		// the handler lists of the window, the document and the elements
+		internal static void attach(Dictionary<String, List<Object>> handlers, String eventName, Object pdisp)
+		{
 			if (!handlers.ContainsKey(eventName))
 				handlers[eventName] = new List<Object>();
 			handlers[eventName].Add(pdisp);

@@ -1,0 +1,16 @@
+using System;
+
+// What the browser stand-in's description of a page shows for a name: the value of the control, or
+// the text of a line of its own such as "status".
+internal static class PageText
+{
+	internal static String valueOf(String page, String name)
+	{
+		foreach (String line in page.Split('\n'))
+			if (line.StartsWith(name + ": "))
+				return line.Substring(name.Length + 2);
+			else if (line.Length > 2 && line.Substring(2).StartsWith(name + ": "))
+				return line.Substring(name.Length + 4);
+		return null;
+	}
+}
