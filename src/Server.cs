@@ -765,9 +765,10 @@ namespace browserClient
 			for (int j = 0; j < strArr.Length; j++)
 			{
 				tempStrArr = strArr[j].Split(NAME_VALUE_DELIMITER.ToCharArray());
-				if (tempStrArr[0].Trim().Equals("mgbc_state_1") || tempStrArr[0].Trim().Equals("mgbc_state_2") || tempStrArr[0].Trim().Equals("mgbc_state_3"))
+				if (tempStrArr[0].Trim().Equals("mgbc_state_1") || tempStrArr[0].Trim().Equals("mgbc_state_2") || tempStrArr[0].Trim().Equals("mgbc_state_3")
+					|| tempStrArr[0].Trim().Equals("mgbc_state_4") || tempStrArr[0].Trim().Equals("mgbc_state_5") || tempStrArr[0].Trim().Equals("mgbc_state_6"))
 				{
-					// The values of these three cookies may contain '=', so only the first '=' is
+					// The values of the login cookies may contain '=', so only the first '=' is
 					// used to split them.
 					tempStrArr = strArr[j].Split(NAME_VALUE_DELIMITER.ToCharArray(), 2);
 				}
@@ -830,9 +831,9 @@ namespace browserClient
                 webHeaderCollection = new System.Net.WebHeaderCollection();
                 for (int i = 0; i < stringCookiesList.Length; i++)
                 {
-                    // IndexOf matches the name anywhere in the cookie text. These three cookies
-                    // are decrypted into the proxy login fields and never forwarded. Every other
-                    // cookie is sent as a Cookie header.
+                    // IndexOf matches the name anywhere in the cookie text. mgbc_state_1 to 3 are
+                    // decrypted into the proxy login fields, mgbc_state_4 to 6 into the server's,
+                    // and never forwarded. Every other cookie is sent as a Cookie header.
                     if (stringCookiesList[i].IndexOf("mgbc_state_1") != - 1)
                     {
                         usernameProxy = clientManager.decryptString(stringCookiesList[i].Substring(stringCookiesList[i].IndexOf("=") + 1, (stringCookiesList[i].Length) - (stringCookiesList[i].IndexOf("=") + 1)));
@@ -844,6 +845,18 @@ namespace browserClient
                     else if (stringCookiesList[i].IndexOf("mgbc_state_3") != - 1)
                     {
                         domainProxy = clientManager.decryptString(stringCookiesList[i].Substring(stringCookiesList[i].IndexOf("=") + 1, (stringCookiesList[i].Length) - (stringCookiesList[i].IndexOf("=") + 1)));
+                    }
+                    else if (stringCookiesList[i].IndexOf("mgbc_state_4") != - 1)
+                    {
+                        usernameServer = clientManager.decryptString(stringCookiesList[i].Substring(stringCookiesList[i].IndexOf("=") + 1));
+                    }
+                    else if (stringCookiesList[i].IndexOf("mgbc_state_5") != - 1)
+                    {
+                        passwordServer = clientManager.decryptString(stringCookiesList[i].Substring(stringCookiesList[i].IndexOf("=") + 1));
+                    }
+                    else if (stringCookiesList[i].IndexOf("mgbc_state_6") != - 1)
+                    {
+                        domainServer = clientManager.decryptString(stringCookiesList[i].Substring(stringCookiesList[i].IndexOf("=") + 1));
                     }
                     else
                     {
@@ -962,8 +975,7 @@ namespace browserClient
 		{
 			object [] params_Renamed = new object[]{guiManager.getCurrWnd(), uri};
 			guiManager.callCSCommand(88, params_Renamed, guiManager.getCurrWnd());
-			// The names mgbc_state_4 to mgbc_state_6 are passed here, but createRequest reads back
-			// only mgbc_state_1 to mgbc_state_3 from cookies.
+			// createRequest reads the login back from the cookies mgbc_state_4 to mgbc_state_6.
 			params_Renamed = new object[]{guiManager.getCurrWnd(), usernameServer, passwordServer, domainServer, "mgbc_state_4", "mgbc_state_5", "mgbc_state_6"};
 			guiManager.callCSCommand(87, params_Renamed, guiManager.getCurrWnd());
 			return !isFormCanceled;

@@ -44,6 +44,8 @@ public class ServerTests : IDisposable
 	private readonly StringWriter printed = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 	private AppServer server;
+	private String url;
+	private volatile bool done;
 
 	public ServerTests()
 	{
@@ -53,6 +55,7 @@ public class ServerTests : IDisposable
 
 	public void Dispose()
 	{
+		done = true;
 		Console.SetOut(console);
 		if (server != null)
 			server.stop();
@@ -67,7 +70,8 @@ public class ServerTests : IDisposable
 		int port;
 		server = TestServer.start(folder, out port);
 		Browser browser = new Browser();
-		browser.open("http://127.0.0.1:" + port + "/page.xhtml", String.Format(PAGE, path, flowMonitor));
+		url = "http://127.0.0.1:" + port + "/page.xhtml";
+		browser.open(url, String.Format(PAGE, path, flowMonitor));
 		return browser;
 	}
 
@@ -110,13 +114,15 @@ public class ServerTests : IDisposable
 	}
 
 	// fills the login dialog when it opens, and presses OK or Cancel
-	private static void answerLogin(String user, String password, bool ok)
+	private void answerLogin(String user, String password, bool ok)
 	{
 		new Thread(() =>
 		{
 			for (int i = 0; i < 300; i++)
 			{
 				Thread.Sleep(100);
+				if (done)
+					return;
 				try
 				{
 					foreach (System.Windows.Forms.Form form in Application.OpenForms)
@@ -153,6 +159,21 @@ public class ServerTests : IDisposable
 		Assert.Equal("401", msgs[0]);
 		Assert.Contains("magicevent=\"31\"", msgs[msgs.Length - 1]);
 		Assert.Contains("customer: Alice Saved", page);
+	}
+
+	[Fact]
+	public void TheServerLoginSavedInCookiesServesTheNextPage()
+	{
+		File.WriteAllText(Path.Combine(folder, "login"), "clerk:secret");
+		Browser browser = open("saved", "", UPDATE_REPLY, UPDATE_REPLY);
+		answerLogin("clerk", "secret", true);
+		browser.act("click send");
+		browser.open(url, String.Format(PAGE, "saved", ""));
+		answerLogin("", "", false);
+		String page = browser.act("click send");
+		Assert.Contains("customer: Alice Saved", page);
+		String[] msgs = posted("saved");
+		Assert.Contains("magicevent=\"31\"", msgs[msgs.Length - 1]);
 	}
 
 	[Fact]

@@ -45,8 +45,13 @@ namespace browser
 
 		public void open(String url, String pageText)
 		{
+			String cookies = window == null ? "" : window.document.cookie;
 			window = new HTMLWindow(fetch);
+			client = null;
 			PageDocument page = new PageDocument(window, url, pageText);
+			// the browser keeps its cookies from page to page
+			foreach (String cookie in cookies.Split(new String[] { "; " }, StringSplitOptions.RemoveEmptyEntries))
+				page.cookie = cookie;
 			IHTMLElementCollection objects = (IHTMLElementCollection)page.all.tags("OBJECT");
 			for (int i = 0; i < objects.length && client == null; i++)
 			{
