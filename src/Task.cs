@@ -216,9 +216,10 @@ namespace browserClient
 			return parent;
 		}
 
+		/// <summary> The task whose context runs this task's code: the task itself unless a handler set another.</summary>
 		protected internal virtual Task getContextTask()
 		{
-			return contextTask;
+			return contextTask ?? this;
 		}
 
 		protected internal virtual void setContextTask(Task contextTask_)
