@@ -8,9 +8,10 @@ using browser;
 using browserClient;
 using Xunit;
 
-// Jobs 9 (server round trip), 14 (logins) and 17 (flow monitor), through the browser stand-in and the
-// server stand-in on 127.0.0.1: the button "send" raises internal event 31, which hands the orders
-// task's record to the server; the stand-in prints each request, which the tests read back.
+// Jobs 9 (server round trip), 14 (logins), 17 (flow monitor) and 20 (closing the page), through the
+// browser stand-in and the server stand-in on 127.0.0.1: the button "send" raises internal event 31,
+// which hands the orders task's record to the server; the stand-in prints each request, which the
+// tests read back.
 public class ServerTests : IDisposable
 {
 	private const String PAGE = @"<html><head><script id=""MGscript"">var MG_LOG_LEVEL = """";</script></head><body>
@@ -107,6 +108,19 @@ public class ServerTests : IDisposable
 		browser.act("click send");
 		Task task = browser.getClientManager().getMgDataTab().getTaskByID("2");
 		Assert.True(task.isAborting());
+	}
+
+	[Fact]
+	public void ClosingThePageEndsItsTasksAndPostsTheUnloadCommand()
+	{
+		Browser browser = open("unload", "");
+		String page = browser.act("close");
+
+		String[] msgs = posted("unload");
+		Assert.Single(msgs);
+		Assert.Contains("<command type=\"U\"/>", msgs[0]);
+		Assert.Null(browser.getClientManager().getMgDataTab().getMGData(0));
+		Assert.Contains("no window is open", page);
 	}
 
 	// fills the login dialog when it opens, and presses OK or Cancel

@@ -1,9 +1,9 @@
 /*
  * Stands in for the application server: `appserver PORT FOLDER` listens on 127.0.0.1:PORT. GET
  * returns the file of FOLDER that the path names; each POST is printed and answered with the next
- * file of FOLDER/replies in name order (an empty reply when none is left). Where FOLDER holds a
- * file named `login` ("user:password"), a request without those Basic credentials gets 401 with a
- * Basic challenge.
+ * file of FOLDER/replies in name order (an empty reply when none is left, and to the unload command,
+ * which ends the session and takes no reply file). Where FOLDER holds a file named `login`
+ * ("user:password"), a request without those Basic credentials gets 401 with a Basic challenge.
  */
 using System;
 using System.IO;
@@ -85,7 +85,7 @@ namespace appserver
 				String repliesDir = Path.Combine(folder, "replies");
 				String[] replies = Directory.Exists(repliesDir) ? Directory.GetFiles(repliesDir) : new String[0];
 				Array.Sort(replies, StringComparer.Ordinal);
-				if (nextReply < replies.Length)
+				if (nextReply < replies.Length && !WebUtility.UrlDecode(posted).Contains("<command type=\"U\""))
 					body = File.ReadAllBytes(replies[nextReply++]);
 			}
 			else

@@ -1,7 +1,8 @@
 // Stands in for the web browser that hosts the client: it opens a page (over HTTP, or from its
 // text) into the page model, creates the page's client object (ClientManager), gives it its site,
 // attaches it to the page's events as the page does and fires the window's load; then it plays the
-// user's actions as the browser would fire them, and describes what the page shows.
+// user's actions as the browser would fire them, and describes what the page shows. Closing the page
+// fires the window's unload.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,8 @@ namespace browser
 			"                          delete, f1 ... f12\n" +
 			"  confirm yes|no          the answer to the next confirmation (without one: OK)\n" +
 			"  wait N                  N seconds pass (timers run)\n" +
+			"  script STATEMENT        run the statement as the page's script (and print its value, if any)\n" +
+			"  close                   close the page (its unload fires; so it does at the end of the input)\n" +
 			"  NAME is a control's id or name, NAME#I the I-th control (from 0) of that name.";
 		private static readonly Dictionary<String, int> KEY_CODES = new Dictionary<String, int>
 		{
@@ -72,6 +75,7 @@ namespace browser
 				}
 			}
 			window.attachEvent("onload", client);
+			window.attachEvent("onunload", client);
 			HTMLEventObj load = new HTMLEventObj("load", null);
 			load.setAttribute("mySrc", window);
 			window.fire(load);
@@ -105,6 +109,14 @@ namespace browser
 					case "wait":
 						window.passTime((int)(Double.Parse(words[1]) * 1000));
 						break;
+					case "script":
+						Object value = window.callJs(line.Trim().Substring(6));
+						if (value != null)
+							sb.Append("value: ").Append(text(value)).Append('\n');
+						break;
+					case "close":
+						close();
+						break;
 					default:
 						sb.Append("unknown action: ").Append(line).Append("\nactions:\n").Append(ACTIONS).Append('\n');
 						break;
@@ -117,21 +129,44 @@ namespace browser
 			return sb.Append(describe()).ToString();
 		}
 
-		// the front window's controls with their values (* marks the focused one), its status line,
-		// and what was shown to the user since the last description
+		// fires the page's unload and closes its window, unless it is closed already; tells whether it was open
+		public bool close()
+		{
+			if (window == null || window.closed)
+				return false;
+			HTMLEventObj unload = new HTMLEventObj("unload", null);
+			unload.setAttribute("mySrc", window);
+			window.fire(unload);
+			window.close();
+			return true;
+		}
+
+		// the front window's controls with their values (* marks the focused one), then each of its
+		// frames' under the frame's name, its status line, and what was shown to the user since the
+		// last description
 		public String describe()
 		{
 			StringBuilder sb = new StringBuilder();
 			HTMLWindow win = window.frontWindow();
-			IHTMLElementCollection all = win == null ? null : win.document.all;
-			for (int i = 0; all != null && i < all.length; i++)
+			if (win != null)
+				controls(sb, win, "");
+			sb.Append(win == null ? "no window is open" : "status: " + win.status).Append('\n');
+			foreach (String message in window.takeMessages())
+				sb.Append(message).Append('\n');
+			return sb.ToString();
+		}
+
+		private static void controls(StringBuilder sb, HTMLWindow win, String indent)
+		{
+			IHTMLElementCollection all = win.document.all;
+			for (int i = 0; i < all.length; i++)
 			{
 				HTMLElement el = (HTMLElement)all.item(i, 0);
 				IHTMLInputElement input = el as IHTMLInputElement;
 				if (!(input != null && input.type != "hidden" || el is IHTMLSelectElement || el is IHTMLTextAreaElement))
 					continue;
 				String name = el.getAttribute("name", 0) as String ?? el.id;
-				sb.Append(el == win.document.activeElement ? "* " : "  ").Append(name).Append(": ");
+				sb.Append(indent).Append(el == win.document.activeElement ? "* " : "  ").Append(name).Append(": ");
 				if (input != null && (input.type == "checkbox" || input.type == "radio"))
 					sb.Append(input.@checked ? "[x] " : "[ ] ");
 				sb.Append(el.getAttribute("value", 0));
@@ -141,10 +176,27 @@ namespace browser
 					sb.Append(" (hidden)");
 				sb.Append('\n');
 			}
-			sb.Append(win == null ? "no window is open" : "status: " + win.status).Append('\n');
-			foreach (String message in window.takeMessages())
-				sb.Append(message).Append('\n');
-			return sb.ToString();
+			for (int i = 0; i < win.frames.length; i++)
+			{
+				Object index = i;
+				IHTMLWindow2 frame = (IHTMLWindow2)win.frames.item(ref index);
+				sb.Append(indent).Append("frame ").Append(frame.name).Append(":\n");
+				controls(sb, (HTMLWindow)frame, indent + "  ");
+			}
+		}
+
+		// a script's value as the page would show it: an array's items separated by commas
+		private static String text(Object value)
+		{
+			if (value is bool)
+				return (bool)value ? "true" : "false";
+			Array items = value as Array;
+			if (items == null)
+				return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+			List<String> list = new List<String>();
+			foreach (Object item in items)
+				list.Add(item == null ? "" : text(item));
+			return String.Join(",", list.ToArray());
 		}
 
 		private static HTMLElement element(HTMLWindow win, String spec)

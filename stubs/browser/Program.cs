@@ -1,5 +1,6 @@
 // Stands in for the browser's start: `browser URL` opens the page at URL, then plays the user's
-// actions read from standard input, one a line, printing what the page shows after each.
+// actions read from standard input, one a line, printing what the page shows after each, and closes
+// the page at the end of the input.
 using System;
 
 namespace browser
@@ -20,6 +21,9 @@ namespace browser
 			String line;
 			while ((line = Console.ReadLine()) != null)
 				Console.Write(browser.act(line));
+			// the end of the input closes the page
+			if (browser.close())
+				Console.Write(browser.describe());
 			// the client's worker threads end with the browser
 			System.Environment.Exit(0);
 			return 0;

@@ -1,7 +1,8 @@
 // Stands in for the browser's script engine, for the few forms that the page's scripts and the
 // client send: "var name = value", "path.name = value" and "name = value" (a window's variable or an
 // element's attribute), and calls "path.method(args)" of a method of the window, document or
-// element, or else of the page's client object (as the page's own functions hand such calls on).
+// element, or else of the page's client object (as the page's own functions hand such calls on), and
+// "id.method(args)" of the client object of the page's OBJECT element of that id.
 // Values are strings, numbers, true, false, null, and paths such as self, mainWnd, document.all["id"]
 // or an element's id. Any other statement is kept as text and told to the user.
 using System;
@@ -117,6 +118,10 @@ namespace mshtml
 			String name = callee.Substring(dot + 1);
 			if (invoke(target, name, args, out value))
 				return true;
+			HTMLElement targetEl = target as HTMLElement;
+			Object obj = targetEl != null && targetEl.tagName == "OBJECT" ? targetEl.getAttribute("object", 0) : null;
+			if (obj != null && !(obj is DBNull) && !(obj is String))
+				return invoke(obj, name, args, out value);
 			HTMLWindow targetWin = target as HTMLWindow;
 			if (targetWin != null)
 			{
