@@ -1443,6 +1443,7 @@ namespace browserClient
 			{
 				MGDataTable dataFile = clientManager.getMgDataTab();
 				subformTask = dataFile.getTaskByID(subformTaskId);
+				subformTask.getForm().setSubFormCtrl(this);
 			}
 		}
 		/// <returns> the Task object associated with the subform

@@ -36,7 +36,6 @@ namespace browserClient
 		private int compIdx;
 		private bool mainProg;
 		private bool program;
-		private bool subForm;
 		private char nullArithmetic;
 		private String mainLevel;
 		private int loopCounter;
@@ -342,9 +341,10 @@ namespace browserClient
 			return program;
 		}
 
+		/// <returns> true when the task's form shows inside its parent's form (Form.isSubForm)</returns>
 		protected internal virtual bool isSubForm()
 		{
-			return subForm;
+			return form != null && form.isSubForm();
 		}
 
 		protected internal virtual char getNullArithmetic()
