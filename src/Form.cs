@@ -70,6 +70,12 @@ namespace browserClient
             else if (foundTagName.Equals("/" + ConstInterface.MG_TAG_FORM))
             {
                 xmlParser.setCurrIndex2EndOfTag();
+                for (int i = 0; i < ctrlTab.getSize(); i++)             // join each column to the table that its property 208 names
+                {
+                    Property prop = ctrlTab.getCtrl(i).getProp(208);
+                    if (prop != null && prop.getContainerTable() != null)
+                        ctrlTab.getCtrl(i).setParentMagicTable(getCtrl(prop.getContainerTable()));
+                }
                 return false;
             }
             else return false;

@@ -118,6 +118,19 @@ public class FlowTests
 		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
 	}
 
+	[Fact]
+	public void TheTableHidesTheRowsPastTheLastRecordAndShowsThemAgain()
+	{
+		open();
+		act("key pagedown");
+		Assert.Equal("DAVID COHEN", valueOf("row_customer_0"));
+		Assert.EndsWith("(hidden)", valueOf("row_customer_1"));
+		Assert.EndsWith("(hidden)", valueOf("row_amount_2"));
+		act("key ctrl+home");
+		Assert.Equal("BOB JONES", valueOf("row_customer_1"));
+		Assert.Equal("15.75", valueOf("row_amount_2").Trim());
+	}
+
 	/* ------------------------------ job 7: create, delete, cancel ------------------------------ */
 
 	[Fact]
