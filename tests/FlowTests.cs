@@ -129,6 +129,9 @@ public class FlowTests
 		act("key ctrl+home");
 		Assert.Equal("BOB JONES", valueOf("row_customer_1"));
 		Assert.Equal("15.75", valueOf("row_amount_2").Trim());
+		// the frame of the current row moves onto the second row
+		act("key down", "script mg_orders_top.style.top");
+		Assert.Equal("20px", valueOf("value"));
 	}
 
 	/* ------------------------------ job 7: create, delete, cancel ------------------------------ */
