@@ -64,6 +64,10 @@ namespace browserClient
 				}
 			}
 			xmlParser.setCurrIndex2EndOfTag();
+			// the control verification is raised only for a control marked as having a handler of it
+			Control verified = ctrlName != null && evt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && evt.getInternalCode() == 1007 && task.getForm() != null ? task.getForm().getCtrl(ctrlName) : null;
+			if (verified != null)
+				verified.setVerifyHandler(true);
 		}
 
 		protected internal virtual Task getTask()

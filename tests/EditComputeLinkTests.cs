@@ -64,6 +64,20 @@ public class EditComputeLinkTests
 	}
 
 	[Fact]
+	public void LeavingTheCustomerCodeRunsItsVerificationHandlerWhoseErrorKeepsTheFocus()
+	{
+		open();
+		act("type custcode 999");
+		act("key tab");
+		Assert.Contains("alert: The customer code is not in the customers' table", page);
+		Assert.StartsWith("* custcode:", page.Substring(page.IndexOf("custcode:") - 2));
+		act("type custcode 102");
+		act("key tab");
+		Assert.DoesNotContain("alert:", page);
+		Assert.StartsWith("* custname:", page.Substring(page.IndexOf("custname:") - 2));
+	}
+
+	[Fact]
 	public void AChangedFieldComputesTheVirtualFieldAndThePropertyThatDependOnIt()
 	{
 		open();
@@ -96,6 +110,7 @@ public class EditComputeLinkTests
 			texts[i] = ((IHTMLElement)country.item(i, 0)).innerText;
 		Assert.Equal(new String[] { "United Kingdom", "France", "Israel" }, texts);
 		Assert.Equal("-1", shown("country"));
+		act("type custcode 103");
 		act("click MG_VCR 70 5");
 		Assert.Equal("-2", shown("country"));
 	}
