@@ -134,6 +134,18 @@ public class FlowTests
 		Assert.Equal("20px", valueOf("value"));
 	}
 
+	[Fact]
+	public void MovingByKeyInsideTheTableKeepsEachRowsValues()
+	{
+		open();
+		act("click row_customer_0", "key down");
+		Assert.Equal("row_customer_1", focused());
+		Assert.Equal("BOB JONES", valueOf("customer"));
+		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
+		Assert.Equal("BOB JONES", valueOf("row_customer_1"));
+		Assert.Equal("980.00", valueOf("row_amount_1").Trim());
+	}
+
 	/* ------------------------------ job 7: create, delete, cancel ------------------------------ */
 
 	[Fact]

@@ -68,8 +68,8 @@ namespace browser
 			if (client == null)
 				return;
 			client.SetSite(new Site(page, new WebBrowser(url)));
+			// the key up reaches the client only on the controls it attaches it to itself
 			page.attachEvent("onkeydown", client);
-			page.attachEvent("onkeyup", client);
 			for (int i = 0; i < page.all.length; i++)
 			{
 				IHTMLElement2 el = (IHTMLElement2)page.all.item(i, 0);
