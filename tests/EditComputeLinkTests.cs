@@ -70,11 +70,11 @@ public class EditComputeLinkTests
 		act("type custcode 999");
 		act("key tab");
 		Assert.Contains("alert: The customer code is not in the customers' table", page);
-		Assert.StartsWith("* custcode:", page.Substring(page.IndexOf("custcode:") - 2));
+		Assert.Equal("custcode", PageText.focused(page));
 		act("type custcode 102");
 		act("key tab");
 		Assert.DoesNotContain("alert:", page);
-		Assert.StartsWith("* custname:", page.Substring(page.IndexOf("custname:") - 2));
+		Assert.Equal("custname", PageText.focused(page));
 	}
 
 	[Fact]

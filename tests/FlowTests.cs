@@ -32,14 +32,6 @@ public class FlowTests
 		return PageText.valueOf(page, name);
 	}
 
-	private String focused()
-	{
-		foreach (String line in page.Split('\n'))
-			if (line.StartsWith("* "))
-				return line.Substring(2, line.IndexOf(':') - 2);
-		return null;
-	}
-
 	private Task orders()
 	{
 		return browser.getClientManager().getMgDataTab().getMGData(0).getTask("2");
@@ -52,7 +44,7 @@ public class FlowTests
 	{
 		open();
 		act("click orderdate");
-		Assert.Equal("orderdate", focused());
+		Assert.Equal("orderdate", PageText.focused(page));
 		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
 		Assert.Equal("orderdate", orders().getCurrField().getName());
 	}
@@ -61,12 +53,12 @@ public class FlowTests
 	public void TabParksOnTheNextParkableControl()
 	{
 		open();
-		Assert.Equal("customer", focused());
+		Assert.Equal("customer", PageText.focused(page));
 		act("key tab");
-		Assert.Equal("amount", focused());
+		Assert.Equal("amount", PageText.focused(page));
 		Assert.Equal("amount", orders().getLastParkedCtrl().getName());
 		act("key tab");
-		Assert.Equal("orderdate", focused());
+		Assert.Equal("orderdate", PageText.focused(page));
 	}
 
 	[Fact]
@@ -74,7 +66,7 @@ public class FlowTests
 	{
 		open("<prop id=\"46\" val=\"amount\"/>", "<prop id=\"46\" val=\"amount\"/><prop id=\"62\" val=\"0\"/>");
 		act("key tab");
-		Assert.Equal("orderdate", focused());
+		Assert.Equal("orderdate", PageText.focused(page));
 		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
 	}
 
@@ -139,7 +131,7 @@ public class FlowTests
 	{
 		open();
 		act("click row_customer_0", "key down");
-		Assert.Equal("row_customer_1", focused());
+		Assert.Equal("row_customer_1", PageText.focused(page));
 		Assert.Equal("BOB JONES", valueOf("customer"));
 		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
 		Assert.Equal("BOB JONES", valueOf("row_customer_1"));
@@ -188,6 +180,6 @@ public class FlowTests
 		Assert.Equal("1250.50", valueOf("amount").Trim());
 		Assert.Equal("ALICE SMITH", valueOf("row_customer_0"));
 		Assert.Equal("Alice Smith", orders().getDataView().getCurrRec().getFieldValue(0).Trim());
-		Assert.Equal("customer", focused());
+		Assert.Equal("customer", PageText.focused(page));
 	}
 }

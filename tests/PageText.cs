@@ -13,4 +13,13 @@ internal static class PageText
 				return line.Substring(name.Length + 4);
 		return null;
 	}
+
+	// the name of the focused control (the line marked "*")
+	internal static String focused(String page)
+	{
+		foreach (String line in page.Split('\n'))
+			if (line.StartsWith("* "))
+				return line.Substring(2, line.IndexOf(':') - 2);
+		return null;
+	}
 }

@@ -22,25 +22,17 @@ public class SubFormTests
 			page = browser.act(line);
 	}
 
-	private String focused()
-	{
-		foreach (String line in page.Split('\n'))
-			if (line.StartsWith("* "))
-				return line.Substring(2, line.IndexOf(':') - 2);
-		return null;
-	}
-
 	[Fact]
 	public void TheLoadParksOnTheParentAndTabGoesThroughTheSubFormAndBack()
 	{
-		Assert.Equal("customer", focused());
+		Assert.Equal("customer", focused(page));
 		Assert.Equal("Orders of the sample", valueOf(page, "status"));
 		act("key tab", 6);
-		Assert.Equal("note", focused());
+		Assert.Equal("note", focused(page));
 		act("key tab", 1);
-		Assert.Equal("row_customer_0", focused());
+		Assert.Equal("row_customer_0", focused(page));
 		act("key shift+tab", 2);
-		Assert.Equal("country", focused());
+		Assert.Equal("country", focused(page));
 	}
 
 	[Fact]
