@@ -3,7 +3,8 @@
  * returns the file of FOLDER that the path names; each POST is printed and answered with the next
  * file of FOLDER/replies in name order (an empty reply when none is left, and to the unload command,
  * which ends the session and takes no reply file). Where FOLDER holds a file named `login`
- * ("user:password"), a request without those Basic credentials gets 401 with a Basic challenge.
+ * ("user:password"), a POST without those Basic credentials gets 401 with a Basic challenge; files
+ * are served to any GET.
  */
 using System;
 using System.IO;
@@ -70,7 +71,7 @@ namespace appserver
 			HttpListenerResponse resp = ctx.Response;
 			byte[] body = new byte[0];
 			String login = Path.Combine(folder, "login");
-			if (File.Exists(login) && req.Headers["Authorization"] !=
+			if (req.HttpMethod == "POST" && File.Exists(login) && req.Headers["Authorization"] !=
 				"Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(File.ReadAllText(login).Trim())))
 			{
 				Console.WriteLine("appserver: " + req.HttpMethod + " " + req.Url.PathAndQuery + " -> 401");
