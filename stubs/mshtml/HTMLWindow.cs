@@ -101,7 +101,9 @@ namespace mshtml
 		internal void setDocument(HTMLDocument newDoc)
 		{
 			doc = newDoc;
+			// the page left takes its variables and its window's handlers with it
 			vars.Clear();
+			handlers.Clear();
 			home.timers.RemoveAll(t => t.win == this);
 			foreach (HTMLElement script in newDoc.elements().FindAll(el => el.tagName == "SCRIPT" && el.getAttribute("src", 0) is DBNull))
 				engine.run(script.innerText);
@@ -126,6 +128,9 @@ namespace mshtml
 		public bool fire(HTMLEventObj evt)
 		{
 			HTMLElement el = (HTMLElement)evt.srcElement;
+			// a browser fires nothing at the elements of a page that its window has left
+			if (el != null && el.doc != el.doc.win.doc)
+				return true;
 			HTMLWindow win = el == null ? this : el.doc.win;
 			bool bubbles = Array.IndexOf(BUBBLING, evt.type) >= 0;
 			HTMLEventObj previous = win.currentEvent;
