@@ -3202,7 +3202,7 @@ namespace browserClient
 					prevCursor = Win32API.SetCursor(intCursor);
 				}
 				pvaIn = isWait;
-				cmdTarget.Exec(ref CGID_MSHTML, 2420L, 0L, ref pvaIn, ref pvaOut);
+				cmdTarget.Exec(ref CGID_MSHTML, 2420, 0, ref pvaIn, ref pvaOut);
 				Point ptCursor = Cursor.Position;
 				Cursor.Position = new Point(ptCursor.X + 100, System.Windows.Forms.Cursor.Position.Y);
 				Cursor.Position = new Point(System.Windows.Forms.Cursor.Position.X - 100, System.Windows.Forms.Cursor.Position.Y);

@@ -16,8 +16,8 @@ namespace browserClient
 	{
 		void SaveObject();
 
-		void GetMoniker([In] System.String dwAssign,
-						[In] System.String dwWhichMoniker,
+		void GetMoniker([In] uint dwAssign,
+						[In] uint dwWhichMoniker,
 						[Out, MarshalAs(UnmanagedType.Interface)] out Object ppmk);
 
 		/// <summary>

@@ -19,14 +19,14 @@ namespace browserClient
 		/// </summary>
 		void QueryStatus(ref System.Guid pguidCmdGroup,//REFGUID
 			uint cCmds ,  // number of supported commands
-			[MarshalAs(UnmanagedType.LPArray, SizeParamIndex=1)]OLECMD prgCmds,
+			[In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=1)]OLECMD[] prgCmds,
 			ref OLECMDTEXT CmdText);
 		
 		[ return: MarshalAs(UnmanagedType.I4)]
 		int Exec(
 			 ref System.Guid pguidCmdGroup, 
-			 long nCmdId, 
-			 long nCmdExecOpt,
+			 uint nCmdId, 
+			 uint nCmdExecOpt,
 			 ref System.Object pvaIn, 
 			 ref System.Object  pvaOut); 
 	}

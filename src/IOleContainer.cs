@@ -10,7 +10,7 @@ namespace browserClient
 	[ComImport, Guid("0000011b-0000-0000-C000-000000000046")]
 	public interface IOleContainer : IParseDisplayName
 	{
-        void EnumObjects([In] System.String grfFlags, [Out] Object IEnumUnknown);
+        void EnumObjects([In] uint grfFlags, [Out] Object IEnumUnknown);
         void LockContainer([In] bool fLock);
 	}
 }

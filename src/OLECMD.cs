@@ -6,8 +6,8 @@ namespace browserClient
     [StructLayout(LayoutKind.Sequential)]
     public struct OLECMD
     {
-        public long cmdID;
-        public UInt64 cmdf;
+        public uint cmdID;
+        public uint cmdf;
     }
 
     public enum OLECMDEXECOPT

@@ -21,7 +21,7 @@ namespace browser
 			throw Marshal.GetExceptionForHR(E_NOTIMPL);
 		}
 
-		void IOleContainer.EnumObjects(String grfFlags, Object IEnumUnknown)
+		void IOleContainer.EnumObjects(uint grfFlags, Object IEnumUnknown)
 		{
 			throw Marshal.GetExceptionForHR(E_NOTIMPL);
 		}

@@ -38,7 +38,7 @@ namespace browser
 			throw Marshal.GetExceptionForHR(E_NOTIMPL);
 		}
 
-		public void GetMoniker(String dwAssign, String dwWhichMoniker, out Object ppmk)
+		public void GetMoniker(uint dwAssign, uint dwWhichMoniker, out Object ppmk)
 		{
 			throw Marshal.GetExceptionForHR(E_NOTIMPL);
 		}
