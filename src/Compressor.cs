@@ -212,8 +212,8 @@ namespace browserClient {
 		/* left children */
 		private int[] lson_ = new int[N + 1];
 
-		/* right children and roots */
-		private int[] rson_ = new int[N + 257];
+		/* right children and roots, one root for each char value */
+		private int[] rson_ = new int[N + 1 + 65536];
 
 		/* parents */
 		private int[] dad_ = new int[N + 1];
@@ -301,7 +301,7 @@ namespace browserClient {
 			/* initialize trees */
 			int i;
 			
-			for (i = N + 1; i <= N + 256; i++) rson_[i] = NIL;
+			for (i = N + 1; i <= N + 65536; i++) rson_[i] = NIL;
 			/* root */
 			for (i = 0; i < N; i++) dad_[i] = NIL; /* node */
 		}

@@ -8,7 +8,7 @@ public class CompressorTests
 	[Fact]
 	public void DeCompressGivesBackWhatCompressPacked()
 	{
-		String text = "abcabcabcabcabcabcabcabc hello world hello world hello world, and some text after it";
+		String text = "abcabcabcabcabcabcabcabc hello world hello world hello world, and some text after it, \u05e9\u05dc\u05d5\u05dd \u05e9\u05dc\u05d5\u05dd";
 		char[] input = text.ToCharArray();
 		Compressor zipper = new Compressor();
 		char[] packed = zipper.compress(input, 0, input.Length - 1);
