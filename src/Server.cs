@@ -185,7 +185,10 @@ namespace browserClient
 			guiManager.dipslayImmidiate();
 
 			guiManager.setCursorNow(true, cursorMode);
-			
+			// the cursor comes back in the finally below also when the send or initData throws
+			saveCurrWnd = cursorMode;
+			try 
+			{
 			if (ackOnly)
 				xml = null; // no data to server, just ack request
 			else
@@ -219,8 +222,6 @@ namespace browserClient
 			// this should be the behavior in case of success AND error
 			saveCurrWnd = guiManager.getCurrWnd();
 			
-			try 
-			{
 				mgDataTab = clientManager.getMgDataTab();
 				mgDataTab.startTasksIteration();
 				while ((task = mgDataTab.getNextTask()) != null)
@@ -416,10 +417,12 @@ namespace browserClient
 									}
 									// While the server reports the request in process, the worker
 									// keeps its connection and the loop waits again. Any other
-									// reply ends the worker.
+									// reply ends the worker and the wait, even while the aborted
+									// worker is still alive.
 									if (!res.Equals("<!--REQ_IN_PROCESS-->"))
 									{
 										tt.Abort();
+										break;
 									}
 								}
 							}
