@@ -713,8 +713,9 @@ namespace browserClient
 			else
 			{
 				// Both blobs: keep the text, but an 'O' to 'V' copy is checked against resCellType
-				// and its prefix rebuilt for that type; if the check fails, typesDontMatch is set
-				// and the source is returned as is.
+				// and its prefix rebuilt for that type, and a 'V' to 'O' copy gets a prefix without
+				// a cells' type; if the check fails, typesDontMatch is set and the source is
+				// returned as is.
 				res = source;
 				if(srcAttr == 'O' && destAttr == 'V')
 				{
@@ -750,6 +751,9 @@ namespace browserClient
 						}
 					}
 				}
+				// The same content encoding on both sides: only the rebuilt prefix, if any, changes.
+				if(!typesDontMatch && newPrefix != null && srcContentUnicode == destContentUnicode)
+					res = newPrefix + source.Substring(BlobType.blobPrefixLength(source));
 			}
 			return res;
 		} //copyAndCheckBlobPrefix

@@ -148,6 +148,12 @@ public class ValuesTests : ExpressionData
 	}
 
 	[Fact]
+	public void ABlobCopiedIntoTheOtherBlobKindTakesItsPrefix()
+	{
+		Assert.Equal("A\0;abc", cm.getXMLParser().copyAndCheckBlobPrefix("AN;abc", 'V', false, 'O', false, '\0'));
+	}
+
+	[Fact]
 	public void LocalMonthsAndDaysAreThePageNames()
 	{
 		String[] months = cm.getLocalMonths();
