@@ -332,7 +332,7 @@ namespace browserClient
             {
                 autoInstallUrlStart = 0;
                 autoInstallUrlEnd = urlUpper.ToUpper().IndexOf("MGRQISPI", 0) - 1;
-                if (autoInstallUrlEnd != (-1))
+                if (autoInstallUrlEnd > (-1))
                 {
                     setupPath = url.Substring(autoInstallUrlStart, autoInstallUrlEnd - (autoInstallUrlStart));
                 }
@@ -1607,7 +1607,7 @@ namespace browserClient
                 {
                     guiManager.beep();
                 }
-                if (lastLogger)
+                if (lastLogger && logWriter != null)
                 {
                     logWriter.Close();
                     logWriter = null;
@@ -2363,6 +2363,8 @@ namespace browserClient
 			}
 			prgStart = val_Upper.IndexOf('=', prgStart) + 1;
 			int prgEnd = val_Upper.IndexOf('&', prgStart);
+			if (prgEnd < 0)
+				prgEnd = val_Upper.Length;
 			mgStandAlonePrgName = val.Substring(prgStart, (prgEnd) - (prgStart));
 			Command cmd = Command.createStandAloneCmd(dummyTask.getTaskId(), mgStandAlonePrgName, this);
 			cmdTab.addCmd(cmd);
@@ -2534,6 +2536,9 @@ namespace browserClient
 				lastLogger = true;
 				openLogFile();
 			}
+			// a log file that cannot be opened takes nothing
+			if (logWriter == null)
+				return;
 			logWriter.WriteLine(msg);
 			logWriter.Flush();
 			if (lastLogger)
@@ -3353,7 +3358,8 @@ namespace browserClient
             String retStr;
             try
             {
-              retStr = (String)Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings").GetValue("MinorVersion");
+              using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings"))
+                retStr = (String)key.GetValue("MinorVersion");
             }
             catch
             {
@@ -3372,7 +3378,8 @@ namespace browserClient
             int retValue = 0;
             try
             {
-                retStr = (String)Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Internet Explorer").GetValue("Version");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Internet Explorer"))
+                    retStr = (String)key.GetValue("Version");
             }
             catch
             {

@@ -57,12 +57,14 @@ public class StandAloneTests : IDisposable
 		Directory.Delete(folder, true);
 	}
 
-	[Fact]
-	public void CallBatchOpenWinPostsTheStandAloneCommandFromTheTargetWindowWhichShowsTheProgram()
+	[Theory]
+	[InlineData("http://127.0.0.1/sample?APPNAME=ORDERS&PRGNAME=NOTE&ARGUMENTS=x")]
+	[InlineData("http://127.0.0.1/sample?APPNAME=ORDERS&ARGUMENTS=x&PRGNAME=NOTE")]
+	public void CallBatchOpenWinPostsTheStandAloneCommandFromTheTargetWindowWhichShowsTheProgram(String url)
 	{
 		IHTMLWindow2 page = browser.getClientManager().getGUIManager().getWindowsArrayElement(0).getWinRef();
 		IHTMLWindow2 target = page.open("", "target", "", false);
-		browser.getClientManager().callBatchOpenWin(target, "http://127.0.0.1/sample?APPNAME=ORDERS&PRGNAME=NOTE&ARGUMENTS=x");
+		browser.getClientManager().callBatchOpenWin(target, url);
 		browser.act("wait 1");
 
 		// the window's form posts the message url-encoded with '@' for '%', inside the form's encoding

@@ -42,6 +42,24 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ALogFileThatCannotBeOpenedTakesNothingAndThrowsNothing()
+	{
+		File.Delete(LOG);
+		Directory.CreateDirectory(LOG);
+		try
+		{
+			ClientManager client = start("QC");
+			client.writeErrorToLog("no log");
+			client.printConsole("no log");
+			Assert.Null(client.logWriter);
+		}
+		finally
+		{
+			Directory.Delete(LOG);
+		}
+	}
+
+	[Fact]
 	public void GetMessageStringGivesTheTextOfTheIdFromXmlMsg()
 	{
 		ClientManager client = start("");
