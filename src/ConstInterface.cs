@@ -45,8 +45,8 @@ namespace browserClient
 		/// The integer key codes in this class are browser keyCode numbers, not characters, and are
 		/// compared against the keyCode of a keyboard event.
 		/// </summary>
-		public const int KEY_CTRL = 16;
-		public const int KEY_SHIFT = 18;
+		public const int KEY_CTRL = 17;
+		public const int KEY_SHIFT = 16;
 		public const int KEY_NUM_LOCK = 144;
 		public const int KEY_SCROLL_LOCK = 145;
 		public const int KEY_PAUSE_LOCK = 19;
