@@ -92,8 +92,8 @@ namespace browserClient
 			}
 			Control compCtrl = (Control) obj;
 
-			Property tabProp = compCtrl.propTab.getPropById(314);
-			Property tprop = this.propTab.getPropById(314);
+			Property tabProp = compCtrl.getProp(314);
+			Property tprop = this.getProp(314);
 			if ((null == tprop) && (null == tabProp))
 				return 0;
 			if (null == tprop)
@@ -114,7 +114,9 @@ namespace browserClient
 			{
 				if (this.getDitIdx() > compCtrl.getDitIdx())
 					return 1;
-				else return - 1;
+				else if (this.getDitIdx() < compCtrl.getDitIdx())
+					return - 1;
+				else return 0;
 			}
 		}
 

@@ -222,6 +222,7 @@ namespace browserClient
                     dv.setTopRecIdx(currTblRow - getTableSize() / 2 + 1);
                 else
                     dv.setTopRecIdx(0);
+                currTblRow -= dv.getTopRecIdx();
             }
             else
             {

@@ -70,6 +70,15 @@ public class FlowTests
 		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
 	}
 
+	[Fact]
+	public void TheTabbingOrderComparesAControlWithoutPropertiesAndAControlEqualsItself()
+	{
+		open();
+		Control customer = orders().getForm().getCtrl(0);
+		Assert.Equal(1, customer.CompareTo(new Control(browser.getClientManager())));
+		Assert.Equal(0, customer.CompareTo(customer));
+	}
+
 	/* ------------------------------ job 6: navigate records ------------------------------ */
 
 	[Fact]
@@ -124,6 +133,15 @@ public class FlowTests
 		// the frame of the current row moves onto the second row
 		act("key down", "script mg_orders_top.style.top");
 		Assert.Equal("20px", valueOf("value"));
+	}
+
+	[Fact]
+	public void TheFirstTableRefreshKeepsTheDataViewsCurrentRecordPastTheTableSize()
+	{
+		// a table of two rows and a data view whose current record is the third
+		open("<prop id=\"3\" val=\"3\"/>", "<prop id=\"3\" val=\"2\"/>", "has_main_tbl", "curr_rec=\"3\" has_main_tbl");
+		Assert.Equal("CARMEN LEVI", valueOf("customer"));
+		Assert.Equal(2, orders().getDataView().getCurrRecIdx());
 	}
 
 	[Fact]
