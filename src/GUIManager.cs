@@ -234,7 +234,7 @@ namespace browserClient
 			MGData mgd = clientManager.getMgDataTab().getMGData(numWnd);
 			if (mgd == null || mgd.unloadState() != 'N' || mgd.isAborting())
 				return;
-			if (cmds.getSize() < 0)
+			if (cmds.getSize() <= 0)
 			{
 				clientManager.writeErrorToLog("in guiManager.addCommands(): null or empty commands");
 				return ;
@@ -2291,7 +2291,7 @@ namespace browserClient
 			while ( retryInd < 3 ) {
 				retryInd += 1;
 				xml = openWin(callingWnd, mgdNum, frame, windowName, isParentModal, openUrlCmd, standAlone, byBatch);
-				if ( !xml.Equals( "<!--REQ_NOT_RECIEVED-->" ) ) {
+				if ( xml == null || !xml.Equals( "<!--REQ_NOT_RECIEVED-->" ) ) {
 					break;
 				}
 			}
