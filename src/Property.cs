@@ -740,7 +740,7 @@ namespace browserClient
 								
 								readOnly = !DisplayConvertor.toBoolean(value_Renamed);
 								if (!readOnly && compProp != null)
-									readOnly = compProp.getValueBoolean();
+									readOnly = !compProp.getValueBoolean();
 								
 								if (!((!readOnly && task.getMode() == 'E') || control.getCurrReadOnly() == readOnly || control.getForm().inRefreshDisplay()))
 								{
@@ -929,7 +929,7 @@ namespace browserClient
 					break;
 				
 				case PARENT_TYPE_FORM: 
-					if ((!forceRefresh && value_Renamed == prevValues[0]) || (value_Renamed != null && value_Renamed.Equals(prevValues[0])))
+					if (!forceRefresh && (value_Renamed == prevValues[0] || (value_Renamed != null && value_Renamed.Equals(prevValues[0]))))
 					{
 						return ;
 					}

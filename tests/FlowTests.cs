@@ -1,6 +1,7 @@
 using System;
 using browser;
 using browserClient;
+using mshtml;
 using Xunit;
 
 // Jobs 3, 6 and 7 (park and move, navigate records, create, delete and cancel) on the sample page,
@@ -77,6 +78,20 @@ public class FlowTests
 		Control customer = orders().getForm().getCtrl(0);
 		Assert.Equal(1, customer.CompareTo(new Control(browser.getClientManager())));
 		Assert.Equal(0, customer.CompareTo(customer));
+	}
+
+	[Fact]
+	public void AForcedRefreshShowsAFormPropertyAgainAndLeavesAModifiableEditableFieldWritable()
+	{
+		open("<prop id=\"3\" val=\"3\"/>", "<prop id=\"3\" val=\"3\"/><prop id=\"261\" val=\"orders\"/>",
+			"<prop id=\"262\"", "<prop id=\"53\" val=\"1\"/><prop id=\"315\" val=\"1\"/><prop id=\"262\"");
+		IHTMLDocument2 doc = browser.getClientManager().getGUIManager().getWindowsArrayElement(0).getWinRef().document;
+		doc.body.className = "other";
+		orders().getForm().getProp(261).refreshDisplay(true);
+		orders().getForm().getCtrl(0).getProp(53).refreshDisplay(true);
+		browser.getClientManager().getGUIManager().execJSqueue();
+		Assert.Equal("orders", doc.body.className);
+		Assert.Equal(false, ((IHTMLElement)doc.all.item("customer", 0)).getAttribute("readonly", 0));
 	}
 
 	/* ------------------------------ job 6: navigate records ------------------------------ */
