@@ -1167,7 +1167,7 @@ namespace browserClient
 					{
 						ret = ret + ConstInterface.NAMES_SEPARATOR + "undefined";
 					}
-					string tag = ((IHTMLElement)currentCtrl).tagName;
+					string tag = ((IHTMLElement)all.item(ctrlListArr[i], 0)).tagName;
 					if (tag != null && tag.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_TEXTAREA))
 					{
 						ret = ret + ConstInterface.NAMES_SEPARATOR +  "1";
@@ -1405,6 +1405,10 @@ namespace browserClient
                 return Int32.Parse(padStr.Substring(0, padStr.IndexOf("px")));
 			}
 			catch (FormatException e)
+			{
+				return 0;
+			}
+			catch (ArgumentOutOfRangeException)
 			{
 				return 0;
 			}

@@ -160,6 +160,17 @@ public class FlowTests
 	}
 
 	[Fact]
+	public void TheWindowReadsAControlsSizeWithPaddingInEmAndATextAreaInALayoutTable()
+	{
+		open("style=\"width: 8em\"", "style=\"width: 80px; padding-left: 1em\"",
+			"<div id=\"notes\"", "<table id=\"layout\"><tr><td><textarea name=\"memo\"></textarea></td></tr></table><div id=\"notes\"");
+		GUIManager gui = browser.getClientManager().getGUIManager();
+		Assert.Equal(80, gui.win_ctrl_get_focused_data(orders(), 248, "amount"));
+		String sep = ConstInterface.NAMES_SEPARATOR;
+		Assert.Equal(sep + "undefined" + sep + "1" + sep, gui.getTableIDs(new System.Collections.ArrayList { "memo" }, sep + "orders" + sep));
+	}
+
+	[Fact]
 	public void MovingByKeyInsideTheTableKeepsEachRowsValues()
 	{
 		open();
