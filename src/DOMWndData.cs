@@ -1824,7 +1824,7 @@ namespace browserClient
                     if (kv[0] != "APPNAME" 
                         && kv[0] != "PRGNAME"
                         && kv[0] != "CTX"
-                        && kv[0] != "SEESION")
+                        && kv[0] != "SESSION")
 					{
 						ret.Add(kv[0], kv[1]);
 					}
@@ -2412,7 +2412,7 @@ namespace browserClient
 		private void setMouseMove2VCR_EDIT()
 		{
 			IHTMLElementCollection all = currWin.document.all;
-			string[] ctrlList = {"MG_VCR", "MG_EDIT", "MG_CANCEL", "MG_EXIT,MG_QUIT"};
+			string[] ctrlList = {"MG_VCR", "MG_EDIT", "MG_CANCEL", "MG_EXIT", "MG_QUIT"};
 			IHTMLElement2 curr = null;
 			for (int i = 0; i < ctrlList.Length; i++)
 			{
@@ -3314,7 +3314,7 @@ namespace browserClient
 				movements = ConstInterface.WND_FEATURES_FULL;
 				x = ((IHTMLWindow3)win).screenLeft;
 				y = ((IHTMLWindow3)win).screenTop;
-                if (x < win.screen.availHeight && y < win.screen.availWidth)
+                if (x < win.screen.availWidth && y < win.screen.availHeight)
                 {
                     movements = movements + ", height=" +  ((IHTMLElement2) win.document.body).clientHeight + ", " +
                         "width=" + ((IHTMLElement2) win.document.body).clientWidth + ", " + "left=" + ((IHTMLWindow3)win).screenLeft + ", " +

@@ -1267,7 +1267,7 @@ namespace browserClient
             if (curr == null)
             {
                 if (forward)
-                    curr = ctrlOrderHead;
+                    curr = first;
             }
             else if (curr == last && forward != false)
             {
