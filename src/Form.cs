@@ -222,6 +222,7 @@ namespace browserClient
                     dv.setTopRecIdx(currTblRow - getTableSize() / 2 + 1);
                 else
                     dv.setTopRecIdx(0);
+                currTblRow -= dv.getTopRecIdx();
             }
             else
             {
@@ -1266,7 +1267,7 @@ namespace browserClient
             if (curr == null)
             {
                 if (forward)
-                    curr = ctrlOrderHead;
+                    curr = first;
             }
             else if (curr == last && forward != false)
             {

@@ -1,6 +1,7 @@
 using System;
 using browser;
 using browserClient;
+using mshtml;
 using Xunit;
 
 // Jobs 3, 6 and 7 (park and move, navigate records, create, delete and cancel) on the sample page,
@@ -70,6 +71,29 @@ public class FlowTests
 		Assert.Equal("orderdate", orders().getLastParkedCtrl().getName());
 	}
 
+	[Fact]
+	public void TheTabbingOrderComparesAControlWithoutPropertiesAndAControlEqualsItself()
+	{
+		open();
+		Control customer = orders().getForm().getCtrl(0);
+		Assert.Equal(1, customer.CompareTo(new Control(browser.getClientManager())));
+		Assert.Equal(0, customer.CompareTo(customer));
+	}
+
+	[Fact]
+	public void AForcedRefreshShowsAFormPropertyAgainAndLeavesAModifiableEditableFieldWritable()
+	{
+		open("<prop id=\"3\" val=\"3\"/>", "<prop id=\"3\" val=\"3\"/><prop id=\"261\" val=\"orders\"/>",
+			"<prop id=\"262\"", "<prop id=\"53\" val=\"1\"/><prop id=\"315\" val=\"1\"/><prop id=\"262\"");
+		IHTMLDocument2 doc = browser.getClientManager().getGUIManager().getWindowsArrayElement(0).getWinRef().document;
+		doc.body.className = "other";
+		orders().getForm().getProp(261).refreshDisplay(true);
+		orders().getForm().getCtrl(0).getProp(53).refreshDisplay(true);
+		browser.getClientManager().getGUIManager().execJSqueue();
+		Assert.Equal("orders", doc.body.className);
+		Assert.Equal(false, ((IHTMLElement)doc.all.item("customer", 0)).getAttribute("readonly", 0));
+	}
+
 	/* ------------------------------ job 6: navigate records ------------------------------ */
 
 	[Fact]
@@ -124,6 +148,26 @@ public class FlowTests
 		// the frame of the current row moves onto the second row
 		act("key down", "script mg_orders_top.style.top");
 		Assert.Equal("20px", valueOf("value"));
+	}
+
+	[Fact]
+	public void TheFirstTableRefreshKeepsTheDataViewsCurrentRecordPastTheTableSize()
+	{
+		// a table of two rows and a data view whose current record is the third
+		open("<prop id=\"3\" val=\"3\"/>", "<prop id=\"3\" val=\"2\"/>", "has_main_tbl", "curr_rec=\"3\" has_main_tbl");
+		Assert.Equal("CARMEN LEVI", valueOf("customer"));
+		Assert.Equal(2, orders().getDataView().getCurrRecIdx());
+	}
+
+	[Fact]
+	public void TheWindowReadsAControlsSizeWithPaddingInEmAndATextAreaInALayoutTable()
+	{
+		open("style=\"width: 8em\"", "style=\"width: 80px; padding-left: 1em\"",
+			"<div id=\"notes\"", "<table id=\"layout\"><tr><td><textarea name=\"memo\"></textarea></td></tr></table><div id=\"notes\"");
+		GUIManager gui = browser.getClientManager().getGUIManager();
+		Assert.Equal(80, gui.win_ctrl_get_focused_data(orders(), 248, "amount"));
+		String sep = ConstInterface.NAMES_SEPARATOR;
+		Assert.Equal(sep + "undefined" + sep + "1" + sep, gui.getTableIDs(new System.Collections.ArrayList { "memo" }, sep + "orders" + sep));
 	}
 
 	[Fact]
