@@ -2014,15 +2014,14 @@ namespace browserClient
 
         private int mem_trim(String str, int l)
         {
-            char lastChr = str[l - 1];
-            for (; l > 0 && l < str.Length; --l)
+            char lastChr;
+            for (; l > 0; --l)
             {
+                lastChr = str[l - 1];
                 if (lastChr != ' ')
                 {
                     break;
                 }
-
-                lastChr = str[l - 1];
             }
             return l;
         }
@@ -2331,11 +2330,11 @@ namespace browserClient
             }
             int mode = (val2.mgNumVal_.NUM_2_LONG());
 
-            short crc16 = 0;
+            ushort crc16 = 0;
             switch (mode)
             {
                 case 0:
-                    crc16 = (short)eval_crc_16(val1.strVal_);
+                    crc16 = (ushort)eval_crc_16(val1.strVal_);
                     break;
                 default:
                     break;
@@ -2358,7 +2357,7 @@ namespace browserClient
 				0xC601,
 				0xC301,
 				0xC181,
-				0xC061
+				0xC0C1
 			};
             short crc;
             sbyte work;
@@ -2741,7 +2740,7 @@ namespace browserClient
         private void eval_op_mstr(ExpVal resVal, ExpVal val1, ExpVal val2)
         {
             resVal.Attr_ = 'A';
-            if (val1.mgNumVal_ == null && val2.mgNumVal_ == null)
+            if (val1.mgNumVal_ == null || val2.mgNumVal_ == null)
             {
                 setNull(resVal, 'A');
                 return;
@@ -4145,6 +4144,11 @@ namespace browserClient
             int itm = num.mgNumVal_.NUM_2_LONG();
 
             field = getField_(itm);
+            if (field == null)
+            {
+                resVal.boolVal_ = false;
+                return;
+            }
 
             //if StorageFldAlphaUnicodeOrBlob, then convert operand
             if (StorageFldAlphaUnicodeOrBlob(field.getType(), val.Attr_))
@@ -4289,7 +4293,7 @@ namespace browserClient
                 } //switch
             } //for
             mskLen = j;
-            mask = arrToStr(mskArr, 0, mskArr.Length - 0);
+            mask = arrToStr(mskArr, 0, mskLen);
             //conver the array into string and continu operation.
 
             j = mask.LastIndexOf(ASTERISK_CHR);
@@ -4430,7 +4434,7 @@ namespace browserClient
             String argVal;
 
             RunTimeEvent rtEvent = clientManager.getEventsManager().getLastRtEvent();
-            String brkKey = (rtEvent.getTask()).getBrkLevel();
+            String brkKey = (rtEvent != null && rtEvent.getTask() != null ? rtEvent.getTask().getBrkLevel() : "");
 
             resVal.Attr_ = 'B';
             if (rtEvent != null && rtEvent.getTask() != null && rtEvent.getTask().getContextTask() != null)

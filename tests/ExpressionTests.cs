@@ -71,6 +71,7 @@ public class ExpressionTests : ExpressionData
 		Assert.Equal("cba", text(op(85, str("abc"))));
 		Assert.Equal("ABC", text(op(86, str("aBc"))));
 		Assert.Equal("abc", text(op(87, str("aBc"))));
+		Assert.Equal("\0\u003d\u00bb", text(op(88, str("123456789"), num("0"))));
 	}
 
 	[Fact]
@@ -119,6 +120,7 @@ public class ExpressionTests : ExpressionData
 		Assert.Equal("yes", text(op(32, op(27, num("3"), num("3")), str("yes"), str("no"))));
 		Assert.True(boolean(op(81, num("5"), num("1"), num("10"))));
 		Assert.False(boolean(op(81, num("11"), num("1"), num("10"))));
+		Assert.True(boolean(op(275, str("a*b"), str("a\\*b"))));
 	}
 
 	[Fact]
@@ -130,6 +132,15 @@ public class ExpressionTests : ExpressionData
 		Assert.Equal("A", text(op(93, num("65"))));
 		Assert.Equal(65, number(op(94, str("A"))));
 		Assert.Equal(1234.5, number(op(104, op(103, num("1234.5"), num("10")))));
+		Assert.True(eval(op(103, op(69, num("0")), num("10")), 'A').isNull_);
+		Assert.Equal("", text(op(43, num("2.345"), str(""))).Trim());
+	}
+
+	[Fact]
+	public void VarSetAndEditSetWithoutTheirFieldOrControlGiveFalse()
+	{
+		Assert.False(boolean(op(168, num("99"), str("x"))));
+		Assert.False(boolean(op(305, str("x"))));
 	}
 
 	[Fact]
