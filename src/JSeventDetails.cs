@@ -91,8 +91,9 @@ namespace browserClient
                 XMLparser.searchAndReplace(arrayList, ConstInterface.HTML_COMMA, ",");
                 values = new String[num];
                 i = 0;
-                // Copies only the first num tokens, and any tokens beyond that are dropped.
-                while (i < num)
+                // Copies the first num tokens, and any tokens beyond that are dropped; values
+                // missing from a shorter list stay null.
+                while (i < num && i < arrayList.Count)
                 {
                     values[i] = (string)arrayList[i];
                     i++;

@@ -73,6 +73,7 @@ namespace browserClient
             {
                 ArrayList vec = queueVec;
                 vec.RemoveRange(0, (vec.Count));
+                Monitor.PulseAll(this);
             }
         }
 

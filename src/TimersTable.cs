@@ -63,6 +63,7 @@ namespace browserClient
             Timer currTimer = null;
             Task task;
             int currId = 0;
+            bool due;
 
             do
             {
@@ -101,9 +102,11 @@ namespace browserClient
                             break;
                         }
                     }
+                    // read under the lock: a timer added after the scan is not taken for a due one
+                    due = i < timers.Count;
                 }
 
-                if (i < timers.Count)
+                if (due)
                 {
                     task = clientManager.getMgDataTab().getTaskByID(currTimer.getTaskId());
                     // The event is skipped for a missing or aborting task, yet the timer has
@@ -113,7 +116,7 @@ namespace browserClient
                             if (!task.getMGData().isAborting())
                                 clientManager.getEventProcessor().runTimer(currTimer.getSeconds(), false, task.getWinNum());
                 }
-            } while (i < timers.Count);
+            } while (due);
         }
 
         protected internal bool willExecute()

@@ -41,6 +41,15 @@ public class QueueAndWaitEventTests
 		putter.Start();
 		Assert.Equal("late", queue.get(false));
 		putter.Join();
+
+		// a put waiting on a full queue goes on when the queue is cleared
+		browserClient.Queue full = new browserClient.Queue(1);
+		full.put("a");
+		Thread blocked = new Thread(() => full.put("b")) { IsBackground = true };
+		blocked.Start();
+		Thread.Sleep(200);
+		full.clear();
+		Assert.True(blocked.Join(5000));
 	}
 
 	[Fact]

@@ -103,10 +103,12 @@ public class HandlersTests
 		Assert.Contains("status: Tick", browser.act("wait 3"));
 	}
 
-	[Fact]
-	public void ProcessExternalEventRunsTheHandlerOfTheExternalEvent()
+	[Theory]
+	[InlineData("a,b")]
+	[InlineData("a")]
+	public void ProcessExternalEventRunsTheHandlerOfTheExternalEvent(String values)
 	{
-		browser.getClientManager().processExternalEvent("a,b", 2, 0);
+		browser.getClientManager().processExternalEvent(values, 2, 0);
 		Assert.Contains("status: External", browser.describe());
 	}
 
