@@ -1287,8 +1287,8 @@ namespace browserClient
 				checkFocusOfClosedWnd(prevFocussedWnd);
 				if (prevFocussedWnd == currFocussedWnd)
 				{
-					setFocus(newWinNum);
 					setCurrFocussedWnd(newWinNum);
+					setFocus(newWinNum);
 				}
 			}
 
@@ -1355,12 +1355,11 @@ namespace browserClient
 			{
 				opener = currFocussedWnd;
 			}
+			setCurrFocussedWnd(opener);
 			if (currWnd != opener)
 			{
 				setFocus(opener);
 			}
-
-			setCurrFocussedWnd(opener);
 		}
 
 		/// <summary>
@@ -1521,7 +1520,7 @@ namespace browserClient
 								if (activeCtrlNumber != null && tmpName is System.String)
 								{
 									activeCtrlName = (System.String) tmpName;
-									isActiveCtrlParkable = isParkable(activeCtrlName, winNum, tsk);
+									isActiveCtrlParkable = isParkable(activeCtrlName, winNum, activeCtrlTskId);
 								}
 							}
 						}

@@ -571,7 +571,7 @@ namespace browserClient
 							{
 								Record prevCurrRec = dataView.getCurrRec();
 								char originalMode = task.getMode();
-								int currRecDataviewId = prevCurrRec.getId();
+								int currRecDataviewId = (prevCurrRec != null ? prevCurrRec.getId() : int.MinValue);
 								try
 								{
 									ctrlRow0 = form.getCurrRow();
@@ -1724,7 +1724,7 @@ namespace browserClient
 					
 						if (stopExecutionFlag)
 						{
-							if (currRec.getMode() == 'd')
+							if (currRec != null && currRec.getMode() == 'd')
 							{
 								currRec.clearMode();
 							}
@@ -2253,6 +2253,9 @@ namespace browserClient
 				}
 				
 				srcCtl = form.getNextTabCtrl(srcCtl, (direction == 1));
+				// the walk ends with the tab order
+				if (srcCtl == null)
+					break;
 				fld = srcCtl.getField();
 				if (fld != null)
 				{
