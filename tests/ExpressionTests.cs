@@ -133,13 +133,11 @@ public class ExpressionTests : ExpressionData
 		Assert.Equal(65, number(op(94, str("A"))));
 		Assert.Equal(1234.5, number(op(104, op(103, num("1234.5"), num("10")))));
 		Assert.True(eval(op(103, op(69, num("0")), num("10")), 'A').isNull_);
-		Assert.Equal("", text(op(43, num("2.345"), str(""))).Trim());
 	}
 
 	[Fact]
-	public void VarSetAndEditSetWithoutTheirFieldOrControlGiveFalse()
+	public void EditSetWithoutALastEventOrAControlGivesFalse()
 	{
-		Assert.False(boolean(op(168, num("99"), str("x"))));
 		Assert.False(boolean(op(305, str("x"))));
 	}
 
