@@ -164,8 +164,8 @@ namespace browserClient
 		}
 		
 		/// <summary>
-		/// The busy cursor is set before sending, and the finally block restores it even when a
-		/// refresh throws. The session count increases once per accepted reply, so the next message
+		/// The busy cursor is set before sending, and the finally block restores it even when the
+		/// send, initData or a refresh throws. The session count increases once per accepted reply, so the next message
 		/// carries a new SESSION value. If all three attempts return the not-received marker, the
 		/// count is unchanged and the marker reply is passed to initData.
 		/// </summary>
@@ -185,7 +185,6 @@ namespace browserClient
 			guiManager.dipslayImmidiate();
 
 			guiManager.setCursorNow(true, cursorMode);
-			// the cursor comes back in the finally below also when the send or initData throws
 			saveCurrWnd = cursorMode;
 			try 
 			{
