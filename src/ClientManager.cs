@@ -153,8 +153,8 @@ namespace browserClient
 		public ClientManager()
 		{
 			{
-				KBI_DOWN = new KeyboardItem(40, ' ', this);
-				KBI_UP = new KeyboardItem(38, ' ', this);
+				KBI_DOWN = new KeyboardItem(ConstInterface.KEY_DOWN, ' ', this);
+				KBI_UP = new KeyboardItem(ConstInterface.KEY_UP, ' ', this);
 				tableCacheManager = new TableCacheManager(this);
 			}
 		}
@@ -1506,7 +1506,7 @@ namespace browserClient
                 }
                 if (jsed.mgd.F1pressed())
                 {
-                    if (jsed.keyCode == null || !jsed.keyCode.Equals("" + 112))
+                    if (jsed.keyCode == null || !jsed.keyCode.Equals("" + ConstInterface.KEY_F1))
                     {
                         jsed.mgd.setF1pressed(false);
                     }
@@ -1538,13 +1538,13 @@ namespace browserClient
                                 hasMovedInRow = loseFocusCtrl.getForm().moveInRow('N');
                                 if (!hasMovedInRow)
                                 {
-                                    throw new System.ApplicationException(getMessageString(1077));
+                                    throw new System.ApplicationException(getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
                                 }
                             }
                         }
                         else
                         {
-                            throw new ApplicationException(getMessageString(1077));
+                            throw new ApplicationException(getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
                         }
                     }
                 }
@@ -1977,7 +1977,7 @@ namespace browserClient
 			
 			try
 			{
-				if (keyCode == 9)
+				if (keyCode == ConstInterface.KEY_TAB)
 				{
 					// Fix Bug #538
 					if (modifier == ' ' || modifier == 'S')
@@ -2730,7 +2730,7 @@ namespace browserClient
         // means that OpenWindow callback timer is executed
         private bool isOpenWinTimer(JSeventDetails jsed)
         {
-            return jsed.type != null && jsed.value_Renamed != null && jsed.type.Equals(ConstInterface.TIMER) && jsed.value_Renamed.Equals("9876");
+            return jsed.type != null && jsed.value_Renamed != null && jsed.type.Equals(ConstInterface.TIMER) && jsed.value_Renamed.Equals(ConstInterface.OPENWIN_TIMER_STR);
         }
 
         protected internal void resetInJsLoop()
@@ -3099,7 +3099,7 @@ namespace browserClient
             bool pass = false;
             
 			force = guiManager.getOpenWinState() != 'N'
-                     || seconds == 9876;
+                     || seconds == ConstInterface.OPENWIN_TIMER;
             
 
             long start;
@@ -3218,8 +3218,8 @@ namespace browserClient
             int len = DATE_MONTH_HEB_LEN;
             if (localMonths[0] == null)
             {
-                months = getMessageString(5781);
-                months = getMessageString(902);
+                months = getMessageString(MsgInterface.DATEHEB_MONTH_STR);
+                months = getMessageString(MsgInterface.MONTHS_PTR);
                 len = DATE_MONTH_LEN;
                 if (months != null)
                 {
@@ -3258,8 +3258,8 @@ namespace browserClient
             int len = DATE_DOW_HEB_LEN;
             if (localDays[0] == null)
             {
-                days = getMessageString(5782);
-                days = getMessageString(903);
+                days = getMessageString(MsgInterface.DATEHEB_DOW_STR);
+                days = getMessageString(MsgInterface.DAYS_PTR);
                 len = DATE_DOW_LEN;
                 if (days != null)
                 {

@@ -8,7 +8,7 @@ namespace browserClient {
 		private int type;
 
 		public WrongFormatException() {
-			type = 905;
+			type = MsgInterface.STR_RNG_TXT;
 		}
 
 		public WrongFormatException(int type) {
