@@ -377,12 +377,12 @@ namespace browserClient
             if (m_IUnkSite != null)
             {
                 // Get a reference to WebBrowser.
-                Guid CLSID_WebBrowser = new Guid("0002DF05-0000-0000-C000-000000000046");
+                Guid SID_SWebBrowserApp = new Guid("0002DF05-0000-0000-C000-000000000046");
 
                 Guid IID_IWebBrowser2 = typeof(IWebBrowser2).GUID;
                 IServiceProvider serviceProvider = (IServiceProvider)m_IUnkSite;
                 Object WebBrowserObject;
-                serviceProvider.QueryService(ref CLSID_WebBrowser, ref IID_IWebBrowser2, out WebBrowserObject);
+                serviceProvider.QueryService(ref SID_SWebBrowserApp, ref IID_IWebBrowser2, out WebBrowserObject);
                 iWebBrowser = (IWebBrowser2)WebBrowserObject;
             }
         }
@@ -710,7 +710,7 @@ namespace browserClient
 			MGData newMGDataEntry;
 			bool modal = false;
 			
-			System.String treadName = System.Threading.Thread.CurrentThread.Name;
+			System.String threadName = System.Threading.Thread.CurrentThread.Name;
 			long start = 0;
 			System.DateTime dt = System.DateTime.Now;
             start = (dt.Ticks - 621355968000000000L) / 10000;
@@ -767,7 +767,7 @@ namespace browserClient
 				modal = newMGDataEntry.startThread();
 			}
 			
-			if ((isServerResponse && (treadName.StartsWith(ConstInterface.MG_THREAD) || !mgDataTab.getMGData(0).isAlive())) || !modal)
+			if ((isServerResponse && (threadName.StartsWith(ConstInterface.MG_THREAD) || !mgDataTab.getMGData(0).isAlive())) || !modal)
 			{
 				newMGDataEntry.getClientCmdsTab().executeCommands(exp);
 			}
@@ -1028,8 +1028,8 @@ namespace browserClient
 	                            {
 	                                if (mgd.unloadState() == 'P')
 	                                {
-	                                    MGData mgDataParentIsMgd = mgd.getParentMGdata();
-	                                    if (mgDataParentIsMgd != null && mgDataParentIsMgd.unloadState() != 'N')
+	                                    MGData parentMgd = mgd.getParentMGdata();
+	                                    if (parentMgd != null && parentMgd.unloadState() != 'N')
 	                                    {
 	                                        return ConstInterface.PROCESS_EVENT_EXIT;
 	                                    }
@@ -1068,8 +1068,8 @@ namespace browserClient
 	                            }
 	                            else
 	                            {
-	                                MGData mgDataParentIsMgd = mgd.getParentMGdata();
-	                                if (mgDataParentIsMgd != null && mgDataParentIsMgd.unloadState() != 'N')
+	                                MGData parentMgd = mgd.getParentMGdata();
+	                                if (parentMgd != null && parentMgd.unloadState() != 'N')
 	                                    return ConstInterface.PROCESS_EVENT_EXIT;
 	                            }
 	                            // support asynchronous unload
@@ -1532,8 +1532,8 @@ namespace browserClient
                         {
                             eventsManager.setStopExecution(false);
                             loseFocusCtrl.getTask().setLevel('R');
-                            bool hasMovedInRow1 = loseFocusCtrl.getForm().moveInRow('P');
-                            if (!hasMovedInRow1)
+                            bool hasMovedToPrev = loseFocusCtrl.getForm().moveInRow('P');
+                            if (!hasMovedToPrev)
                             {
                                 hasMovedInRow = loseFocusCtrl.getForm().moveInRow('N');
                                 if (!hasMovedInRow)
@@ -1716,7 +1716,7 @@ namespace browserClient
 			
 			Task curTask = (curFocusCtrl == null) ? null : curFocusCtrl.getTask();
 			Task ctrlTask = ctrl.getTask();
-			int ln1 = ctrlTask.getForm().getCurrRow();
+			int currRow = ctrlTask.getForm().getCurrRow();
 			
 			ctrlOldValue = value_Renamed;
 			
@@ -1738,7 +1738,7 @@ namespace browserClient
 			// if the control is "repeatable", we might need to move down from the currently focussed control
 			if (ctrl.isRepeatable())
 			{
-				if ((ln != ln1) || curTask == null || (!curTask.isDescendentOf(ctrlTask)))
+				if ((ln != currRow) || curTask == null || (!curTask.isDescendentOf(ctrlTask)))
 				{
 					rte = new RunTimeEvent(ctrl, ln, this);
 					rte.setInternal(1003);
