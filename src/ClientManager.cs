@@ -712,8 +712,7 @@ namespace browserClient
 			
 			System.String threadName = System.Threading.Thread.CurrentThread.Name;
 			long start = 0;
-			System.DateTime dt = System.DateTime.Now;
-            start = (dt.Ticks - 621355968000000000L) / 10000;
+            start = (System.DateTime.Now.Ticks - 621355968000000000L) / 10000;
 			writeDevToLog("<-- Init data started -->");
             writePerfToLog("<-- Init data started -->");
 			
@@ -756,8 +755,7 @@ namespace browserClient
 			}
 
             writeDevToLog("<-- Init data finished -->");
-            System.DateTime dt1 = System.DateTime.Now;
-            writePerfToLog("<-- Init data finished --> (" + ((dt1.Ticks - 621355968000000000L)/10000 - start) + ")");
+            writePerfToLog("<-- Init data finished --> (" + ((System.DateTime.Now.Ticks - 621355968000000000L)/10000 - start) + ")");
 			xmlParser.setXMLdata(null);
 			xmlParser.setCurrIndex(0);
 			xmlParser.pop();
@@ -1125,8 +1123,7 @@ namespace browserClient
 					return ConstInterface.PROCESS_EVENT_EXIT;
 				}
 				inJsLoop = true;
-				System.String result = waitTillEOW(winNum);
-				return result;
+				return waitTillEOW(winNum);
 			} 
 			catch (System.SystemException e)
 			{
@@ -1307,11 +1304,9 @@ namespace browserClient
             long startEvent;
             long moreTime;
             long start;
-            DateTime dt1;
             start = ((System.DateTime.Now.Ticks - 621355968000000000L) / 10000);
 
-            dt1 = System.DateTime.Now;
-            startEvent = dt1.Ticks;
+            startEvent = System.DateTime.Now.Ticks;
             if (type.Equals(ConstInterface.TIMER))
             {
                 start = 0;
@@ -1517,8 +1512,7 @@ namespace browserClient
 
                 if (start > 0)
                 {
-                    DateTime dt = DateTime.Now;
-                    moreTime = (dt.Ticks - 621355968000000000L) / 10000 - start;
+                    moreTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000 - start;
                     writeGuiToLog("end processing event (" + startEvent + ")-------> " + (type == null ? "null" : type) + "; ctrlName = " + (jsed.ctrlName == null ? "null" : jsed.ctrlName) + "; val = " + (jsed.value_Renamed == null ? "null" : jsed.value_Renamed) + "(" + moreTime + ")");
                 }
 
@@ -1567,8 +1561,7 @@ namespace browserClient
             {
                 long diff;
                 String timeLabel;
-                System.DateTime dt = System.DateTime.Now;
-                diff = (dt.Ticks - 621355968000000000L) / 10000 - startTime;
+                diff = (System.DateTime.Now.Ticks - 621355968000000000L) / 10000 - startTime;
                 timeLabel = LOG_TIME_LEADING_ZEROS + diff;
                 timeLabel = timeLabel.Substring(timeLabel.Length - LOG_TIME_LEADING_ZEROS.Length);
 				logWriter.WriteLine(System.DateTime.Now.ToLongTimeString() + " " + timeLabel + ": " + msg);
@@ -2222,8 +2215,7 @@ namespace browserClient
 		private void  processNavigation(int action)
 		{
 			RunTimeEvent rte = new RunTimeEvent(getLastFocusedControl(), this);
-			int action_Renamed = action;
-			switch (action_Renamed)
+			switch (action)
 			{
 				
 				case 1: 
@@ -2275,8 +2267,7 @@ namespace browserClient
 				return ;
 			}
 			
-			int action_Renamed = action;
-			switch (action_Renamed)
+			switch (action)
 			{
 				
 				case 1: 
@@ -2301,7 +2292,7 @@ namespace browserClient
 			eventsManager.handleEvents();
 		}
 		
-		private void  processCancelExit(int iAction)
+		private void  processCancelExit(int action)
 		{
 			RunTimeEvent rte;
 			Control curCtrl = getLastFocusedControl();
@@ -2309,7 +2300,6 @@ namespace browserClient
 			rte = new RunTimeEvent(curCtrl, this);
 			Task task = rte.getTask();
 			
-			int action = iAction;
 			switch (action)
 			{
 				
@@ -2368,7 +2358,7 @@ namespace browserClient
 			mgStandAlonePrgName = val.Substring(prgStart, (prgEnd) - (prgStart));
 			Command cmd = Command.createStandAloneCmd(dummyTask.getTaskId(), mgStandAlonePrgName, this);
 			cmdTab.addCmd(cmd);
-			guiManager.openWin(dummyTask, (String)null, (String)null, (Command)null, false, true);
+			guiManager.openWin(dummyTask, null, null, null, false, true);
 		}
 		
 		private void  processResize(Control ctrl)
@@ -2575,8 +2565,7 @@ namespace browserClient
 		
 		protected internal virtual void  modalWinsStackPush(int winNum)
 		{
-			System.Object winNumOb = winNum;
-			modalWinsStack.Push(winNumOb);
+			modalWinsStack.Push(winNum);
 		}
 		
 		protected internal virtual int modalWinsStackPop()
@@ -2765,8 +2754,7 @@ namespace browserClient
         private bool inited()
         {
             String contextId = eventsManager.getContextId();
-            bool inited = inited_Renamed_Field.ContainsKey(contextId);
-            return inited;
+            return inited_Renamed_Field.ContainsKey(contextId);
         }
 
         private void setInited()
@@ -2803,7 +2791,7 @@ namespace browserClient
                     errMsgTable.LoadXml(errMsg);
                 }
                 retMsg = "";
-                node = (XmlElement)errMsgTable.GetElementById("" + msgId);
+                node = errMsgTable.GetElementById("" + msgId);
                 if (node != null)
                 {
                     retMsg = node.InnerText;
@@ -3020,9 +3008,7 @@ namespace browserClient
             bool pass = false;
 
             force = evt != null && evt.type != null && (!isDiscardable(evt.type));
-            DateTime d;
-            d = DateTime.Now;
-            long start = d.Ticks;
+            long start = DateTime.Now.Ticks;
             writeGuiToLog("accepted event (" + start + ")-------> " + (evt == null || evt.type == null ? "null" : evt.type));
 
             {
@@ -3055,8 +3041,7 @@ namespace browserClient
                             {
                                 evt.returnValue = val;
                             }
-                            bool retValue = val;
-                            return retValue;
+                            return val;
                         }
                     }
                 }
@@ -3103,9 +3088,7 @@ namespace browserClient
             
 
             long start;
-            DateTime d;
-            d = DateTime.Now;
-            start = d.Ticks;
+            start = DateTime.Now.Ticks;
             writeGuiToLog("accepted event (" + start + ")-------> TIMER. Secs = " + seconds + ". IsIdle = " + isIdleTimer);
             try
             {
