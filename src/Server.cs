@@ -960,26 +960,26 @@ namespace browserClient
 		}
 
 		/// <summary>
-		/// The current window and host are passed to GUI command 86. Then the stored proxy login
-		/// and the cookie names mgbc_state_1 to mgbc_state_3 are passed to command 87. The result
+		/// The current window and host are passed to CS_CMD_PROXY_SCREEN. Then the stored proxy login
+		/// and the cookie names mgbc_state_1 to mgbc_state_3 are passed to CS_CMD_SET_COOKIES. The result
 		/// is true unless the form was cancelled by the time these return.
 		/// </summary>
 		public bool HandleProxyAuthorization(System.String uri)
 		{
 			object [] params_Renamed = new object[]{guiManager.getCurrWnd(), uri};
-			guiManager.callCSCommand(86, params_Renamed, guiManager.getCurrWnd());
+			guiManager.callCSCommand(ConstInterface.CS_CMD_PROXY_SCREEN, params_Renamed, guiManager.getCurrWnd());
 			params_Renamed = new object[]{guiManager.getCurrWnd(), usernameProxy, passwordProxy, domainProxy, "mgbc_state_1", "mgbc_state_2", "mgbc_state_3"};
-			guiManager.callCSCommand(87, params_Renamed, guiManager.getCurrWnd());
+			guiManager.callCSCommand(ConstInterface.CS_CMD_SET_COOKIES, params_Renamed, guiManager.getCurrWnd());
 			return !isFormCanceled;
 		}
 		
 		public bool HandleServerAuthorization(System.String uri)
 		{
 			object [] params_Renamed = new object[]{guiManager.getCurrWnd(), uri};
-			guiManager.callCSCommand(88, params_Renamed, guiManager.getCurrWnd());
+			guiManager.callCSCommand(ConstInterface.CS_CMD_SERVER_SECURITY_SCREEN, params_Renamed, guiManager.getCurrWnd());
 			// createRequest reads the login back from the cookies mgbc_state_4 to mgbc_state_6.
 			params_Renamed = new object[]{guiManager.getCurrWnd(), usernameServer, passwordServer, domainServer, "mgbc_state_4", "mgbc_state_5", "mgbc_state_6"};
-			guiManager.callCSCommand(87, params_Renamed, guiManager.getCurrWnd());
+			guiManager.callCSCommand(ConstInterface.CS_CMD_SET_COOKIES, params_Renamed, guiManager.getCurrWnd());
 			return !isFormCanceled;
 		}
 		
