@@ -177,15 +177,15 @@ namespace browserClient
 			Task task;
 			
 			int saveCurrWnd;
-			int cursorMode;
+			int currWnd;
 			
-			int maxRetries = 0;
+			int attempts = 0;
 			
-			cursorMode = guiManager.getCurrWnd();
+			currWnd = guiManager.getCurrWnd();
 			guiManager.dipslayImmidiate();
 
-			guiManager.setCursorNow(true, cursorMode);
-			saveCurrWnd = cursorMode;
+			guiManager.setCursorNow(true, currWnd);
+			saveCurrWnd = currWnd;
 			try 
 			{
 			if (ackOnly)
@@ -195,8 +195,8 @@ namespace browserClient
 				
 			do 
 			{
-				maxRetries++;
-				clientManager.writeQcToLog("\nMESSAGE TO SERVER (Attempt #" + maxRetries + "): (size = " + (xml == null ? 0 : xml.Length) + ")\n" + xml);
+				attempts++;
+				clientManager.writeQcToLog("\nMESSAGE TO SERVER (Attempt #" + attempts + "): (size = " + (xml == null ? 0 : xml.Length) + ")\n" + xml);
 				reply = sendMsgToSrvr(xml, 0);
 				if (!reply.Equals("<!--REQ_NOT_RECIEVED-->"))
 				{
@@ -204,7 +204,7 @@ namespace browserClient
 					break;
 				}
 			}
-			while (maxRetries < 3);
+			while (attempts < 3);
 			
 			clientManager.writeQcToLog("\nREPLY FROM SERVER: (size = " + reply.Length + ")\n" + reply);
 			if (reply != null)
@@ -231,7 +231,7 @@ namespace browserClient
 			finally 
 			{
 				guiManager.setCurrWnd(saveCurrWnd);
-				guiManager.setCursorNow(false, cursorMode);
+				guiManager.setCursorNow(false, currWnd);
 			}
 		}
 		
@@ -261,10 +261,10 @@ namespace browserClient
 			//End of variable definition
 			
 			ConnectionManager connectionManager = null;
-			System.Threading.Thread tt = null;
+			System.Threading.Thread connectionThread = null;
 			bool async = false;
 			
-			int ttMgr = 0;
+			int recoveryMillis = 0;
 			bool retry;
 			int retryTime = 0;
 			
@@ -277,17 +277,17 @@ namespace browserClient
 				}
 				
 				ProxiesMgr pm = ProxiesMgr.getInstance(clientManager);
-				// ttMgr is always 0 here, so whenever more than one proxy is known the recovery
+				// recoveryMillis is always 0 here, so whenever more than one proxy is known the recovery
 				// time is forced to 30 seconds. This selects the threaded path.
-				if (pm.count() > 1 && ttMgr == 0)
+				if (pm.count() > 1 && recoveryMillis == 0)
 				{
 					clientManager.getEnvironment().setBCRecoveryTime(30);
 				}
 
 				// For example, 30 seconds becomes a Join timeout of 30000 ms.
-				ttMgr = clientManager.getEnvironment().getBCRecoveryTime() * 1000; //in miliseconds, not seconds.
+				recoveryMillis = clientManager.getEnvironment().getBCRecoveryTime() * 1000; //in miliseconds, not seconds.
 				
-				if (ttMgr > 0)
+				if (recoveryMillis > 0)
 				{
 					if (reqId == 0)
 					{
@@ -326,7 +326,7 @@ namespace browserClient
 						initTime = (DateTime.Now.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 						// This is the blocking path. With Timeout set to -1 it waits for the
 						// server as long as it takes.
-						if (ttMgr == 0)
+						if (recoveryMillis == 0)
 						{
 							byte[] message_bytes = System.Text.Encoding.UTF8.GetBytes(suffix);
 							request.ContentLength = message_bytes.Length;
@@ -342,17 +342,17 @@ namespace browserClient
 						else
 						{
 							connectionManager = new ConnectionManager(clientManager, request, suffix);
-							tt = new System.Threading.Thread(connectionManager.Run);
-							tt.Start();
+							connectionThread = new System.Threading.Thread(connectionManager.Run);
+							connectionThread.Start();
 							
-							// Each Join waits up to ttMgr ms. If the worker is still running or
+							// Each Join waits up to recoveryMillis ms. If the worker is still running or
 							// has failed, the server is asked about the request by its id instead
 							// of waiting blindly.
-							while (tt.IsAlive)
+							while (connectionThread.IsAlive)
 							{
 								res = null;
-								tt.Join(ttMgr);
-								if (tt.IsAlive || connectionManager.exception != null)
+								connectionThread.Join(recoveryMillis);
+								if (connectionThread.IsAlive || connectionManager.exception != null)
 								{
 									if (connectionManager.exception != null)
 									{
@@ -420,7 +420,7 @@ namespace browserClient
 									// worker is still alive.
 									if (!res.Equals("<!--REQ_IN_PROCESS-->"))
 									{
-										tt.Abort();
+										connectionThread.Abort();
 										break;
 									}
 								}
@@ -533,8 +533,8 @@ namespace browserClient
 					if (bis != null) bis.Close();
 					if (reader != null) reader.Close();
 					if (poster != null) poster.Close();
-					if (tt != null && tt.IsAlive)
-						tt.Abort();
+					if (connectionThread != null && connectionThread.IsAlive)
+						connectionThread.Abort();
 				}
 				catch (Exception t)
 				{ }
@@ -694,7 +694,7 @@ namespace browserClient
 		protected internal virtual void  sendMonitorOnly()
 		{
 			String res;
-			int maxRetries = 0;
+			int attempts = 0;
 
 			MGDataTable mgdat = clientManager.getMgDataTab();// when abort, should not call the server
 			// Nothing is sent while the main MGData is missing or aborting.
@@ -722,9 +722,9 @@ namespace browserClient
 				
 				// The same retry rule as callAppServer applies: up to three sends, and only the
 				// not-received marker causes another attempt.
-				while (maxRetries < 3)
+				while (attempts < 3)
 				{
-					maxRetries++;
+					attempts++;
 					res = sendMsgToSrvr(buffer.ToString(), 0);
 					if (!res.Equals("<!--REQ_NOT_RECIEVED-->"))
 					{
