@@ -141,7 +141,7 @@ namespace browserClient
 			String portSufix = (port == - 1)?"":":" + port;
 			if (u != null && u.Host.Length > 0)
 			{
-				if (httpReq.Substring(0, (4) - (0)).ToUpper().Equals("http".ToUpper()))
+				if (httpReq.Substring(0, 4).ToUpper().Equals("http".ToUpper()))
 					url = httpReq;
 				else
 				{
@@ -599,10 +599,8 @@ namespace browserClient
 		/// </summary>
 		public long generateReqId()
 		{
-			long hashVal = 0;
-			sbyte[] x = SupportClass.ToSByteArray(System.Guid.NewGuid().ToByteArray());
-			hashVal = NUM_TYPE.hash_str_new(x, clientManager);
-			return hashVal;
+			sbyte[] guidBytes = SupportClass.ToSByteArray(System.Guid.NewGuid().ToByteArray());
+			return NUM_TYPE.hash_str_new(guidBytes, clientManager);
 		}
 		
 		protected internal string pingSrvr(ConnectionManager connectionManager, long reqId)
@@ -664,7 +662,7 @@ namespace browserClient
 			// The text up to the end of the opening MG tag and the text from the last tag opening
 			// are kept as they are. Only the part between them is unscrambled and then rejoined.
 			int endPos = in_Renamed.IndexOf(ConstInterface.MG_TAG_OPEN) + ConstInterface.MG_TAG_OPEN.Length;
-			acc_tag = in_Renamed.Substring(0, (endPos - (0)));
+			acc_tag = in_Renamed.Substring(0, endPos);
 			int startIndex = in_Renamed.LastIndexOf(ConstInterface.TAG_OPEN);
 			tail = in_Renamed.Substring(startIndex);
 			scrambled = clientManager.getXMLParser().unScramble(in_Renamed, endPos, startIndex - 1);
@@ -806,8 +804,7 @@ namespace browserClient
 			}
 
 			// ToArray with the string type yields a String[] instead of object[].
-			String[] tempArray = (String[]) cookiesList.ToArray(bufCookie.GetType());
-			return tempArray;
+			return (String[]) cookiesList.ToArray(bufCookie.GetType());
 		}
 
 		private System.Net.HttpWebRequest createRequest(System.String url)
