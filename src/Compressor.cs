@@ -131,11 +131,11 @@ namespace browserClient {
 			endOff++;
 			
 			
-			SYNCHRONIZ();
+			reset_text_ptr();
 			init_ring_buffer();
 			r = N - F;
 			flags = 0;
-			char [] cTmp;
+			char [] grown;
 			while (true) {
 				// Loading a flag char sets the high byte to ones; after eight shifts bit 8 is zero
 				// again, so a new flag char is read every eight items.
@@ -145,7 +145,7 @@ namespace browserClient {
 					c = in_Renamed[begOff++];
 					flags = c | 0xff00; /* uses higher byte cleverly */
 				} /* to count eight */
-				if (((int)flags & 1) != 0) {
+				if ((flags & 1) != 0) {
 					if (begOff >= endOff)
 						break;
 					c = in_Renamed[begOff++];
@@ -153,9 +153,9 @@ namespace browserClient {
 					// The array length stays a multiple of source_ptr, so this grows it whenever
 					// one free slot is left, before any later write.
 					if ((out_ptr + 1) % source_ptr == 0) {
-						cTmp = new char[out_Renamed.Length + source_ptr];
-						Array.Copy(out_Renamed, 0, cTmp, 0, out_Renamed.Length);
-						out_Renamed = cTmp;
+						grown = new char[out_Renamed.Length + source_ptr];
+						Array.Copy(out_Renamed, 0, grown, 0, out_Renamed.Length);
+						out_Renamed = grown;
 					}
 					text_buffer_[text_ptr_ + r++] = c;
 					r &= (N - 1);
@@ -167,16 +167,16 @@ namespace browserClient {
 					i |= ((j & 0xF0) << 4);
 					i &= (N - 1);
 					// Stored 7 gives j = 9; the while loop runs for j 9..0, copying 10 chars.
-					j = ((int)j & 0x0F) + THRESHOLD;
+					j = (j & 0x0F) + THRESHOLD;
 					while (j-- >= 0) {
 						c = text_buffer_[text_ptr_ + i++];
 						i &= (N - 1);
 						out_Renamed[out_ptr++] = c;
 						
 						if ((out_ptr + 1) % source_ptr == 0) {
-							char[] cTmp2 = new char[out_Renamed.Length + source_ptr];
-							Array.Copy(out_Renamed, 0, cTmp2, 0, out_Renamed.Length);
-							out_Renamed = cTmp2;
+							grown = new char[out_Renamed.Length + source_ptr];
+							Array.Copy(out_Renamed, 0, grown, 0, out_Renamed.Length);
+							out_Renamed = grown;
 						}
 						text_buffer_[text_ptr_ + r++] = c;
 						r &= (N - 1);
@@ -187,7 +187,7 @@ namespace browserClient {
 			Array.Copy(out_Renamed, 0, decomp, 0, out_ptr);
 			return decomp;
 		}
-		private void SYNCHRONIZ() {
+		private void reset_text_ptr() {
 			text_ptr_ = 0;
 		}
 
@@ -254,7 +254,7 @@ namespace browserClient {
 					match_position_ = p;
 					// A full F-char match ends the search, and the new position then replaces the
 					// old node p.
-					if ((match_length_ = (int)i) >= F) break;
+					if ((match_length_ = i) >= F) break;
 				}
 			}
 			dad_[r] = dad_[p];
