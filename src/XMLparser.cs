@@ -175,8 +175,8 @@ namespace browserClient
 		private static string convertEmptyAttrs (string str)
 		{
 			int indexOfEmptyAttr = 0;
-			string smth = "\"\"";
-			while ((indexOfEmptyAttr = str.IndexOf (smth, indexOfEmptyAttr)) != -1)
+			string emptyAttr = "\"\"";
+			while ((indexOfEmptyAttr = str.IndexOf (emptyAttr, indexOfEmptyAttr)) != -1)
 		    		str = str.Substring (0, indexOfEmptyAttr + 1) + " " + str.Substring (indexOfEmptyAttr + 1);
 			return str;
 		}
@@ -274,7 +274,7 @@ namespace browserClient
 			// indexOf nulls out patterns that no longer occur, so it works on a copy; the field
 			// arrays from and fromRem are reused on every call and would otherwise lose entries.
 			string[] fromValues = new string[from.Length];
-			from.CopyTo((Array)fromValues, 0);
+			from.CopyTo(fromValues, 0);
 			if ((loffset = indexOf(str, fromValues, beginIndex)) == -1)
 				return str;
 
