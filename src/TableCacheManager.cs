@@ -41,20 +41,20 @@ namespace browserClient {
         protected internal Boolean insertTable(TableCache table) {
             Boolean returnValue = false;
             if (!tableExists(table.getTableUniqueId())) {
-                this.tables.Add(table.getTableUniqueId(), (TableCache)table);
+                this.tables.Add(table.getTableUniqueId(), table);
                 returnValue = true;
             }
             return returnValue;
         }
 
         protected internal void loadTable(string tableUId) {
-            int _mGoalId;
-            int _mGoalParentId = 0;
+            int mgdId;
+            int parentMgdId = 0;
             if (this.tableExists(tableUId)) {
                 TableCache tc = (TableCache)this.tables[tableUId];
-                _mGoalId = this.clientManager.getCurrMGData().getId();
-                if (this.clientManager.getCurrMGData().getParentMGdata() != null) _mGoalParentId = this.clientManager.getCurrMGData().getParentMGdata().getId();
-                string[] ret = this.clientManager.getGUIManager().getXMLIslandData(_mGoalId, _mGoalParentId, tableUId, false);
+                mgdId = this.clientManager.getCurrMGData().getId();
+                if (this.clientManager.getCurrMGData().getParentMGdata() != null) parentMgdId = this.clientManager.getCurrMGData().getParentMGdata().getId();
+                string[] ret = this.clientManager.getGUIManager().getXMLIslandData(mgdId, parentMgdId, tableUId, false);
                 this.clientManager.getXMLParser().loadTableCacheData(ret[1]);
                 tc.fillData();
                 //eliminate other caches from here.
