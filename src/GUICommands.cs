@@ -113,7 +113,7 @@ namespace browserClient
 							
 						// This id selects or deselects a row through selectRow, using the boolean
 						// in args[1].
-						case GUIManager.CHANGETEXTCOLORENABLE:
+						case GUIManager.SELECT_ROW:
 							ctrlId = (int)args[0];
 							bool select = (bool)args[1];
 							executer.selectRow(ctrlId, select);		
@@ -225,11 +225,11 @@ namespace browserClient
 							executer.setMaxLength(ctrlId, maxLength);
 							break;
 						
-						case GUIManager.CLIPBOARDWRITE:
+						case GUIManager.CLIPBOARD:
 							// When the first argument equals 339, args[1] is written to the
 							// clipboard; any other value reads the clipboard instead. Either way,
 							// the outcome becomes the batch result.
-							if ((int)args[0] == 339)
+							if ((int)args[0] == ConstInterface.C_CMD_CLIPBOARD_WRITE)
 							{
 								txt = (String)args[1];
 								result = executer.clipboardWrite(txt);

@@ -7,7 +7,7 @@ namespace browserClient
 	internal class GUIManager
 	{	
 		// Screen command ids as GUICommands.execCs dispatches them, on the ConstInterface.CS_CMD numbering
-		internal const int CHANGETEXTCOLORENABLE = ConstInterface.CS_CMD_SELECT_ROW;
+		internal const int SELECT_ROW = ConstInterface.CS_CMD_SELECT_ROW;
 		internal const int FOCUS = ConstInterface.CS_CMD_FOCUS;
 		internal const int SELECT = ConstInterface.CS_CMD_SELECT;
 		internal const int UNSELECT = ConstInterface.CS_CMD_UN_SELECT;
@@ -90,7 +90,7 @@ namespace browserClient
 		internal const int CHANGE_KEYPRESSED = ConstInterface.CS_CMD_CHANGE_KEY_PRESSED;
 		internal const int REPLACE_WIN_URL = ConstInterface.CS_CMD_REPLACE_WIN_URL;
 		internal const int GET_COOKIES = ConstInterface.CS_CMD_GET_COOKIES;
-		internal const int CLIPBOARDWRITE = ConstInterface.CS_CMD_CLIPBOARD;
+		internal const int CLIPBOARD = ConstInterface.CS_CMD_CLIPBOARD;
 		internal const int SET_PROXY_FORM_PAGE = ConstInterface.CS_CMD_PROXY_SCREEN;
 		internal const int SET_COOKIES = ConstInterface.CS_CMD_SET_COOKIES;
 		internal const int OPEN_SERVER_FORM_PAGE = ConstInterface.CS_CMD_SERVER_SECURITY_SCREEN;
