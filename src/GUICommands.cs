@@ -79,7 +79,7 @@ namespace browserClient
 		 */
 		protected internal Object execCs (DOMWndData executer){			
 			// Declared once because C# switch sections share one scope. ctrlId, value, visValue,
-			// name, target and other locals are reused across cases.
+			// url, winNum and other locals are reused across cases.
 			Int32 ctrlId;
 			// Holds the value of the last query command in the batch. Each query overwrites it,
 			// and commands that return nothing leave it as it was. Example: GETCTRLIDS, then
@@ -111,12 +111,12 @@ namespace browserClient
 					// whole batch in the catch below.
 					switch (cmdId) {
 							
-						// This id selects or deselects a row through selectRow, using the boolean
-						// in args[1].
+						// This id passes the boolean in args[1] to selectRow as its forceSameRow
+						// flag.
 						case GUIManager.SELECT_ROW:
 							ctrlId = (int)args[0];
-							bool select = (bool)args[1];
-							executer.selectRow(ctrlId, select);		
+							bool forceSameRow = (bool)args[1];
+							executer.selectRow(ctrlId, forceSameRow);		
 							break;
 						
 						case GUIManager.FOCUS:
@@ -184,14 +184,14 @@ namespace browserClient
 							executer.setBoolAttr(ctrlId, attr, val);
 							break;
 						
-						// args[3] is a second control id passed along with the attribute type and
-						// value.
+						// args[3] is the value that setPositionAttr gives the attribute named in
+						// args[2].
 						case GUIManager.SETPOSITIONATTR:
 							ctrlId = (int)args[0];
-							String attrType = (String)args[1];
-							String attrVal = (String)args[2];
-							int referenceCtrlId = (int)args[3];
-							executer.setPositionAttr(ctrlId, attrType, attrVal, referenceCtrlId);
+							String posType = (String)args[1];
+							String posLocation = (String)args[2];
+							int posVal = (int)args[3];
+							executer.setPositionAttr(ctrlId, posType, posLocation, posVal);
 							break;
 						
 						case GUIManager.SETTOOLTIP:
@@ -201,9 +201,9 @@ namespace browserClient
 							break;
 
 						case GUIManager.SETIFRAMETOOLTIP:
-							String functionName = (String)args[0];
+							String frameName = (String)args[0];
 							String tooltip = (String)args[1];
-							executer.setIframeToolTip(functionName, tooltip);
+							executer.setIframeToolTip(frameName, tooltip);
 							break;
 						
 						case GUIManager.SETSIMPLESTRING:
@@ -215,8 +215,8 @@ namespace browserClient
 
 						case GUIManager.SET_SELECTION_ROW:
 							ctrlId = (int)args[0];    
-							int rowIdx = (int)args[1];
-							executer.setSelectionRow(ctrlId, rowIdx);						
+							int size = (int)args[1];
+							executer.setSelectionRow(ctrlId, size);						
 							break;
 									
 						case GUIManager.SETMAXLENGTH:
@@ -250,10 +250,10 @@ namespace browserClient
 							break;
 						
 						case GUIManager.WIN_LOCATION:
-							int top = (int)args[0];
-							int left = (int)args[1];
-							int height = (int)args[2];
-							executer.winLocationFunctions(top, left, height);
+							int funcId = (int)args[0];
+							int x = (int)args[1];
+							int y = (int)args[2];
+							executer.winLocationFunctions(funcId, x, y);
 							break;
 						
 						case GUIManager.SETDOCWALLPAPER:
@@ -270,9 +270,9 @@ namespace browserClient
 						
 						case GUIManager.SET_DEFUALT_STYLE:
 							ctrlId = (int)args[0];    
-							String styleName = (String)args[1];
-							bool isStyle = (bool)args[2];
-							executer.setDeafultStyle(ctrlId, styleName, isStyle);
+							String cssText = (String)args[1];
+							bool isIframe = (bool)args[2];
+							executer.setDeafultStyle(ctrlId, cssText, isIframe);
 							break;
 						
 						case GUIManager.SETCSSCLASS:
@@ -282,22 +282,22 @@ namespace browserClient
 							break;
 						
 						// labels and values are string arrays passed as they stand. args[3] is
-						// forwarded as the delClidren flag.
+						// forwarded as the optimize flag.
 						case GUIManager.SET_SELECT_OPTIONS:
 							ctrlId = (int)args[0];
 							String[] labels = (String[])args[1];
 							String[] values = (String[])args[2];
-							bool delClidren = (bool)args[3];
-							executer.setOptionsToSelectCtrl(ctrlId, labels, values, delClidren);
+							bool optimize = (bool)args[3];
+							executer.setOptionsToSelectCtrl(ctrlId, labels, values, optimize);
 							break;
 						
-						// args[2] must be a boxed bool. It is passed to setCtrlValue as fromArr
+						// args[2] must be a boxed bool. It is passed to setCtrlValue as saveOld
 						// next to the value string.
 						case GUIManager.SETVALUE:
 							ctrlId = (int)args[0];    
 							String value = (String)args[1];
-							bool fromArr = (bool)args[2];
-							executer.setCtrlValue(ctrlId, value, fromArr);
+							bool saveOld = (bool)args[2];
+							executer.setCtrlValue(ctrlId, value, saveOld);
 							break;
 						
 						case GUIManager.SET_CTRL_INNER_HTML:
@@ -362,21 +362,21 @@ namespace browserClient
 							break;
 						
 						case GUIManager.GET_MAGIC_TABLE_IDS:							
-							String tableName = (String)args[0];
-							String regColName = (String)args[1];
-							int count = (int)args[2];							
-							result = executer.getMagicTableIDs(tableName, regColName, count);							
+							String ctrlNameList = (String)args[0];
+							String tableNameList = (String)args[1];
+							int winNum = (int)args[2];							
+							result = executer.getMagicTableIDs(ctrlNameList, tableNameList, winNum);							
 							break;
 						
 						case GUIManager.OPEN_URL_HELP:
-							String overlyURL = (String)args[0];
-							executer.displayUrlHelp(overlyURL);
+							String url = (String)args[0];
+							executer.displayUrlHelp(url);
 							break;
 						
 						// Whatever the confirm box returns replaces any earlier result.
 						case GUIManager.DISPLAY_CONFIRM_BOX:
-							String str1 = (String)args[0];							
-							result = executer.displyConfirmBox(str1);
+							msg = (String)args[0];							
+							result = executer.displyConfirmBox(msg);
 							break;
 						
 						case GUIManager.GET_XML:
@@ -389,8 +389,8 @@ namespace browserClient
 							break;
 						
 						case GUIManager.SET_MIN_MAX_WIN:
-							int max = (int)args[0];
-							executer.setMinMaxWin(max);
+							int state = (int)args[0];
+							executer.setMinMaxWin(state);
 							break;
 						
 						case GUIManager.GET_WIN_PROP:
@@ -437,8 +437,8 @@ namespace browserClient
 							break;
 						
 						case GUIManager.GET_FORM_SIZE:
-							int defaultIdx = (int)args[0]; 
-							result = executer.getFormSize(defaultIdx);
+							int propId = (int)args[0]; 
+							result = executer.getFormSize(propId);
 							break;
 						
 						case GUIManager.IS_PARKABLE:
@@ -449,108 +449,108 @@ namespace browserClient
 						// OPEN_WIN reads thirteen arguments by fixed position, so the sender must
 						// keep this exact order.
 						case GUIManager.OPEN_WIN:
-							int ctrlIdForm = (int)args[0];
-							int flags = (int)args[1];
-							String formName = (String)args[2];
-							String winTitle = (String)args[3];
-							String newWin = (String)args[4];
-							String htmlString = (String)args[5];
-                            String cookie = (String)args[6];
-							int windowIdx = (int)args[7];
-							String openOptionsString = (String)args[8];
-							bool expand = (bool)args[9];    
-							bool win = (bool)args[10];
+							int openerNum = (int)args[0];
+							int mgdNum = (int)args[1];
+							String frame = (String)args[2];
+							String winName = (String)args[3];
+							String serverUrl = (String)args[4];
+							String app = (String)args[5];
+                            String contextId = (String)args[6];
+							int sessionCount = (int)args[7];
+							String xmlData = (String)args[8];
+							bool standAlone = (bool)args[9];    
+							bool byBatch = (bool)args[10];
                             // args[11] must be a boxed Int64. A boxed int would fail the unbox
                             // even though the value fits.
-                            Int64 windowStructureId = (Int64)args[11];
-							int windId = (int)args[12];
+                            Int64 reqId = (Int64)args[11];
+							int recoveryTime = (int)args[12];
 							
 
-							executer.openWin(ctrlIdForm,flags,formName,winTitle,newWin,htmlString,cookie,windowIdx,openOptionsString,expand,win,windowStructureId,windId);
+							executer.openWin(openerNum,mgdNum,frame,winName,serverUrl,app,contextId,sessionCount,xmlData,standAlone,byBatch,reqId,recoveryTime);
 							break;
 						case GUIManager.SET_PROXY_FORM_PAGE:
 							// Only args[1] is read here, and args[0] is ignored.
-							string pageContents = (string)args[1];
-							executer.openProxyForm(pageContents);
+							string uri = (string)args[1];
+							executer.openProxyForm(uri);
 							break;
 						case GUIManager.OPEN_SERVER_FORM_PAGE:
                             // As with the proxy page, only args[1] is read.
-                            string page = (string)args[1];
-							executer.openServerForm(page);
+                            uri = (string)args[1];
+							executer.openServerForm(uri);
 						break;
 						// The load-complete checks return their answer as the batch result. The
 						// island variant takes the island name first, which shifts the other five
 						// arguments by one.
 						case GUIManager.IS_LOAD_COMPLETE:
-							ctrlIdx = (int)args[0];
-							bool formClose = (bool)args[1];    
-							int formIndex = (int)args[2];
-							String name = (String)args[3];
-							bool win2 = (bool)args[4];
-							result = executer.isLoadComplete(ctrlIdx, formClose, formIndex, name, win2);
+							int newWndNum = (int)args[0];
+							bool confirmWait = (bool)args[1];    
+							int openerWndNum = (int)args[2];
+							String confirmMsg = (String)args[3];
+							standAlone = (bool)args[4];
+							result = executer.isLoadComplete(newWndNum, confirmWait, openerWndNum, confirmMsg, standAlone);
 							break;
 						
 						case GUIManager.INIT_NEW_WINDOW:
-							bool inIframe = (bool)args[0];
-							int formIdx = (int)args[1];    
-							int ctrlIdxByte = (int) args[2];
-							result = executer.initNewWindow(inIframe, formIdx, ctrlIdxByte);
+							bool isModal = (bool)args[0];
+							newWndNum = (int)args[1];    
+							openerWndNum = (int) args[2];
+							result = executer.initNewWindow(isModal, newWndNum, openerWndNum);
 							break;
 						
 						case GUIManager.IS_ISLAND_LOAD_COMPLETE:
-							String islandName = (String)args[0];       
-							ctrlIdx = (int)args[1];
-							bool formClose1 = (bool)args[2];    
-							int formIndex1 = (int)args[3];
-							String name1 = (String)args[4];
-							bool win3 = (bool)args[5];  
-							result = executer.isIslandLoadComplete(islandName, ctrlIdx, formClose1, formIndex1, name1, win3);
+							String islandId = (String)args[0];       
+							newWndNum = (int)args[1];
+							confirmWait = (bool)args[2];    
+							openerWndNum = (int)args[3];
+							confirmMsg = (String)args[4];
+							bool getTagList = (bool)args[5];  
+							result = executer.isIslandLoadComplete(islandId, newWndNum, confirmWait, openerWndNum, confirmMsg, getTagList);
 							break;
 						case GUIManager.ALL_ISLAND_LOAD_COMPLETE:
-							int ctrlIdxFormClose = (int)args[0];
-							bool win4 = (bool)args[1];    
-							int formCloseWinIdx = (int)args[2];
-							String name2 = (String)args[3];
-							result = executer.allIslandsLoadComplete(ctrlIdxFormClose, win4, formCloseWinIdx, name2);
+							newWndNum = (int)args[0];
+							confirmWait = (bool)args[1];    
+							openerWndNum = (int)args[2];
+							confirmMsg = (String)args[3];
+							result = executer.allIslandsLoadComplete(newWndNum, confirmWait, openerWndNum, confirmMsg);
 							break;
 						case GUIManager.SET_NUMBER_TO_CONTROL:
 							// Expects an int array in args[0] and a boxed char in args[1]; both
 							// are passed through unchanged.
-							int[] sett = (int[])args[0];
-							char chr = (char)args[1];
-							bool set = (bool)args[2];
-							executer.setNumberToControl(sett, chr, set);
+							int[] ctrlIds = (int[])args[0];
+							char ctrlType = (char)args[1];
+							bool addResizeHandler = (bool)args[2];
+							executer.setNumberToControl(ctrlIds, ctrlType, addResizeHandler);
 							break;
 						case GUIManager.OPEN_NEW_BROWSER_WINDOW:
-							String newUrl = (String)args[0];
-							String htmlStr = (String)args[1];
-							executer.openNewBrowserWindow(newUrl, htmlStr);
+							html = (String)args[0];
+							frame = (String)args[1];
+							executer.openNewBrowserWindow(html, frame);
 						break;
 						case GUIManager.GET_PATH_TO_FRAME:
 							String pathFrameName = (String)args[0];
 							result = executer.getPathToFrame(pathFrameName);
 							break;
 						case GUIManager.OPEN_NEW_BROWSER_WINDOW_FROM_URL:
-                            String newBrowserurl = (String)args[0];
-                            String CreateIn = (String)args[1];
-							int compLevel = (int)args[2];
-							executer.openNewBrowserWindowURL(newBrowserurl, CreateIn, compLevel);
+                            url = (String)args[0];
+                            frameName = (String)args[1];
+							winNum = (int)args[2];
+							executer.openNewBrowserWindowURL(url, frameName, winNum);
 						break;
 						case GUIManager.OPEN_NEW_BROWSER_WINDOW_FROM_URL_CTRL:							
 							ctrlId = (int)args[0];
-							int frame = (int)args[1];
-							executer.openNewBrowserWindowURLctrl(ctrlId, frame);
+							winNum = (int)args[1];
+							executer.openNewBrowserWindowURLctrl(ctrlId, winNum);
 						break;
 						case GUIManager.FRAME_EXISTS:
-							String frameName = (String)args[0];
+							frameName = (String)args[0];
 							result = executer.frameExists(frameName);
 							break;
 						case GUIManager.OBTAIN_FOCUS:
 							// args[1] is read before args[0]; the order of the two reads changes
 							// nothing.
-							formClose = (bool)args[1];
-							ctrlIdx = (int)args[0];
-							result = executer.obtainFocus(ctrlIdx, formClose);
+							bool preventFocus = (bool)args[1];
+							newWndNum = (int)args[0];
+							result = executer.obtainFocus(newWndNum, preventFocus);
 							break;
 						case GUIManager.GET_WIN_DATA_XML:
 							int fromWindowIdx = (int)args[0];
@@ -565,85 +565,84 @@ namespace browserClient
 							executer.setCursorNow(winIndex, strCursor);
 							break;
 						case GUIManager.RUN_MAGIC_TIMER:
-							int windowIndex = (int)args[0];
-							bool enabled = (bool) args[1];
-							int time = (int)args[2];
-							executer.runMagicTimer(windowIndex, enabled, time);
+							int seconds = (int)args[0];
+							bool isIdleTimer = (bool) args[1];
+							winNum = (int)args[2];
+							executer.runMagicTimer(seconds, isIdleTimer, winNum);
 							break;
 						case GUIManager.ABORT_URL:
-							String URL = (string) args[0];
-							int compressionLvl = (int) args[1];
-							bool subUrl = (bool)args[2];
-							// target and htmlString below reuse locals declared in earlier cases,
+							url = (string) args[0];
+							winNum = (int) args[1];
+							bool nonReversibleExit = (bool)args[2];
+							// url, winNum and frameName here reuse locals declared in earlier cases,
 							// so their earlier values are simply overwritten.
-							target = (string)args[3];							
-							bool open = (bool)args[4];
-							executer.abortURL(URL, compressionLvl, subUrl, target,open);
+							frameName = (string)args[3];							
+							bool evtSrcHyperText = (bool)args[4];
+							executer.abortURL(url, winNum, nonReversibleExit, frameName,evtSrcHyperText);
 							break;
 						case GUIManager.ABORT_HTML:
-							htmlString = (string) args[0];
-							compressionLvl = (int) args[1];		
-							string referer = (string) args[2];		
-							executer.abortHTML(htmlString, compressionLvl, referer);
+							html = (string) args[0];
+							winNum = (int) args[1];		
+							frameName = (string) args[2];		
+							executer.abortHTML(html, winNum, frameName);
 							break;
 						case GUIManager.ABORT_CLOSE:
-							windowIdx = (int) args[0];							
-							result = executer.abortClose(windowIdx);
+							winNum = (int) args[0];							
+							result = executer.abortClose(winNum);
 							break;
 						case GUIManager.GET_FRAME_NAME:
-						   int windowIndex2 = (int) args[0];
-						   result = executer.getFrameName(windowIndex2);
+						   winNum = (int) args[0];
+						   result = executer.getFrameName(winNum);
 						   break;
 						case GUIManager.GET_BODY_DIRECTION:
 							result = executer.getBodyDirection();
 							break;
 						case GUIManager.MARK_TEXT:
-							windowIndex = (int) args[0];
+							ctrlId = (int) args[0];
 							int offset = (int) args[1];
 							int length = (int) args[2];
-							executer.markText(windowIndex, offset, length);
+							executer.markText(ctrlId, offset, length);
 							break;
-						// args[0] is the window index and args[1] the mark string, which reach
-						// markedTextSet in the order index, mark, options.
+						// args[0] is the control id and args[1] the mark string, which reach
+						// markedTextSet in the order id, mark, maximum length.
 						case GUIManager.MARKED_TEXT_SET:
 							String mark = (String) args[1];
-							windowIdx = (int) args[0];
-							int options = (int) args[2];
-							result = executer.markedTextSet(windowIdx, mark, options);
+							ctrlId = (int) args[0];
+							maxLength = (int) args[2];
+							result = executer.markedTextSet(ctrlId, mark, maxLength);
 							break;
 						case GUIManager.MARKED_TEXT_GET:
-							windowIndex2 = (int) args[0];
-							result = executer.markedTextGet(windowIndex2);
+							ctrlId = (int) args[0];
+							result = executer.markedTextGet(ctrlId);
 							break;
 						case GUIManager.CARET_POS_GET:
-							windowIndex2 = (int) args[0];
-							result = executer.caretPosGet(windowIndex2);
+							ctrlId = (int) args[0];
+							result = executer.caretPosGet(ctrlId);
 							break;
 						case GUIManager.CHANGE_KEYPRESSED:
-							windowIndex2 = (int) args[0];
+							ctrlId = (int) args[0];
 							string key = (string) args[1];
-							result = executer.changeKeyPressed(windowIndex2, key);
+							result = executer.changeKeyPressed(ctrlId, key);
 							break;
 						case GUIManager.REPLACE_WIN_URL:
-							windowIdx = (int) args[0];
-							string url = (string) args[1];
-							executer.replaceWinUrl(windowIdx, url);
+							winNum = (int) args[0];
+							url = (string) args[1];
+							executer.replaceWinUrl(winNum, url);
 							break;
 						case GUIManager.GET_COOKIES:
 							result = executer.getCookies();
 							break;
 						case GUIManager.SET_COOKIES:
-							// name and value reuse locals declared in earlier cases. args[0] is
-							// not read, and the strings in positions 1 to 6 go to setCookies in
-							// that order.
-							name = (string) args[1];
-							value = (string) args[2];
-							string da = (string) args[3];
-							string path = (string) args[4];
-							string re = (string) args[5];
-							string s = (string) args[6];
+							// args[0] is not read, and the strings in positions 1 to 6 go to
+							// setCookies in that order.
+							string username = (string) args[1];
+							string password = (string) args[2];
+							string domain = (string) args[3];
+							string usernameCookie = (string) args[4];
+							string passwordCookie = (string) args[5];
+							string domainCookie = (string) args[6];
 							
-							executer.setCookies(name, value, da, path, re, s);
+							executer.setCookies(username, password, domain, usernameCookie, passwordCookie, domainCookie);
 							break;
 						
 						
