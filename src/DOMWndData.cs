@@ -142,7 +142,7 @@ namespace browserClient
 						init = true;
 					}
 				}
-				catch (Exception e1)
+				catch (Exception e)
 				{
 					init = true;
 				}
@@ -340,10 +340,10 @@ namespace browserClient
                             {
                                 try
                                 {
-                                    int tmpInt = -1;
-                                    tmpInt = SizeToNum(borderWidth);
-                                    if (tmpInt != -1)
-                                        pad = tmpInt;
+                                    int borderSize = -1;
+                                    borderSize = SizeToNum(borderWidth);
+                                    if (borderSize != -1)
+                                        pad = borderSize;
                                 }
                                 catch (FormatException fe)
                                 {
@@ -410,8 +410,8 @@ namespace browserClient
                     {
                         if (directionTbl == -1)
                         {
-                            int dirTmp = getDirectionValue(current);
-                            directionTbl = (dirTmp != -1)? dirTmp : direction;
+                            int dirValue = getDirectionValue(current);
+                            directionTbl = (dirValue != -1)? dirValue : direction;
                         }
                     }
                     else
@@ -421,11 +421,11 @@ namespace browserClient
                 }
                 else
                 {
-                    int dirTmp = getDirectionValue(current);
-                    if (dirTmp != -1)
+                    int dirValue = getDirectionValue(current);
+                    if (dirValue != -1)
                     {
                         isDirectionFound = true;
-                        direction = dirTmp;
+                        direction = dirValue;
                     }                    
                 }
                
@@ -457,12 +457,12 @@ namespace browserClient
             }
             if (!found)
             {
-                String dir2 = ((IHTMLElement2)elmnt).dir;
-                if (dir2 != null && dir2.Length > 0)
+                String dir = ((IHTMLElement2)elmnt).dir;
+                if (dir != null && dir.Length > 0)
                 {
-                    if (dir2.Equals("ltr"))
+                    if (dir.Equals("ltr"))
                         direction = DIR_LTR;
-                    else if (dir2.Equals("rtl"))
+                    else if (dir.Equals("rtl"))
                         direction = DIR_RTL;
                 }
             }
@@ -749,7 +749,7 @@ namespace browserClient
 			currWin.document.title = title;
 		}
 
-		protected internal virtual void winLocationFunctions(int funcId, int val1, int val2)
+		protected internal virtual void winLocationFunctions(int funcId, int x, int y)
 		{
             IHTMLWindow2 win = getWinRef();
 			if (win == null || win.closed)
@@ -759,16 +759,16 @@ namespace browserClient
 			switch (funcId)
 			{
                 case 1:
-                    win.moveTo(val1, val2);
+                    win.moveTo(x, y);
 					break;
                 case 2:
-                    win.moveBy(val1, val2);
+                    win.moveBy(x, y);
 					break;
                 case 3:
-                    win.resizeTo(val1, val2);
+                    win.resizeTo(x, y);
 					break;
                 case 4:
-                    win.resizeBy(val1, val2);
+                    win.resizeBy(x, y);
 					break;
 			}
 		}
@@ -819,9 +819,9 @@ namespace browserClient
             IHTMLSelectElement ctrl = getCtrlById(ctrlIdx, 0) as IHTMLSelectElement;
             String currOption = null;
             String currOptionText = null;
-            int numberAdd = (negativeText == null) ? 0 : negativeText.Length;
-            int numberAdd2 = (positiveText == null) ? 0 : positiveText.Length;
-            int numberOptionsAdded = numberAdd + numberAdd2;
+            int numberNegative = (negativeText == null) ? 0 : negativeText.Length;
+            int numberPositive = (positiveText == null) ? 0 : positiveText.Length;
+            int numberOptionsAdded = numberNegative + numberPositive;
                         
             if (ctrl != null)
 			{
@@ -829,15 +829,15 @@ namespace browserClient
 				ctrl.length = 0;
                 for (int countOptions = 0; countOptions < numberOptionsAdded; countOptions++)
                 {
-                    if (countOptions < numberAdd)
+                    if (countOptions < numberNegative)
                     {
                         currOption = "" + (-1 * (countOptions + 1));
                         currOptionText = guiManager.makePrintableOptions(negativeText[countOptions]);                     
                     }
                     else
                     {
-                        currOption = "" + (countOptions - numberAdd);
-                        currOptionText = guiManager.makePrintableOptions(positiveText[countOptions - numberAdd]);
+                        currOption = "" + (countOptions - numberNegative);
+                        currOptionText = guiManager.makePrintableOptions(positiveText[countOptions - numberNegative]);
                     }
                     IHTMLElement newOption = (IHTMLElement)((IHTMLOptionElementFactory)(win.Option)).create(currOptionText, currOption, false, false);
                     ctrl.add(newOption, null);
@@ -995,13 +995,13 @@ namespace browserClient
 		protected internal virtual object execGenralJsCommand(string cmd, bool withRet)
 		{
 			object ret = null;
-			IHTMLWindow2 win2;
-			win2 = getWinRef();
+			IHTMLWindow2 win;
+			win = getWinRef();
 			if (!withRet)
 			{
-				if (win2 != null)
+				if (win != null)
 				{
-					win2.execScript(cmd, "JScript");
+					win.execScript(cmd, "JScript");
 				}
 				else
 				{
@@ -1018,8 +1018,8 @@ namespace browserClient
 			{
 				try
 				{
-					Type selfType = win2.GetType();
-					ret = selfType.InvokeMember("callJs", BindingFlags.InvokeMethod, null, win2, new object[] { cmd });
+					Type selfType = win.GetType();
+					ret = selfType.InvokeMember("callJs", BindingFlags.InvokeMethod, null, win, new object[] { cmd });
 				}
 				catch
 				{					
@@ -1074,27 +1074,27 @@ namespace browserClient
 			if (ctrl != null)
 			{
 				string tag = ctrl.tagName;
-				IHTMLInputElement ctrl2 = ctrl as IHTMLInputElement;
-				IHTMLSelectElement ctrl3 = ctrl as IHTMLSelectElement;
+				IHTMLInputElement inputCtrl = ctrl as IHTMLInputElement;
+				IHTMLSelectElement selectCtrl = ctrl as IHTMLSelectElement;
 				if (tag != null)
 				{
-					if (ctrl3 != null && tag.ToUpper().StartsWith("SELECT"))
+					if (selectCtrl != null && tag.ToUpper().StartsWith("SELECT"))
 					{
 						ret = 'S';
 					}
-					else if (ctrl2 != null && ctrl2.type != null && ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_RADIO) && getBrothersCount(ctrlIdx) > 1)
+					else if (inputCtrl != null && inputCtrl.type != null && inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_RADIO) && getBrothersCount(ctrlIdx) > 1)
 					{
 						ret = 'R';
 					}
-					else if (ctrl2 != null && ctrl2.type != null && ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_CHECKBOX))
+					else if (inputCtrl != null && inputCtrl.type != null && inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_CHECKBOX))
 					{
 						ret = 'C';
 					}
-					else if (ctrl2 != null && ctrl2.type != null && ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_BUTTON))
+					else if (inputCtrl != null && inputCtrl.type != null && inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_BUTTON))
 					{
 						ret = 'B';
 					}
-					else if (ctrl2 != null && ctrl2.type != null && (ctrl2.type.Equals("") || ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_TEXT) || ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_PASSWORD)))
+					else if (inputCtrl != null && inputCtrl.type != null && (inputCtrl.type.Equals("") || inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_TEXT) || inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_PASSWORD)))
 					{
 						ret = 'T';
 					}
@@ -1102,7 +1102,7 @@ namespace browserClient
 					{
 						ret = 'T';
 					}
-					else if (ctrl2 != null && ctrl2.type != null && (ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_IMG) || ctrl2.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_IMAGE)))
+					else if (inputCtrl != null && inputCtrl.type != null && (inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_IMG) || inputCtrl.type.ToUpper().Equals(ConstInterface.CTRL_HTMLTYPE_IMAGE)))
 					{
 						ret = 'I';
 					}
@@ -1360,41 +1360,41 @@ namespace browserClient
 			IHTMLStyle ctrlStyle = ctrl.style;
 			IHTMLCurrentStyle ctrlCurrentStyle = ((IHTMLElement2)ctrl).currentStyle;
 			string val = null;
-			string val2 = null;
+			string currentVal = null;
 
             if (propType == 248)
 			{
 				ret = ((IHTMLElement2)ctrl).clientWidth;
 				val = (ctrlStyle != null) ? ((string)ctrlStyle.paddingLeft) : "";
-				val2 = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingLeft) : "";
-				ret = ret + clacPadding(val, val2) * 2;
+				currentVal = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingLeft) : "";
+				ret = ret + clacPadding(val, currentVal) * 2;
 				val = (ctrlStyle != null) ? ((string)ctrlStyle.paddingRight) : "";
-				val2 = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingRight) : "";
-				ret = ret + clacPadding(val, val2) * 2;
+				currentVal = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingRight) : "";
+				ret = ret + clacPadding(val, currentVal) * 2;
 			}
 			else
 			{
 				ret = ((IHTMLElement2)ctrl).clientHeight;
 				val = (ctrlStyle != null) ? ((string)ctrlStyle.paddingTop) : "";
-				val2 = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingTop) : "";
-				ret = ret + clacPadding( val, val2) * 2;
+				currentVal = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingTop) : "";
+				ret = ret + clacPadding( val, currentVal) * 2;
 				val = (ctrlStyle != null) ? ((string)ctrlStyle.paddingBottom) : "";
-				val2 = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingBottom) : "";
-				ret = ret + clacPadding(val, val2) * 2;
+				currentVal = (ctrlCurrentStyle != null) ? ((string)ctrlCurrentStyle.paddingBottom) : "";
+				ret = ret + clacPadding(val, currentVal) * 2;
 			}
 			return ret; 
 		}
 
-		private int clacPadding(string padStr1, string padStr2)
+		private int clacPadding(string stylePad, string currentStylePad)
 		{
 			string padStr = null;
-            if (padStr1 != null && !(padStr1.Equals("")))
+            if (stylePad != null && !(stylePad.Equals("")))
 			{
-				padStr = padStr1;
+				padStr = stylePad;
 			}
-			else if (padStr2 != null && !padStr2.Equals(""))
+			else if (currentStylePad != null && !currentStylePad.Equals(""))
 			{
-				padStr = padStr2;
+				padStr = currentStylePad;
 			}
 			else
 			{
@@ -2005,7 +2005,7 @@ namespace browserClient
 
                 try
                 {
-                    int foo = useWin.document.body.innerHTML.Length;                    
+                    int bodyLength = useWin.document.body.innerHTML.Length;                    
                 }
                 catch
                 {
@@ -2354,14 +2354,14 @@ namespace browserClient
 						object[] args = {mainWnd};
 						type.InvokeMember("mainWnd", BindingFlags.SetProperty, null, newWin, args);
 						// wind.numberWnd = wind number.				
-						object[] args2 = { (int) newWndNum};
-						type.InvokeMember("numberWnd", BindingFlags.SetProperty, null, newWin, args2);
+						object[] numberWndArgs = { newWndNum};
+						type.InvokeMember("numberWnd", BindingFlags.SetProperty, null, newWin, numberWndArgs);
                         // window number
-						object[] args3 = { (int) newWndNum };
-						type.InvokeMember("number", BindingFlags.SetProperty, null, newWin, args3);
+						object[] numberArgs = { newWndNum };
+						type.InvokeMember("number", BindingFlags.SetProperty, null, newWin, numberArgs);
 						// window task number
-						object[] args4 = { 0 };
-						type.InvokeMember("tsk", BindingFlags.SetProperty, null, newWin, args4);
+						object[] tskArgs = { 0 };
+						type.InvokeMember("tsk", BindingFlags.SetProperty, null, newWin, tskArgs);
                         if (clientManager.getIEMajorVersion() < 7)
                         {
                             IHTMLDocument3 docTmp = (IHTMLDocument3)newWin.document;
@@ -2614,7 +2614,7 @@ namespace browserClient
             {
                 int id = ctrlIds[ctrlIdx];
                 IHTMLElement htmlElmnt = getCtrlById(id, 0) ;
-                if (debugMode > 0 && !(isTheSameType((int)id, ctrlType)))
+                if (debugMode > 0 && !(isTheSameType(id, ctrlType)))
                 {
                     abortOnError("The type of control " + "TO_BE_COMPLETED" + " has to be of type " + getCtrlTypeFullName(ctrlType));
                 }
@@ -3409,7 +3409,7 @@ namespace browserClient
 				win.document.body.innerHTML = ConstInterface.EMPTY_STR; 
                 return false;
             }
-            ((GUIManager)guiManager).setAfterCloseWin(DateTime.Now.TimeOfDay.TotalMilliseconds);
+            guiManager.setAfterCloseWin(DateTime.Now.TimeOfDay.TotalMilliseconds);
             tryToReleaseControls();
             win.close();
             return true;
@@ -3805,7 +3805,7 @@ namespace browserClient
 
         protected internal void openNewBrowserWindow(string html, string frame)
         {
-            string tmpWndFeatures = null;
+            string wndFeatures = null;
             IHTMLWindow2 opener = null;
             bool frameExists = !frame.Equals("");
 
@@ -3824,12 +3824,12 @@ namespace browserClient
                 }
             }
             if (clientManager.isAstra() && !frameExists)
-                tmpWndFeatures = ConstInterface.WND_FEATURES_FULL;
+                wndFeatures = ConstInterface.WND_FEATURES_FULL;
             else
-                tmpWndFeatures = ConstInterface.WND_FEATURES;
+                wndFeatures = ConstInterface.WND_FEATURES;
             if (!frameExists)
             {
-                opener = currWin.open("", "", tmpWndFeatures, false);
+                opener = currWin.open("", "", wndFeatures, false);
             }
             try
             {
