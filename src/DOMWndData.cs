@@ -758,16 +758,16 @@ namespace browserClient
 			}
 			switch (funcId)
 			{
-                case 1:
+                case ConstInterface.CS_WND_LOC_MOVETO:
                     win.moveTo(x, y);
 					break;
-                case 2:
+                case ConstInterface.CS_WND_LOC_MOVEBY:
                     win.moveBy(x, y);
 					break;
-                case 3:
+                case ConstInterface.CS_WND_LOC_RESIZETO:
                     win.resizeTo(x, y);
 					break;
-                case 4:
+                case ConstInterface.CS_WND_LOC_RESIZEBY:
                     win.resizeBy(x, y);
 					break;
 			}
@@ -1292,13 +1292,13 @@ namespace browserClient
 				currWin.moveTo(0,0);
 				switch (param)
 				{
-                    case 1:
+                    case (int)MG_STATE.NORMAL:
 						currWin.resizeTo(currWin.screen.availWidth * 2 / 3, currWin.screen.availHeight * 2 / 3);
 						break;
-                    case 2:
+                    case (int)MG_STATE.MAXIMIZED:
 						currWin.resizeTo(currWin.screen.availWidth, currWin.screen.availHeight);
 						break;
-                    case 3:
+                    case (int)MG_STATE.MINIMIZED:
 						currWin.resizeTo(0,0);
 						break;
 				}
@@ -1341,7 +1341,7 @@ namespace browserClient
 				ctrl = getCtrlById(ctrlIdx, 0);
 				if (ctrl != null)
 				{
-                    if (propType == 248 || propType == 249)
+                    if (propType == ConstInterface.C_CMD_GET_CURSOR_POS || propType == ConstInterface.C_CMD_GET_SLCT_SIZE)
 					{
 						ret = getPadding(ctrl, propType);
 					}
@@ -1362,7 +1362,7 @@ namespace browserClient
 			string val = null;
 			string currentVal = null;
 
-            if (propType == 248)
+            if (propType == ConstInterface.C_CMD_GET_CURSOR_POS)
 			{
 				ret = ((IHTMLElement2)ctrl).clientWidth;
 				val = (ctrlStyle != null) ? ((string)ctrlStyle.paddingLeft) : "";
@@ -1419,7 +1419,7 @@ namespace browserClient
             int ret = 0;
 			if (ctrl != null && !ctrl.Equals(currWin))
 			{
-                if (propType == 244)
+                if (propType == ConstInterface.C_CMD_RELATIVE_COL)
 				{
 					ret = ctrl.offsetLeft;
 				}
@@ -1793,7 +1793,7 @@ namespace browserClient
 				if (!standAlone && openerMgd.getNewWinInterval() == -1)
 				{									
 					object lang = "JScript";
-					openerMgd.setNewWinInterval(opener.setInterval("mainWnd.runTimer(" + 9876 + ", false, " +  openerMgd.getWinNum() + ")",  100, ref lang));
+					openerMgd.setNewWinInterval(opener.setInterval("mainWnd.runTimer(" + ConstInterface.OPENWIN_TIMER + ", false, " +  openerMgd.getWinNum() + ")",  100, ref lang));
 				}
 				if (!standAlone)
 				{
@@ -2155,7 +2155,7 @@ namespace browserClient
                         standAloneWin = null;
                         clearOpenWinTimer();
                         object lang = "JScript";
-                        currWin.setTimeout("mainWnd.runTimer(" + 9876 + ", false, " + getWinNum() + ")", 500, ref lang);
+                        currWin.setTimeout("mainWnd.runTimer(" + ConstInterface.OPENWIN_TIMER + ", false, " + getWinNum() + ")", 500, ref lang);
                         return "1"; // all source are loaded !
                     }
                     else
@@ -2233,7 +2233,7 @@ namespace browserClient
 			{
 				openerMgd.clearOpenWinTimer();
                 object lang = "JScript";
-                opener.setTimeout("mainWnd.runTimer(" + 9876 + ", false, " + openerMgd.getWinNum() + ")", 500, ref lang);
+                opener.setTimeout("mainWnd.runTimer(" + ConstInterface.OPENWIN_TIMER + ", false, " + openerMgd.getWinNum() + ")", 500, ref lang);
 			}
             if (inFrame)
                 isModal = false;
@@ -3125,7 +3125,7 @@ namespace browserClient
                 if (queueSize != 0)
                     if (mgRef.getControlToClick()[queueSize - 1] == null)
                         return;
-                if (!clientManager.isAstra() || queueSize < 10)
+                if (!clientManager.isAstra() || queueSize < ConstInterface.maxNumofstoredClicks)
                 {
                     //if the control is not already in the queue, push it
                     currEntry = mgRef.getControlDetails4Idx(queueSize - 1);
@@ -3188,12 +3188,12 @@ namespace browserClient
 						break;
 
 					case "wait":
-						intCursor  = Win32API.LoadCursor(0, 32514);
+						intCursor  = Win32API.LoadCursor(0, Win32API.IDC_WAIT);
 						isWait = true;
 						break;
 
 					case "hand":
-						intCursor  = Win32API.LoadCursor(0, 32649);
+						intCursor  = Win32API.LoadCursor(0, Win32API.IDC_HAND);
 						isWait = true;
 						break;
 
