@@ -671,9 +671,7 @@ namespace browserClient
 			
 			if (xml.StartsWith("-3"))
 			{
-				System.String srvResponse_Renamed = xml.Substring(2);
-				
-				return srvResponse_Renamed;
+				return xml.Substring(2);
 			}
 			if (xml.StartsWith("-2"))
 			{
@@ -700,7 +698,7 @@ namespace browserClient
 						pureXml = clientManager.getXMLParser().unScramble(pureXml);
 					}
 					clientManager.initData(pureXml, getCurrWnd(), true, true, null, null);
-					int tempWin = getCurrWnd();
+					int saveWin = getCurrWnd();
 					try
 					{
 						MGDataTable mgdtab = clientManager.getMgDataTab();
@@ -713,7 +711,7 @@ namespace browserClient
 					}
 					finally
 					{
-						setCurrWnd(tempWin);
+						setCurrWnd(saveWin);
 					}
 					return "";
 				}
@@ -909,7 +907,7 @@ namespace browserClient
 			}
 			try
 			{
-				return ((System.Object) browserWindow).GetType().InvokeMember(varName, System.Reflection.BindingFlags.GetProperty, null, (System.Object) browserWindow, new System.Object[0]);
+				return browserWindow.GetType().InvokeMember(varName, System.Reflection.BindingFlags.GetProperty, null, browserWindow, new System.Object[0]);
 			}
 			catch
 			{
@@ -1179,8 +1177,7 @@ namespace browserClient
 		protected internal virtual int win_prop_get(int numWnd, char prop)
 		{
 			object[] args = new object[]{"" + prop};
-			int ret = (int) callCSCommand(ConstInterface.C_CMD_GET_WIN_DIMENSION, args, numWnd);
-			return ret;
+			return (int) callCSCommand(ConstInterface.C_CMD_GET_WIN_DIMENSION, args, numWnd);
 		}
 		
 		protected internal virtual int win_ctrl_get_focused_data(Task task, int OpCode, System.String CtrlName)
@@ -1775,7 +1772,7 @@ namespace browserClient
 		{
 			System.String name = System.Threading.Thread.CurrentThread.Name;
 			object ret = null;
-			if (aborting && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != 84 && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != 87 && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != 86 && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != 88) /*Task aborting*/
+			if (aborting && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != ConstInterface.CS_CMD_GET_COOKIES && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != ConstInterface.CS_CMD_SET_COOKIES && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != ConstInterface.CS_CMD_PROXY_SCREEN && ((System.Int32) ((GUICommands) params_Renamed[0]).getCSCommands()[0]) != ConstInterface.CS_CMD_SERVER_SECURITY_SCREEN) /*Task aborting*/
 				return null;
 			
 			long startExecGui;
@@ -1811,7 +1808,7 @@ namespace browserClient
 			{
 				try
 				{
-					if (((System.String) cmd).Equals("c#Command"))
+					if (cmd.Equals("c#Command"))
 					{
 						ret = ((GUICommands) params_Renamed[0]).execCs((DOMWndData) params_Renamed[1]);
 					}
@@ -2079,8 +2076,7 @@ namespace browserClient
 		protected internal virtual System.String getFormSize(int formProp)
 		{
 			object[] args = new object[]{formProp};
-			System.String sz = (int) callCSCommand(54, args, getCurrWnd()) + "";
-			return sz;
+			return (int) callCSCommand(ConstInterface.CS_CMD_GET_FORM_SIZE, args, getCurrWnd()) + "";
 		}
 		
 		/// <summary> is parkable.
@@ -2288,7 +2284,7 @@ namespace browserClient
 			bool isParentModal = !standAlone && callingTask.getContextTask().getMGData().isModal();
 
 			int retryInd = 0;
-			while ( retryInd < 3 ) {
+			while ( retryInd < ConstInterface.MAX_RETRY_COUNT ) {
 				retryInd += 1;
 				xml = openWin(callingWnd, mgdNum, frame, windowName, isParentModal, openUrlCmd, standAlone, byBatch);
 				if ( xml == null || !xml.Equals( "<!--REQ_NOT_RECIEVED-->" ) ) {
@@ -2490,7 +2486,7 @@ namespace browserClient
 		protected internal virtual DOMWndData getWindowsArrayElement(int winNum)
 		{
 			DOMWndData element = null;
-			if ((System.Object) DOMWnds != null)
+			if (DOMWnds != null)
 			{
 				if (winNum >= 0 && DOMWnds.Count > winNum)
 				{
@@ -2503,7 +2499,7 @@ namespace browserClient
 		protected internal int getWindowsArraySize()
 		{
 			int size = 0;
-			if ((System.Object) DOMWnds != null)
+			if (DOMWnds != null)
 			{
 				size = DOMWnds.Count;
 			}
@@ -2583,7 +2579,7 @@ namespace browserClient
 		protected internal bool getWinAbortFlag(int winNum)
 		{
 			bool isAborting = true;
-			if ((System.Object) DOMWnds != null)
+			if (DOMWnds != null)
 			{
 				if (DOMWnds.Count > winNum && DOMWnds[winNum] != null)
 				{
@@ -2595,7 +2591,7 @@ namespace browserClient
 		
 		protected internal System.String getBodyDirection(int winNum)
 		{
-			return (System.String) directions[(System.Int32) winNum];
+			return (System.String) directions[winNum];
 		}
 		
 		private void  setBodyDerection(int winNum)
@@ -2608,8 +2604,7 @@ namespace browserClient
 		
 		protected internal System.String getCookies(int winNum)
 		{
-			object ret = callCSCommand(ConstInterface.C_CMD_GET_COOKIE, null, winNum);
-			return (System.String) ret;
+			return (System.String) callCSCommand(ConstInterface.C_CMD_GET_COOKIE, null, winNum);
 		}
 		
 		protected internal double getAfterCloseWin()
