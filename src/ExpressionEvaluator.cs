@@ -509,7 +509,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value3.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -561,7 +561,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -602,7 +602,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -735,7 +735,7 @@ namespace browserClient
                     }
                     if (value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -1111,11 +1111,11 @@ namespace browserClient
                     break;
                 case 113:
                     value1 = (ExpVal)(valStack.Pop());
-                    eval_op_cdow(resVal, (NUM_TYPE)(value1.mgNumVal_), clientManager.getDisplayConvertor());
+                    eval_op_cdow(resVal, value1.mgNumVal_, clientManager.getDisplayConvertor());
                     break;
                 case 114:
                     value1 = (ExpVal)(valStack.Pop());
-                    eval_op_cmonth(resVal, (NUM_TYPE)(value1.mgNumVal_), clientManager.getDisplayConvertor());
+                    eval_op_cmonth(resVal, value1.mgNumVal_, clientManager.getDisplayConvertor());
                     break;
                 case 115:
                     value1 = (ExpVal)(valStack.Pop());
@@ -1716,7 +1716,7 @@ namespace browserClient
                     resVal.isNull_ = false;
                     if (!value1.isNull_)
                     {
-                        int chrVal = (int)value1.mgNumVal_.NUM_2_LONG();
+                        int chrVal = value1.mgNumVal_.NUM_2_LONG();
                         if (chrVal >= 0 && chrVal < System.Math.Pow(2, 16))
                         {
                             resVal.strVal_ = ((char)chrVal).ToString();
@@ -2371,7 +2371,7 @@ namespace browserClient
             {
                 work = (sbyte)buf[pos++];
                 work = (sbyte)(work ^ LO_CHAR(crc));
-                crc = (short)LO_CHAR(MK_SHRT((short)0, (short)(HI_CHAR(crc))));
+                crc = LO_CHAR(MK_SHRT((short)0, HI_CHAR(crc)));
 
                 mask = (sbyte)LO_CHAR(128);
                 for (int i = 0; i < 8; ++i)
@@ -2561,7 +2561,7 @@ namespace browserClient
             resVal.Attr_ = 'A';
             if (val1.mgNumVal_ == null)
             {
-                setNull(resVal, (char)resVal.Attr_);
+                setNull(resVal, resVal.Attr_);
                 return;
             }
 
@@ -2861,37 +2861,37 @@ namespace browserClient
 
         private void eval_op_day(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 0);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 0);
         }
 
         private void eval_op_month(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 1);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 1);
         }
 
         private void eval_op_year(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 2);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 2);
         }
 
         private void eval_op_dow(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 3);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 3);
         }
 
         private void eval_op_second(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 2);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 2);
         }
 
         private void eval_op_minute(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 1);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 1);
         }
 
         private void eval_op_hour(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 0);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 0);
         }
 
         protected internal virtual void eval_op_date_brk(ExpVal resVal, NUM_TYPE val1, int typ)
@@ -2977,8 +2977,8 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            val1.mgNumVal_ = this.mul_add((NUM_TYPE)(val1.mgNumVal_), 0, 6);
-            eval_op_cdow(resVal, (NUM_TYPE)(val1.mgNumVal_), displayConvertor);
+            val1.mgNumVal_ = this.mul_add(val1.mgNumVal_, 0, 6);
+            eval_op_cdow(resVal, val1.mgNumVal_, displayConvertor);
         }
 
         private void eval_op_nmonth(ExpVal resVal, ExpVal val1, DisplayConvertor displayConvertor)
@@ -2988,8 +2988,8 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            val1.mgNumVal_ = mul_add((NUM_TYPE)(val1.mgNumVal_), 31, -30);
-            eval_op_cmonth(resVal, (NUM_TYPE)(val1.mgNumVal_), displayConvertor);
+            val1.mgNumVal_ = mul_add(val1.mgNumVal_, 31, -30);
+            eval_op_cmonth(resVal, val1.mgNumVal_, displayConvertor);
         }
 
         protected internal virtual NUM_TYPE mul_add(NUM_TYPE num, int mul, int add)
@@ -3122,7 +3122,7 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            int lVal = (int)(val1.mgNumVal_.NUM_2_ULONG() +
+            int lVal = (val1.mgNumVal_.NUM_2_ULONG() +
                         ((val2.mgNumVal_.NUM_2_LONG()) * 3600) +
                         ((val3.mgNumVal_.NUM_2_LONG()) * 60) + (val4.mgNumVal_.NUM_2_LONG()));
             constructMagicNum(resVal, lVal);
@@ -3443,7 +3443,7 @@ namespace browserClient
             }
             else
             {
-                type = (char)(arg.getType());
+                type = arg.getType();
                 if (type == 'B')
                 {
                     type = 'L';
@@ -3854,7 +3854,7 @@ namespace browserClient
                 case 'O':
                 case 'U':
                 case 'V':
-                    resVal.Attr_ = (char)type;
+                    resVal.Attr_ = type;
                     resVal.strVal_ = value_Renamed;
                     break;
                 case 'D':
@@ -3883,7 +3883,7 @@ namespace browserClient
                     resVal.boolVal_ = DisplayConvertor.toBoolean(value_Renamed);
                     break;
                 default:
-                    setNull(resVal, (char)type);
+                    setNull(resVal, type);
                     clientManager.writeErrorToLog("ExpressionEvaluator.set_var() there is no such type : " + type);
                     break;
             }
