@@ -2833,7 +2833,7 @@ namespace browserClient
             }
 
             lVal = displayConvertor.a_2_date(val1.strVal_, val2.strVal_, expTask_.getCompIdx());
-            if (lVal >= 1000000000)//invalid date
+            if (lVal >= DisplayConvertor.INVALID)//invalid date
             {
                 lVal = 0;
             }
@@ -2852,7 +2852,7 @@ namespace browserClient
             PIC pic = new PIC(val2.strVal_, 'T', clientManager, expTask_.getCompIdx());
 
             ival = displayConvertor.a_2_time(val1.strVal_, pic, milliSeconds);
-            if (ival >= 1000000000)//invalid time
+            if (ival >= DisplayConvertor.INVALID)//invalid time
             {
                 ival = 0;
             }
@@ -3096,13 +3096,13 @@ namespace browserClient
             {
                 lVal = clientManager.getDisplayConvertor().date_4_calender(
                     year, month, day + dayShift, 0, false);
-                if (lVal < 1000000000)
+                if (lVal < DisplayConvertor.INVALID)
                 {
                     break;
                 }
                 --day;
             }
-            if (lVal == 1000000000)
+            if (lVal == DisplayConvertor.INVALID)
             {
                 lVal = 0;
             }
@@ -3206,7 +3206,7 @@ namespace browserClient
                 for (i = 0; i < 4; i++)
                 {
                     num = clientManager.getDisplayConvertor().date_4_calender(year, month, day, 0, false);
-                    if (num < 1000000000) break;
+                    if (num < DisplayConvertor.INVALID) break;
                     --day;
                 }
             }
