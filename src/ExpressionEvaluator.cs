@@ -2000,8 +2000,7 @@ namespace browserClient
 
         private string set_a_pic(String val)
         {
-            int tmpLen = System.Math.Min(val.Length, 99);
-            return zstring_make(val, tmpLen);
+            return zstring_make(val, System.Math.Min(val.Length, 99));
         }
 
 
@@ -2253,8 +2252,7 @@ namespace browserClient
             }
             val_s_cpy(val1, resVal);
 
-            int num_1 = val2.mgNumVal_.NUM_2_LONG();
-            int pos = num_1 - 1; /* base1 */
+            int pos = val2.mgNumVal_.NUM_2_LONG() - 1; /* base1 */
 
             if (pos < 0)
             {

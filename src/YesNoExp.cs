@@ -35,8 +35,7 @@ namespace browserClient
         {
             if (exp != null)
             {
-                object o = exp.evaluate('L', 0, true, '0');
-                return DisplayConvertor.toBoolean(o);
+                return DisplayConvertor.toBoolean(exp.evaluate('L', 0, true, '0'));
             }
             return value_;
         }
