@@ -626,10 +626,10 @@ namespace browserClient
                             {
                                 num1 = 0;
                             }
-                            int num0 = value1.strVal_.Length - num1;
+                            int start = value1.strVal_.Length - num1;
                             try
                             {
-                                resVal.strVal_ = value1.strVal_.Substring(num0);
+                                resVal.strVal_ = value1.strVal_.Substring(start);
                             }
                             catch (System.ArgumentOutOfRangeException)
                             {
@@ -2052,7 +2052,7 @@ namespace browserClient
         private void eval_op_rep_1(ExpVal resVal, ExpVal val1, ExpVal val2, ExpVal val3, ExpVal val4, bool split_chk)
         {
             int pos, count, val2_len;
-            String tmp6;
+            String tail;
             if (val1.strVal_ == null || val2.strVal_ == null || val3.mgNumVal_ == null || val4.mgNumVal_ == null)
             {
                 setNull(resVal, 'U');
@@ -2086,11 +2086,11 @@ namespace browserClient
                 return;
             }
 
-            tmp6 = memcpy("", 0, resVal.strVal_, (pos + count - 1),
+            tail = memcpy("", 0, resVal.strVal_, (pos + count - 1),
                 resVal.strVal_.Length - pos - count + 1);
             resVal.strVal_ = memcpy(resVal.strVal_, pos - 1, val2.strVal_, 0, count);
             resVal.strVal_ = memcpy(resVal.strVal_, pos - 1 + count,
-                tmp6, 0, resVal.strVal_.Length - pos - count + 1);
+                tail, 0, resVal.strVal_.Length - pos - count + 1);
             val2_len = val2.strVal_.Length;
             if (count - val2_len > 0)
             {
@@ -2548,7 +2548,7 @@ namespace browserClient
 
         private void eval_op_hstr(ExpVal resVal, ExpVal val1)
         {
-            NUM_TYPE neights, val;
+            NUM_TYPE hexBase, val;
             NUM_TYPE res = new NUM_TYPE(clientManager);
             int len;
             int value;
@@ -2563,8 +2563,8 @@ namespace browserClient
                 return;
             }
 
-            neights = new NUM_TYPE(clientManager);
-            neights.num_4_a_std("16");
+            hexBase = new NUM_TYPE(clientManager);
+            hexBase.num_4_a_std("16");
             val = new NUM_TYPE(val1.mgNumVal_, clientManager);
             if (val.num_is_neg())
             {
@@ -2574,8 +2574,8 @@ namespace browserClient
             len = 0;
             do
             {
-                res = NUM_TYPE.mod(val, neights);
-                val = NUM_TYPE.div(val, neights);
+                res = NUM_TYPE.mod(val, hexBase);
+                val = NUM_TYPE.div(val, hexBase);
                 val.num_trunc(0);
                 value = res.NUM_2_LONG();
                 ++len;
@@ -2641,7 +2641,7 @@ namespace browserClient
 
         private void eval_op_hval(ExpVal resVal, ExpVal val1)
         {
-            NUM_TYPE neights = new NUM_TYPE(clientManager);
+            NUM_TYPE hexBase = new NUM_TYPE(clientManager);
             NUM_TYPE value = new NUM_TYPE(clientManager);
             int num;
             int val;
@@ -2656,7 +2656,7 @@ namespace browserClient
             }
 
             //need to interpit a hex string assuming that we have a string in the form 9fff etc
-            neights.num_4_a_std("16");
+            hexBase.num_4_a_std("16");
             resVal.mgNumVal_ = new NUM_TYPE(clientManager);
             resVal.mgNumVal_.NUM_ZERO();
             for (num = 0; num < val1.strVal_.Length; num++)
@@ -2670,7 +2670,7 @@ namespace browserClient
                 if (val != 0 || ch == '0')
                 {
                     started = 1;
-                    resVal.mgNumVal_ = NUM_TYPE.mul(resVal.mgNumVal_, neights);
+                    resVal.mgNumVal_ = NUM_TYPE.mul(resVal.mgNumVal_, hexBase);
                     value.NUM_4_LONG(val);
                     resVal.mgNumVal_ = NUM_TYPE.add(resVal.mgNumVal_, value);
                 }
@@ -4722,14 +4722,14 @@ namespace browserClient
             String resStr;
             String currStr = "";
             StringBuilder mgURL = new StringBuilder();
-            StringBuilder tmpStr = new StringBuilder("");
+            StringBuilder serverURL = new StringBuilder("");
 
             if (Exp_params == null)
             {
                 return nullStr;
             }
 
-            tmpStr.Append((clientManager.getServer()).getServerURL());
+            serverURL.Append((clientManager.getServer()).getServerURL());
 
             for (int i = 0; i < Exp_params.Length; i++)
             {
@@ -4739,7 +4739,7 @@ namespace browserClient
                 }
                 else if (i == 0)
                 {
-                    mgURL.Append(tmpStr + "?APPNAME=");
+                    mgURL.Append(serverURL + "?APPNAME=");
                     resStr = Exp_params[i].strVal_;
                     if ((resStr != null) && (resStr.Length > 0))
                     {
@@ -5162,18 +5162,18 @@ namespace browserClient
 
         private void eval_op_vecGet(ExpVal vec, ExpVal cell, ExpVal res)
         {
-            string tmp = null;
+            string cellVal = null;
             if (cell.mgNumVal_ == null || (!VectorType.validate(vec)) || cell.mgNumVal_.NUM_2_LONG() <= 0)
             {
                 res.isNull_ = true;
                 return;
             }
-            char sz;
+            char cellsAttr;
             VectorType vt;
             if (vec.vectorField != null)
             {
-                sz = vec.vectorField.getCellsType();
-                tmp = vec.vectorField.getVecCellValue((cell.mgNumVal_.NUM_2_LONG()));
+                cellsAttr = vec.vectorField.getCellsType();
+                cellVal = vec.vectorField.getVecCellValue((cell.mgNumVal_.NUM_2_LONG()));
             }
             else
             {
@@ -5182,54 +5182,54 @@ namespace browserClient
                     encoding = Environment.getEncoding();
                 }
                 vt = new VectorType(vec.strVal_, encoding);
-                tmp = vt.getVecCell(cell.mgNumVal_.NUM_2_LONG());
-                sz = vt.getCellsAttr();
+                cellVal = vt.getVecCell(cell.mgNumVal_.NUM_2_LONG());
+                cellsAttr = vt.getCellsAttr();
             }
-            if (tmp == null)
+            if (cellVal == null)
             {
                 res.isNull_ = true;
                 return;
             }
-            switch (sz)
+            switch (cellsAttr)
             {
                 case 'A':
                 case 'M':
                     res.setAttr('A');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     break;
                 case 'U':
                     res.setAttr('U');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     break;
                 case 'O':
                     res.setAttr('O');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     res.includeBlobPrefix = true;
                     break;
                 case 'V':
                     res.setAttr('V');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     res.includeBlobPrefix = true;
                     break;
                 case 'N':
                     res.setAttr('N');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'D':
                     res.setAttr('D');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'T':
                     res.setAttr('T');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'B':
                 case 'L':
                     res.setAttr('B');
-                    res.boolVal_ = DisplayConvertor.toBoolean(tmp);
+                    res.boolVal_ = DisplayConvertor.toBoolean(cellVal);
                     break;
                 default:
-                    throw new System.ApplicationException("in ExpressionEvaluator.eval_op_vecGet unknowen storage type: " + sz);
+                    throw new System.ApplicationException("in ExpressionEvaluator.eval_op_vecGet unknowen storage type: " + cellsAttr);
             }
         }
 
@@ -6187,14 +6187,14 @@ namespace browserClient
                 {
                     resultLen = len;
 
-                    char[] tmpC = new char[expBytes_.Length];
+                    char[] chars = new char[expBytes_.Length];
 
                     for (int i = 0; i < expBytes_.Length; i++)
                     {
-                        tmpC[i] = (char)expBytes_[i];
+                        chars[i] = (char)expBytes_[i];
                     }
 
-                    str = new string(tmpC, posIdx_, len);
+                    str = new string(chars, posIdx_, len);
                 }
                 else
                 {
@@ -6236,17 +6236,17 @@ namespace browserClient
             public int getVarIdx()
             {
                 int varIdx;
-                int tmp = 0;
+                int offset = 0;
                 if (lowHigh)
                 {
-                    tmp = 1 - tmp;
+                    offset = 1 - offset;
                 }
-                varIdx = (expBytes_[posIdx_ + tmp] >= 0 ?
-                    expBytes_[posIdx_ + tmp] : 256 + expBytes_[posIdx_ + tmp]);
+                varIdx = (expBytes_[posIdx_ + offset] >= 0 ?
+                    expBytes_[posIdx_ + offset] : 256 + expBytes_[posIdx_ + offset]);
                 varIdx <<= 8;
-                tmp = 1 - tmp;
-                varIdx |= (expBytes_[posIdx_ + tmp] >= 0 ?
-                    expBytes_[posIdx_ + tmp] : 256 + expBytes_[posIdx_ + tmp]);
+                offset = 1 - offset;
+                varIdx |= (expBytes_[posIdx_ + offset] >= 0 ?
+                    expBytes_[posIdx_ + offset] : 256 + expBytes_[posIdx_ + offset]);
                 posIdx_ += 2;
                 return varIdx;
             }
