@@ -509,7 +509,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value3.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -561,7 +561,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -602,7 +602,7 @@ namespace browserClient
                     resVal.Attr_ = value1.Attr_;
                     if (value2.mgNumVal_ == null || value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -626,10 +626,10 @@ namespace browserClient
                             {
                                 num1 = 0;
                             }
-                            int num0 = value1.strVal_.Length - num1;
+                            int start = value1.strVal_.Length - num1;
                             try
                             {
-                                resVal.strVal_ = value1.strVal_.Substring(num0);
+                                resVal.strVal_ = value1.strVal_.Substring(start);
                             }
                             catch (System.ArgumentOutOfRangeException)
                             {
@@ -735,7 +735,7 @@ namespace browserClient
                     }
                     if (value1.strVal_ == null)
                     {
-                        setNull(resVal, (char)resVal.Attr_);
+                        setNull(resVal, resVal.Attr_);
                     }
                     else
                     {
@@ -1111,11 +1111,11 @@ namespace browserClient
                     break;
                 case 113:
                     value1 = (ExpVal)(valStack.Pop());
-                    eval_op_cdow(resVal, (NUM_TYPE)(value1.mgNumVal_), clientManager.getDisplayConvertor());
+                    eval_op_cdow(resVal, value1.mgNumVal_, clientManager.getDisplayConvertor());
                     break;
                 case 114:
                     value1 = (ExpVal)(valStack.Pop());
-                    eval_op_cmonth(resVal, (NUM_TYPE)(value1.mgNumVal_), clientManager.getDisplayConvertor());
+                    eval_op_cmonth(resVal, value1.mgNumVal_, clientManager.getDisplayConvertor());
                     break;
                 case 115:
                     value1 = (ExpVal)(valStack.Pop());
@@ -1716,7 +1716,7 @@ namespace browserClient
                     resVal.isNull_ = false;
                     if (!value1.isNull_)
                     {
-                        int chrVal = (int)value1.mgNumVal_.NUM_2_LONG();
+                        int chrVal = value1.mgNumVal_.NUM_2_LONG();
                         if (chrVal >= 0 && chrVal < System.Math.Pow(2, 16))
                         {
                             resVal.strVal_ = ((char)chrVal).ToString();
@@ -2000,8 +2000,7 @@ namespace browserClient
 
         private string set_a_pic(String val)
         {
-            int tmpLen = System.Math.Min(val.Length, 99);
-            return zstring_make(val, tmpLen);
+            return zstring_make(val, System.Math.Min(val.Length, 99));
         }
 
 
@@ -2053,7 +2052,7 @@ namespace browserClient
         private void eval_op_rep_1(ExpVal resVal, ExpVal val1, ExpVal val2, ExpVal val3, ExpVal val4, bool split_chk)
         {
             int pos, count, val2_len;
-            String tmp6;
+            String tail;
             if (val1.strVal_ == null || val2.strVal_ == null || val3.mgNumVal_ == null || val4.mgNumVal_ == null)
             {
                 setNull(resVal, 'U');
@@ -2087,11 +2086,11 @@ namespace browserClient
                 return;
             }
 
-            tmp6 = memcpy("", 0, resVal.strVal_, (pos + count - 1),
+            tail = memcpy("", 0, resVal.strVal_, (pos + count - 1),
                 resVal.strVal_.Length - pos - count + 1);
             resVal.strVal_ = memcpy(resVal.strVal_, pos - 1, val2.strVal_, 0, count);
             resVal.strVal_ = memcpy(resVal.strVal_, pos - 1 + count,
-                tmp6, 0, resVal.strVal_.Length - pos - count + 1);
+                tail, 0, resVal.strVal_.Length - pos - count + 1);
             val2_len = val2.strVal_.Length;
             if (count - val2_len > 0)
             {
@@ -2253,8 +2252,7 @@ namespace browserClient
             }
             val_s_cpy(val1, resVal);
 
-            int num_1 = val2.mgNumVal_.NUM_2_LONG();
-            int pos = num_1 - 1; /* base1 */
+            int pos = val2.mgNumVal_.NUM_2_LONG() - 1; /* base1 */
 
             if (pos < 0)
             {
@@ -2371,7 +2369,7 @@ namespace browserClient
             {
                 work = (sbyte)buf[pos++];
                 work = (sbyte)(work ^ LO_CHAR(crc));
-                crc = (short)LO_CHAR(MK_SHRT((short)0, (short)(HI_CHAR(crc))));
+                crc = LO_CHAR(MK_SHRT((short)0, HI_CHAR(crc)));
 
                 mask = (sbyte)LO_CHAR(128);
                 for (int i = 0; i < 8; ++i)
@@ -2550,7 +2548,7 @@ namespace browserClient
 
         private void eval_op_hstr(ExpVal resVal, ExpVal val1)
         {
-            NUM_TYPE neights, val;
+            NUM_TYPE hexBase, val;
             NUM_TYPE res = new NUM_TYPE(clientManager);
             int len;
             int value;
@@ -2561,12 +2559,12 @@ namespace browserClient
             resVal.Attr_ = 'A';
             if (val1.mgNumVal_ == null)
             {
-                setNull(resVal, (char)resVal.Attr_);
+                setNull(resVal, resVal.Attr_);
                 return;
             }
 
-            neights = new NUM_TYPE(clientManager);
-            neights.num_4_a_std("16");
+            hexBase = new NUM_TYPE(clientManager);
+            hexBase.num_4_a_std("16");
             val = new NUM_TYPE(val1.mgNumVal_, clientManager);
             if (val.num_is_neg())
             {
@@ -2576,8 +2574,8 @@ namespace browserClient
             len = 0;
             do
             {
-                res = NUM_TYPE.mod(val, neights);
-                val = NUM_TYPE.div(val, neights);
+                res = NUM_TYPE.mod(val, hexBase);
+                val = NUM_TYPE.div(val, hexBase);
                 val.num_trunc(0);
                 value = res.NUM_2_LONG();
                 ++len;
@@ -2643,7 +2641,7 @@ namespace browserClient
 
         private void eval_op_hval(ExpVal resVal, ExpVal val1)
         {
-            NUM_TYPE neights = new NUM_TYPE(clientManager);
+            NUM_TYPE hexBase = new NUM_TYPE(clientManager);
             NUM_TYPE value = new NUM_TYPE(clientManager);
             int num;
             int val;
@@ -2658,7 +2656,7 @@ namespace browserClient
             }
 
             //need to interpit a hex string assuming that we have a string in the form 9fff etc
-            neights.num_4_a_std("16");
+            hexBase.num_4_a_std("16");
             resVal.mgNumVal_ = new NUM_TYPE(clientManager);
             resVal.mgNumVal_.NUM_ZERO();
             for (num = 0; num < val1.strVal_.Length; num++)
@@ -2672,7 +2670,7 @@ namespace browserClient
                 if (val != 0 || ch == '0')
                 {
                     started = 1;
-                    resVal.mgNumVal_ = NUM_TYPE.mul(resVal.mgNumVal_, neights);
+                    resVal.mgNumVal_ = NUM_TYPE.mul(resVal.mgNumVal_, hexBase);
                     value.NUM_4_LONG(val);
                     resVal.mgNumVal_ = NUM_TYPE.add(resVal.mgNumVal_, value);
                 }
@@ -2833,7 +2831,7 @@ namespace browserClient
             }
 
             lVal = displayConvertor.a_2_date(val1.strVal_, val2.strVal_, expTask_.getCompIdx());
-            if (lVal >= 1000000000)//invalid date
+            if (lVal >= DisplayConvertor.INVALID)//invalid date
             {
                 lVal = 0;
             }
@@ -2852,7 +2850,7 @@ namespace browserClient
             PIC pic = new PIC(val2.strVal_, 'T', clientManager, expTask_.getCompIdx());
 
             ival = displayConvertor.a_2_time(val1.strVal_, pic, milliSeconds);
-            if (ival >= 1000000000)//invalid time
+            if (ival >= DisplayConvertor.INVALID)//invalid time
             {
                 ival = 0;
             }
@@ -2861,37 +2859,37 @@ namespace browserClient
 
         private void eval_op_day(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 0);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 0);
         }
 
         private void eval_op_month(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 1);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 1);
         }
 
         private void eval_op_year(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 2);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 2);
         }
 
         private void eval_op_dow(ExpVal resVal, ExpVal val1)
         {
-            eval_op_date_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 3);
+            eval_op_date_brk(resVal, val1.mgNumVal_, 3);
         }
 
         private void eval_op_second(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 2);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 2);
         }
 
         private void eval_op_minute(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 1);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 1);
         }
 
         private void eval_op_hour(ExpVal resVal, ExpVal val1)
         {
-            eval_op_time_brk(resVal, (NUM_TYPE)(val1.mgNumVal_), 0);
+            eval_op_time_brk(resVal, val1.mgNumVal_, 0);
         }
 
         protected internal virtual void eval_op_date_brk(ExpVal resVal, NUM_TYPE val1, int typ)
@@ -2977,8 +2975,8 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            val1.mgNumVal_ = this.mul_add((NUM_TYPE)(val1.mgNumVal_), 0, 6);
-            eval_op_cdow(resVal, (NUM_TYPE)(val1.mgNumVal_), displayConvertor);
+            val1.mgNumVal_ = this.mul_add(val1.mgNumVal_, 0, 6);
+            eval_op_cdow(resVal, val1.mgNumVal_, displayConvertor);
         }
 
         private void eval_op_nmonth(ExpVal resVal, ExpVal val1, DisplayConvertor displayConvertor)
@@ -2988,8 +2986,8 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            val1.mgNumVal_ = mul_add((NUM_TYPE)(val1.mgNumVal_), 31, -30);
-            eval_op_cmonth(resVal, (NUM_TYPE)(val1.mgNumVal_), displayConvertor);
+            val1.mgNumVal_ = mul_add(val1.mgNumVal_, 31, -30);
+            eval_op_cmonth(resVal, val1.mgNumVal_, displayConvertor);
         }
 
         protected internal virtual NUM_TYPE mul_add(NUM_TYPE num, int mul, int add)
@@ -3096,13 +3094,13 @@ namespace browserClient
             {
                 lVal = clientManager.getDisplayConvertor().date_4_calender(
                     year, month, day + dayShift, 0, false);
-                if (lVal < 1000000000)
+                if (lVal < DisplayConvertor.INVALID)
                 {
                     break;
                 }
                 --day;
             }
-            if (lVal == 1000000000)
+            if (lVal == DisplayConvertor.INVALID)
             {
                 lVal = 0;
             }
@@ -3122,7 +3120,7 @@ namespace browserClient
                 setNull(resVal, 'N');
                 return;
             }
-            int lVal = (int)(val1.mgNumVal_.NUM_2_ULONG() +
+            int lVal = (val1.mgNumVal_.NUM_2_ULONG() +
                         ((val2.mgNumVal_.NUM_2_LONG()) * 3600) +
                         ((val3.mgNumVal_.NUM_2_LONG()) * 60) + (val4.mgNumVal_.NUM_2_LONG()));
             constructMagicNum(resVal, lVal);
@@ -3206,7 +3204,7 @@ namespace browserClient
                 for (i = 0; i < 4; i++)
                 {
                     num = clientManager.getDisplayConvertor().date_4_calender(year, month, day, 0, false);
-                    if (num < 1000000000) break;
+                    if (num < DisplayConvertor.INVALID) break;
                     --day;
                 }
             }
@@ -3443,7 +3441,7 @@ namespace browserClient
             }
             else
             {
-                type = (char)(arg.getType());
+                type = arg.getType();
                 if (type == 'B')
                 {
                     type = 'L';
@@ -3854,7 +3852,7 @@ namespace browserClient
                 case 'O':
                 case 'U':
                 case 'V':
-                    resVal.Attr_ = (char)type;
+                    resVal.Attr_ = type;
                     resVal.strVal_ = value_Renamed;
                     break;
                 case 'D':
@@ -3883,7 +3881,7 @@ namespace browserClient
                     resVal.boolVal_ = DisplayConvertor.toBoolean(value_Renamed);
                     break;
                 default:
-                    setNull(resVal, (char)type);
+                    setNull(resVal, type);
                     clientManager.writeErrorToLog("ExpressionEvaluator.set_var() there is no such type : " + type);
                     break;
             }
@@ -4724,14 +4722,14 @@ namespace browserClient
             String resStr;
             String currStr = "";
             StringBuilder mgURL = new StringBuilder();
-            StringBuilder tmpStr = new StringBuilder("");
+            StringBuilder serverURL = new StringBuilder("");
 
             if (Exp_params == null)
             {
                 return nullStr;
             }
 
-            tmpStr.Append((clientManager.getServer()).getServerURL());
+            serverURL.Append((clientManager.getServer()).getServerURL());
 
             for (int i = 0; i < Exp_params.Length; i++)
             {
@@ -4741,7 +4739,7 @@ namespace browserClient
                 }
                 else if (i == 0)
                 {
-                    mgURL.Append(tmpStr + "?APPNAME=");
+                    mgURL.Append(serverURL + "?APPNAME=");
                     resStr = Exp_params[i].strVal_;
                     if ((resStr != null) && (resStr.Length > 0))
                     {
@@ -5164,18 +5162,18 @@ namespace browserClient
 
         private void eval_op_vecGet(ExpVal vec, ExpVal cell, ExpVal res)
         {
-            string tmp = null;
+            string cellVal = null;
             if (cell.mgNumVal_ == null || (!VectorType.validate(vec)) || cell.mgNumVal_.NUM_2_LONG() <= 0)
             {
                 res.isNull_ = true;
                 return;
             }
-            char sz;
+            char cellsAttr;
             VectorType vt;
             if (vec.vectorField != null)
             {
-                sz = vec.vectorField.getCellsType();
-                tmp = vec.vectorField.getVecCellValue((cell.mgNumVal_.NUM_2_LONG()));
+                cellsAttr = vec.vectorField.getCellsType();
+                cellVal = vec.vectorField.getVecCellValue((cell.mgNumVal_.NUM_2_LONG()));
             }
             else
             {
@@ -5184,54 +5182,54 @@ namespace browserClient
                     encoding = Environment.getEncoding();
                 }
                 vt = new VectorType(vec.strVal_, encoding);
-                tmp = vt.getVecCell(cell.mgNumVal_.NUM_2_LONG());
-                sz = vt.getCellsAttr();
+                cellVal = vt.getVecCell(cell.mgNumVal_.NUM_2_LONG());
+                cellsAttr = vt.getCellsAttr();
             }
-            if (tmp == null)
+            if (cellVal == null)
             {
                 res.isNull_ = true;
                 return;
             }
-            switch (sz)
+            switch (cellsAttr)
             {
                 case 'A':
                 case 'M':
                     res.setAttr('A');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     break;
                 case 'U':
                     res.setAttr('U');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     break;
                 case 'O':
                     res.setAttr('O');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     res.includeBlobPrefix = true;
                     break;
                 case 'V':
                     res.setAttr('V');
-                    res.strVal_ = tmp;
+                    res.strVal_ = cellVal;
                     res.includeBlobPrefix = true;
                     break;
                 case 'N':
                     res.setAttr('N');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'D':
                     res.setAttr('D');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'T':
                     res.setAttr('T');
-                    res.mgNumVal_ = new NUM_TYPE(tmp, clientManager);
+                    res.mgNumVal_ = new NUM_TYPE(cellVal, clientManager);
                     break;
                 case 'B':
                 case 'L':
                     res.setAttr('B');
-                    res.boolVal_ = DisplayConvertor.toBoolean(tmp);
+                    res.boolVal_ = DisplayConvertor.toBoolean(cellVal);
                     break;
                 default:
-                    throw new System.ApplicationException("in ExpressionEvaluator.eval_op_vecGet unknowen storage type: " + sz);
+                    throw new System.ApplicationException("in ExpressionEvaluator.eval_op_vecGet unknowen storage type: " + cellsAttr);
             }
         }
 
@@ -6189,14 +6187,14 @@ namespace browserClient
                 {
                     resultLen = len;
 
-                    char[] tmpC = new char[expBytes_.Length];
+                    char[] chars = new char[expBytes_.Length];
 
                     for (int i = 0; i < expBytes_.Length; i++)
                     {
-                        tmpC[i] = (char)expBytes_[i];
+                        chars[i] = (char)expBytes_[i];
                     }
 
-                    str = new string(tmpC, posIdx_, len);
+                    str = new string(chars, posIdx_, len);
                 }
                 else
                 {
@@ -6238,17 +6236,17 @@ namespace browserClient
             public int getVarIdx()
             {
                 int varIdx;
-                int tmp = 0;
+                int offset = 0;
                 if (lowHigh)
                 {
-                    tmp = 1 - tmp;
+                    offset = 1 - offset;
                 }
-                varIdx = (expBytes_[posIdx_ + tmp] >= 0 ?
-                    expBytes_[posIdx_ + tmp] : 256 + expBytes_[posIdx_ + tmp]);
+                varIdx = (expBytes_[posIdx_ + offset] >= 0 ?
+                    expBytes_[posIdx_ + offset] : 256 + expBytes_[posIdx_ + offset]);
                 varIdx <<= 8;
-                tmp = 1 - tmp;
-                varIdx |= (expBytes_[posIdx_ + tmp] >= 0 ?
-                    expBytes_[posIdx_ + tmp] : 256 + expBytes_[posIdx_ + tmp]);
+                offset = 1 - offset;
+                varIdx |= (expBytes_[posIdx_ + offset] >= 0 ?
+                    expBytes_[posIdx_ + offset] : 256 + expBytes_[posIdx_ + offset]);
                 posIdx_ += 2;
                 return varIdx;
             }
