@@ -98,7 +98,7 @@ namespace browserClient
 			// only if -the user didn't cancel it
 			if (getDoNullify(numberWnd))
 			{
-				bool condNullifyProcessed = callProcessEvent(ConstInterface.UNLOAD, null, "" , null, null, "" + numberWnd , ' ', null, numberWnd) ;
+				bool condNullifyProcessed = callProcessEvent(ConstInterface.UNLOAD, null, "" , null, null, "" + numberWnd , ConstInterface.MODIFIER_NONE, null, numberWnd) ;
 				if (save_numberWnd > 0)
 				{
 					if (condNullifyProcessed)
@@ -127,11 +127,11 @@ namespace browserClient
 					type = evt.srcElement.tagName;
 				}
 				type = type.ToUpper();
-				if (evt.keyCode == 27)
+				if (evt.keyCode == ConstInterface.KEY_ESC)
 				{
 					if (type.Equals("") || type.Equals(ConstInterface.CTRL_HTMLTYPE_TEXT) || type.Equals(ConstInterface.CTRL_HTMLTYPE_TEXTAREA) || type.Equals(ConstInterface.CTRL_HTMLTYPE_PASSWORD) || type.Equals(ConstInterface.CTRL_HTMLTYPE_DIV) || type.Equals(ConstInterface.CTRL_HTMLTYPE_ANCHOR))
 					{
-						evt.keyCode = 35;
+						evt.keyCode = ConstInterface.KEY_END;
 					}
 				}
 			}
@@ -178,7 +178,7 @@ namespace browserClient
 					
 					// send the name and number of the button to the ClientManager.  This will be processed
 					// in the method handleMagicButt()
-					callProcessEvent(type, name, "" + num , "", tsk, "" + winNum , ' ', null, winNum);
+					callProcessEvent(type, name, "" + num , "", tsk, "" + winNum , ConstInterface.MODIFIER_NONE, null, winNum);
 
 				}
 				else if (type.Equals(ConstInterface.MOUSEOVER) || type.Equals(ConstInterface.MOUSEMOVE))
@@ -362,7 +362,7 @@ namespace browserClient
 						System.String imgNumber = getElementNumber(srcElem);
 						System.String imgTsk = srcElem.getAttribute("tsk", 0) as System.String;
 						System.String imgValue = srcElem.getAttribute("value", 0) as System.String;
-						callProcessEvent(type, imgName, imgValue, imgNumber, imgTsk, "" + winNum, ' ', null, winNum);
+						callProcessEvent(type, imgName, imgValue, imgNumber, imgTsk, "" + winNum, ConstInterface.MODIFIER_NONE, null, winNum);
 					}
 					return true;
 				}
@@ -421,7 +421,7 @@ namespace browserClient
 
 						winNum = (int) owner.GetType().InvokeMember("numberWnd", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
 
-						callProcessEvent(type, null, "", null, null, loadNumber, ' ', null, winNum);
+						callProcessEvent(type, null, "", null, null, loadNumber, ConstInterface.MODIFIER_NONE, null, winNum);
 					}
 					
 					return true;
@@ -542,7 +542,7 @@ namespace browserClient
 				//now process the event on the window receiving focus
 				
 				System.String name, value, htmlType;
-				char altCtrlShift = ' ';
+				char altCtrlShift = ConstInterface.MODIFIER_NONE;
 				int keyVal = - 1;
 
 				if (srcElem == null)
@@ -682,23 +682,23 @@ namespace browserClient
 				if (type.Equals(ConstInterface.KEYDOWN))
 				{
 					keyVal = evt.keyCode;
-					if ((keyVal >= 16 && keyVal <= 18) || keyVal == 144 || keyVal == 145 || keyVal == 19 || keyVal == 12 || keyVal == 255)
+					if ((keyVal >= ConstInterface.KEY_SHIFT && keyVal <= 18) || keyVal == ConstInterface.KEY_NUM_LOCK || keyVal == ConstInterface.KEY_SCROLL_LOCK || keyVal == ConstInterface.KEY_PAUSE_LOCK || keyVal == ConstInterface.KEY_5_NUM_PAD_NO_LOCK || keyVal == ConstInterface.KEY_255_RADEON_BUG)
 					{
 						//IE, Don't process if it is just a shift or it's control, alt or the key pad.
 						//Win and shift by themselves so ignore the keys and just on if they are involved 
 						// with another key.  i.e. shift-3.
 						return true;
 					}
-					if (evt.altKey) altCtrlShift = 'A';
-					else if (evt.ctrlKey) altCtrlShift = 'C';
-					else if (evt.shiftKey) altCtrlShift = 'S';
-					else altCtrlShift = ' ';
+					if (evt.altKey) altCtrlShift = ConstInterface.MODIFIER_ALT;
+					else if (evt.ctrlKey) altCtrlShift = ConstInterface.MODIFIER_CTRL;
+					else if (evt.shiftKey) altCtrlShift = ConstInterface.MODIFIER_SHIFT;
+					else altCtrlShift = ConstInterface.MODIFIER_NONE;
 				}
 
 
 				if (type.Equals(ConstInterface.MOUSEUP) || type.Equals(ConstInterface.MOUSEDOWN))
 				{
-					if (evt.button == 2)
+					if (evt.button == ConstInterface.RIGHT_BUTTON_PRESSED)
 					{
 						System.String buttType = htmlType;
 						if (buttType == null || buttType.Equals(ConstInterface.EMPTY_STR))
@@ -811,11 +811,11 @@ namespace browserClient
 
 				if (isReadOnly && type.Equals(ConstInterface.KEYDOWN))
 				{
-					if (altCtrlShift == 'C')
+					if (altCtrlShift == ConstInterface.MODIFIER_CTRL)
 					{
 						//if the control and the C or control and the insert keys are pressed let it
 						//default..we need to do this to allow copy
-						if (evt.keyCode == 67 || evt.keyCode == 45)
+						if (evt.keyCode == 67 || evt.keyCode == ConstInterface.KEY_INSERT)
 						{
 							return true;
 						}
@@ -828,7 +828,7 @@ namespace browserClient
 					//tab key pressed on select -> send MG_NEXT_KEY that is really tab
 					if (htmlType.Equals(ConstInterface.CTRL_HTMLTYPE_SELECT) || htmlType.Equals(ConstInterface.CTRL_HTMLTYPE_SELECT_ONE))
 					{
-						if (evt.keyCode == 9)
+						if (evt.keyCode == ConstInterface.KEY_TAB)
 						{
 							return false;
 						}
@@ -945,7 +945,7 @@ namespace browserClient
 
 			wd = guiManager.getWindowsArrayElement(numberWnd);
 
-			if (seconds != 9876)
+			if (seconds != ConstInterface.OPENWIN_TIMER)
 			{
 				//only process the timer event if we are not inside of an open window
 				//stop all timers on the opening window
@@ -978,8 +978,8 @@ namespace browserClient
 			if (!isIdleTimer)
 			{
 				//use the numberWnd as the current event window in the timer
-				callProcessEvent(ConstInterface.TIMER, "", "" + seconds, "", "", "" + numberWnd, ' ', "", numberWnd);
-				if (seconds == 9876)
+				callProcessEvent(ConstInterface.TIMER, "", "" + seconds, "", "", "" + numberWnd, ConstInterface.MODIFIER_NONE, "", numberWnd);
+				if (seconds == ConstInterface.OPENWIN_TIMER)
 				{
 					wd.setInOpenWinTimer(false);
 				}
@@ -1005,7 +1005,7 @@ namespace browserClient
 
 				if (!aborting)
 				{
-					callProcessEvent(ConstInterface.TIMER, "idle", "" + seconds, "", "", "" + savCurrWnd, ' ', "", numberWnd);
+					callProcessEvent(ConstInterface.TIMER, "idle", "" + seconds, "", "", "" + savCurrWnd, ConstInterface.MODIFIER_NONE, "", numberWnd);
 				}
 
 				//not only execute the timers but send an idle event also
@@ -1041,7 +1041,7 @@ namespace browserClient
 							int prkngCtrHtmlIndex = guiManager.getctrlHtmlIdByName(tsk.getForm(), ctrlName);
 							if (prkngCtrHtmlIndex != - 1)
 							{
-								ret = (System.Boolean) guiManager.callCSCommand(55, new object[]{prkngCtrHtmlIndex}, num);
+								ret = (System.Boolean) guiManager.callCSCommand(ConstInterface.C_CMD_IS_PARKABLE, new object[]{prkngCtrHtmlIndex}, num);
 							}
 							return ret;
 						}
@@ -1061,7 +1061,7 @@ namespace browserClient
 								int prkngCtrHtmlIndex = guiManager.getctrlHtmlIdByName(tsk.getForm(), ctrlName);
 								if (prkngCtrHtmlIndex != - 1)
 								{
-									ret = (System.Boolean) guiManager.callCSCommand(55, new object[]{prkngCtrHtmlIndex}, num);
+									ret = (System.Boolean) guiManager.callCSCommand(ConstInterface.C_CMD_IS_PARKABLE, new object[]{prkngCtrHtmlIndex}, num);
 									return ret;
 								}
 							}
@@ -1503,7 +1503,7 @@ namespace browserClient
 
 			// the active control is not looked up for the window name timer event
 			// while no window is being opened
-			if (!(type.Equals(ConstInterface.TIMER) && val != null && val.Equals("9876") && guiManager.getOpenWinState() == 'N'))
+			if (!(type.Equals(ConstInterface.TIMER) && val != null && val.Equals(ConstInterface.OPENWIN_TIMER_STR) && guiManager.getOpenWinState() == ConstInterface.OPENWIN_STATE_NONE))
 			{
 				if (type.Equals(ConstInterface.TIMER) || type.Equals(ConstInterface.MOUSEOVER) || type.Equals(ConstInterface.MOUSEDOWN) || type.Equals(ConstInterface.MOUSEUP) || type.Equals(ConstInterface.MOUSEOUT) || type.Equals(ConstInterface.MOUSEMOVE))
 				{
