@@ -782,7 +782,7 @@ namespace browserClient
 								bool bResult = form.moveInRow('N');
 								if (!bResult)
 								{
-									throw new System.ApplicationException(clientManager.getMessageString(1077));
+									throw new System.ApplicationException(clientManager.getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
 								}
 							}
 					        
@@ -1062,7 +1062,7 @@ namespace browserClient
 							{
 								if (task.mustConfirmInDeleteMode() || task.checkProp(204, !REAL_ONLY))
 								{
-									bool bResult = guiManager.confirm(1336);
+									bool bResult = guiManager.confirm(MsgInterface.CONFIRM_STR_DELETE);
 									guiManager.setMagicEvent(true);
 									if (!bResult)
 									{
@@ -1228,7 +1228,7 @@ namespace browserClient
 							}
 							if (task.checkProp(205, !REAL_ONLY))
 							{
-								if (!guiManager.confirm(1337))
+								if (!guiManager.confirm(MsgInterface.CONFIRM_STR_CANCEL))
 								{
 									guiManager.setMagicEvent(true);
 									break;
@@ -1528,8 +1528,8 @@ namespace browserClient
 					
 					switch (eventCode)
 					{
-						case 40: /* down arrow */
-							if (modifier == ' ' && !bAllowRepeat && !ctrl.isTextArea())
+						case ConstInterface.KEY_DOWN: /* down arrow */
+							if (modifier == ConstInterface.MODIFIER_NONE && !bAllowRepeat && !ctrl.isTextArea())
 							{
 								if (isTableForm)
 									newEvt.setInternal(65);
@@ -1542,8 +1542,8 @@ namespace browserClient
 							}
 							break;
 						
-						case 38: /* up arrow */
-							if (modifier == ' ' && !bAllowRepeat && !ctrl.isTextArea())
+						case ConstInterface.KEY_UP: /* up arrow */
+							if (modifier == ConstInterface.MODIFIER_NONE && !bAllowRepeat && !ctrl.isTextArea())
 							{
 								if (isTableForm)
 									newEvt.setInternal(64);
@@ -1556,8 +1556,8 @@ namespace browserClient
 							}
 							break;
 						
-						case 34: /* page down */
-							if (modifier == ' ' && !ctrl.isTextArea())
+						case ConstInterface.KEY_PG_DOWN: /* page down */
+							if (modifier == ConstInterface.MODIFIER_NONE && !ctrl.isTextArea())
 							{
 								if (isTableForm)
 									newEvt.setInternal(67);
@@ -1570,8 +1570,8 @@ namespace browserClient
 							}
 							break;
 						
-						case 33: /* page up */
-							if (modifier == ' ' && !ctrl.isTextArea())
+						case ConstInterface.KEY_PG_UP: /* page up */
+							if (modifier == ConstInterface.MODIFIER_NONE && !ctrl.isTextArea())
 							{
 								if (isTableForm)
 									newEvt.setInternal(66);
@@ -1584,42 +1584,42 @@ namespace browserClient
 							}
 							break;
 						
-						case 36: /* home */
-							if (modifier == 'C' && !ctrl.isTextArea())
+						case ConstInterface.KEY_HOME: /* home */
+							if (modifier == ConstInterface.MODIFIER_CTRL && !ctrl.isTextArea())
 								newEvt.setInternal(72);
 							else
 								newEvt = null;
 							break;
 						
-						case 35: /* end */
-							if (modifier == 'C' && !ctrl.isTextArea())
+						case ConstInterface.KEY_END: /* end */
+							if (modifier == ConstInterface.MODIFIER_CTRL && !ctrl.isTextArea())
 								newEvt.setInternal(73);
 							else
 								newEvt = null;
 							break;
 
-						case 39: /* right arrow */
-							if (modifier == 'A')
+						case ConstInterface.KEY_RIGHT: /* right arrow */
+							if (modifier == ConstInterface.MODIFIER_ALT)
 								newEvt.setInternal(69);
 							else
 								newEvt = null;
 							break;
 						
-						case 37: /* left arrow */
-							if (modifier == 'A')
+						case ConstInterface.KEY_LEFT: /* left arrow */
+							if (modifier == ConstInterface.MODIFIER_ALT)
 								newEvt.setInternal(68);
 							else
 								newEvt = null;
 							break;
 
-						case 9: /* tab */
-							if (modifier == 'S')
+						case ConstInterface.KEY_TAB: /* tab */
+							if (modifier == ConstInterface.MODIFIER_SHIFT)
 								newEvt.setInternal(62);
 							else
 								newEvt.setInternal(63);
 							break;
 							
-						case 13: /* enter */
+						case ConstInterface.KEY_RETURN: /* enter */
 							if (task.checkProp(200, !REAL_ONLY))
 								newEvt.setInternal(42);
 							else
@@ -1630,15 +1630,15 @@ namespace browserClient
 							if (!ctrl.getCurrReadOnly())                    
 							{
 							    // function keys F1..F12 are not sent
-							    if (eventCode < 112 || eventCode > 123)
+							    if (eventCode < ConstInterface.KEY_F1 || eventCode > ConstInterface.KEY_F12)
 							    {
 							        // delete, insert, backspace, escape and caps lock are not reported
-							        if (eventCode != 46 && eventCode != 45 && eventCode != 8 && eventCode != 27 && eventCode != 20 && modifier == ' ')
+							        if (eventCode != ConstInterface.KEY_DELETE && eventCode != ConstInterface.KEY_INSERT && eventCode != ConstInterface.KEY_BACK && eventCode != ConstInterface.KEY_ESC && eventCode != ConstInterface.KEY_CAPS_LOCK && modifier == ConstInterface.MODIFIER_NONE)
 							        {
 							            if (ctrl.getField() != null && ctrl.getField().getType() == 'N')
 								        {
                                             // period or numpad decimal
-                                            if (eventCode == 190 || eventCode == 110)
+                                            if (eventCode == ConstInterface.KEY_POINT1 || eventCode == ConstInterface.KEY_POINT2)
 									        {
 										        if (clientManager.getEnvironment().getChangePoint() &&
 											        (clientManager.getEnvironment().getDecimal() != '.'))
@@ -1755,7 +1755,7 @@ namespace browserClient
 							if (recModified && (task.getMode() == 'E') && currRec.realModified() && (!clientManager.getEnvironment().allowUpdateInQueryMode(task.getCompIdx())))
 							{
 								dataView.cancelEdit(true, false);
-								guiManager.writeToStatus(clientManager.getMessageString(1095));
+								guiManager.writeToStatus(clientManager.getMessageString(MsgInterface.RT_STR_UPDATE_IN_QUERY));
 								guiManager.beep();
 								ctrl.getForm().refreshDisplay('C');
 							}
@@ -2079,7 +2079,7 @@ namespace browserClient
             {
 				// message : "Required input field. Please enter data"
 				guiManager.setMagicEvent(true);
-				guiManager.writeToStatus(clientManager.getMessageString(1074));
+				guiManager.writeToStatus(clientManager.getMessageString(MsgInterface.RT_STR_FLD_MUST_UPDATED));
 				return false;
 			}
 			
@@ -2107,7 +2107,7 @@ namespace browserClient
 						}
 						else
 						{
-						    throw new System.ApplicationException(clientManager.getMessageString(5871) + " " + ctrl.getControlName());
+						    throw new System.ApplicationException(clientManager.getMessageString(MsgInterface.STR_CANNOT_PARK) + " " + ctrl.getControlName());
 						}
 					}
 				}
@@ -2299,7 +2299,7 @@ namespace browserClient
 			char confirmed;
 			if (mustConfirmInModify)
 			{
-				if (guiManager.confirm(2383))
+				if (guiManager.confirm(MsgInterface.CRF_STR_CONF_UPD))
 					confirmed = 'Y';
 				else
 					confirmed = 'C';
