@@ -173,7 +173,7 @@ namespace browserClient
 			this.currCtrl = currCtrl;
 
 			// internal events that are handled by the handlers are not propagated unless a handler asks for it
-			if (rtEvt.getType() == 'I' && rtEvt.getInternalCode() >= FORCE_EVENTS_THRESHOLD)
+			if (rtEvt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && rtEvt.getInternalCode() >= FORCE_EVENTS_THRESHOLD)
 				propagate = false;
 			else
 				propagate = true;
@@ -201,7 +201,7 @@ namespace browserClient
 							handler.getTask().setContextTask(rtEvt.getTask()); // execute code in the context of the task that invoked this event
 							
 							// the following code will activate handlers for specific events with forced exit (e.g. on control etc.)
-							if (!isHandlingForceExit && 'U' == handler.getEvent().getType() && handleForceExitBefore(handler.getEvent(), rtEvt))
+							if (!isHandlingForceExit && ConstInterface.EVENT_TYPE_USER == handler.getEvent().getType() && handleForceExitBefore(handler.getEvent(), rtEvt))
 							{
 								overRidedEventSet = true;
 							}
@@ -209,7 +209,7 @@ namespace browserClient
 							// push specific event under common event's level
 							if (!rtEvt.equals(handler.getEvent()))
 							{
-								if (rtEvt.getType() == 'S')
+								if (rtEvt.getType() == ConstInterface.EVENT_TYPE_SYSTEM)
 								{
 									currEvent = clientManager.getCurrKbdItm();
 									if (currEvent != null && currEvent.equals(rtEvt.getKbdItm()))
@@ -230,14 +230,14 @@ namespace browserClient
 								preventRtEvt = false;
 							}
 
-							if (rtEvt.getType() == 'I' && rtEvt.getInternalCode() == EVENT_REC_SUFFIX)
+							if (rtEvt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && rtEvt.getInternalCode() == EVENT_REC_SUFFIX)
 							{
 								rtEvt.getTask().setInRecordSuffix(true);
 							}
 
 							retVals = handler.execute(rtEvt);
 
-							if (rtEvt.getType() == 'I' && rtEvt.getInternalCode() == EVENT_REC_SUFFIX)
+							if (rtEvt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && rtEvt.getInternalCode() == EVENT_REC_SUFFIX)
 							{
 								rtEvt.getTask().setInRecordSuffix(false);
 							}
@@ -266,7 +266,7 @@ namespace browserClient
 									break;
 							}
 							
-							if (rtEvt.getType() == 'I' && rtEvt.getInternalCode() == EVENT_REC_PREFIX && stopExecution())
+							if (rtEvt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && rtEvt.getInternalCode() == EVENT_REC_PREFIX && stopExecution())
 							{
 								setStopExecution(false); // reset STOP flag to inform the next handlers in the event
 								continue;
@@ -336,13 +336,13 @@ namespace browserClient
 			isHandlingForceExit = true;
 			task = rtEvt.getTask();
 			Record currRec = task.getDataView().getCurrRec();
-			if (currRec!=null && currRec.getMode()=='i' && currRec.isNewRec())
+			if (currRec!=null && currRec.getMode() == ConstInterface.OP_INSERT && currRec.isNewRec())
 			{
 				rcdToBeDeleted = true;
 				recId = currRec.getId();
 			}
 			/* closing control event before closing area event, for all cases where forceExit is possible */
-			if (forceExitType != FORCE_EXIT_NONE && forceExitType != FORCE_EXIT_EDITING && task.getLevel() == 'C')
+			if (forceExitType != FORCE_EXIT_NONE && forceExitType != FORCE_EXIT_EDITING && task.getLevel() == ConstInterface.TASK_LEVEL_CONTROL)
 			{
 				ctrl = task.getLastParkedCtrl();
 				handleInternalEvent(ctrl, EVENT_CTRL_SUFFIX);
@@ -350,27 +350,27 @@ namespace browserClient
 
 			if (forceExitType == FORCE_EXIT_RECORD_PRE || forceExitType == FORCE_EXIT_RECORD_POST)
 			{
-				if (task.getLevel() == 'R')
+				if (task.getLevel() == ConstInterface.TASK_LEVEL_RECORD)
 				{
 					handleInternalEvent(task, EVENT_REC_SUFFIX);
-					if (task.getMode() == 'C' && !stopExecutionFlag)
+					if (task.getMode() == ConstInterface.TASK_MODE_CREATE && !stopExecutionFlag)
 					{
-						task.setProp(197, 'M');
+						task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 					}
 					
 					Record recAfterSuffix = task.getDataView().getCurrRec();
 					if (recAfterSuffix != null && stopExecutionFlag)
 					{
-						if (rcdToBeDeleted && recId == recAfterSuffix.getId() && task.getMode()=='C')
+						if (rcdToBeDeleted && recId == recAfterSuffix.getId() && task.getMode() == ConstInterface.TASK_MODE_CREATE)
 						{
 							recAfterSuffix.clearMode();
-							recAfterSuffix.restart('i');
+							recAfterSuffix.restart(ConstInterface.OP_INSERT);
 						}
 					}
 				}
 			}
 
-			if (forceExitType == FORCE_EXIT_RECORD_POST && !stopExecutionFlag && task.getLevel() == 'T')
+			if (forceExitType == FORCE_EXIT_RECORD_POST && !stopExecutionFlag && task.getLevel() == ConstInterface.TASK_LEVEL_TASK)
 			{
 				handleInternalEvent(task, EVENT_REC_PREFIX);
 			}
@@ -406,7 +406,7 @@ namespace browserClient
 			if (forceExit != FORCE_EXIT_RECORD_POST)
 			{
 				task = rtEvt.getTask();
-				if (task.getLevel() == 'T')
+				if (task.getLevel() == ConstInterface.TASK_LEVEL_TASK)
 				{
 					handleInternalEvent(task, EVENT_REC_PREFIX);
 				}
@@ -439,7 +439,7 @@ namespace browserClient
 				for (int i = 0; i < handlersTab.getSize(); i++)
 				{
 					EventHandler handler = handlersTab.getHandler(i);
-					if ((rtEvt.getType() == 'E') || handler.isSpecificHandlerOf(rtEvt) || handler.isNonSpecificHandlerOf(rtEvt))
+					if ((rtEvt.getType() == ConstInterface.EVENT_TYPE_EXPRESSION) || handler.isSpecificHandlerOf(rtEvt) || handler.isNonSpecificHandlerOf(rtEvt))
 					{
 						handler.execute(rtEvt);
 					}
@@ -463,7 +463,7 @@ namespace browserClient
 				return false;
 			}
 			
-			if (evt.getType() == 'I')
+			if (evt.getType() == ConstInterface.EVENT_TYPE_INTERNAL)
 			{
 				MGData currMGD = task.getMGData();
 				Form form = task.getForm();
@@ -491,14 +491,14 @@ namespace browserClient
 					case 18:
 					case 242:
 					case 302:
-						if (internalCode == 302 && ctrl.getType() == 'H' && ctrl.getProp(14) != null)
+						if (internalCode == 302 && ctrl.getType() == ConstInterface.CTRL_TYPE_HYPERTEXT && ctrl.getProp(14) != null)
 						{
 							ctrl.getProp(14).refreshDisplay(true, int.MinValue);
 							guiManager.openNewBrowserWindowURLctrl(ctrl);
 							guiManager.setMagicEvent(true);
 						}
 
-						if (ctrl.getType() != 'B')
+						if (ctrl.getType() != ConstInterface.CTRL_TYPE_BUTTON)
 						{
 							break;
 						}
@@ -519,7 +519,7 @@ namespace browserClient
 							}
 							else
 							{
-								rtEvt.setType('N');
+								rtEvt.setType(ConstInterface.EVENT_TYPE_NONE);
 							}
 							
 							ctrl.setRtEvt(rtEvt);
@@ -527,7 +527,7 @@ namespace browserClient
 
 						// if event is "none", no processing
 						RunTimeEvent rtEvent = ctrl.getRtEvt();
-						if ('N' == rtEvent.getType())
+						if (ConstInterface.EVENT_TYPE_NONE == rtEvent.getType())
 						{
 							break;
 						}
@@ -548,11 +548,11 @@ namespace browserClient
 						return false;
 
 					case 1001:
-						task.setLevel('T');
+						task.setLevel(ConstInterface.TASK_LEVEL_TASK);
 						return false;
 
 					case 1002:
-						task.setLevel('T');
+						task.setLevel(ConstInterface.TASK_LEVEL_TASK);
 						break;
 
 					case EVENT_REC_PREFIX:
@@ -578,8 +578,8 @@ namespace browserClient
 									form.setCurrRow(lineInTable, true, false);
 									if ((prevCurrRec != null) && (!dataView.recExistsById(prevCurrRec.getId())))
 									{
-										form.refreshDisplay('T');
-										form.refreshDisplay('C');
+										form.refreshDisplay(ConstInterface.TASK_REFRESH_TABLE);
+										form.refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC);
 									}
 									currRec = dataView.getCurrRec();
 								}
@@ -587,7 +587,7 @@ namespace browserClient
 								{
                                     if (stopExecutionFlag)
                                     {
-                                        if (originalMode == 'C' && ctrlRow0 > 0 && !dataView.recExistsById(currRecDataviewId))
+                                        if (originalMode == ConstInterface.TASK_MODE_CREATE && ctrlRow0 > 0 && !dataView.recExistsById(currRecDataviewId))
                                         {
                                             //map cur rec index to the rec index before insert.
                                             form.restoreOldCurrRow(ctrlRow0 - 1);                                               
@@ -596,7 +596,7 @@ namespace browserClient
                                         {
                                             form.restoreOldCurrRow(ctrlRow0);                                                
                                         }
-                                        form.refreshDisplay('F');
+                                        form.refreshDisplay(ConstInterface.TASK_REFRESH_FORM);
 										setStopExecution(false);
 
 										Control lastParkedCtrl = task.getLastParkedCtrl();
@@ -627,8 +627,8 @@ namespace browserClient
 							task.endTask(true, false);
 							return false;
 						}
-						form.refreshDisplay('C');
-						if (task.getLevel() != 'T')
+						form.refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC);
+						if (task.getLevel() != ConstInterface.TASK_LEVEL_TASK)
 						{
 							return false;
 						}
@@ -641,7 +641,7 @@ namespace browserClient
                         if (task.checkRefreshSubTasks())
                           dataView.computeSubForms();
 						
-						task.setLevel('R');
+						task.setLevel(ConstInterface.TASK_LEVEL_RECORD);
 
                         flowMonitor.addTaskFlowRec(EVENT_REC_PREFIX, 0);
 						break;
@@ -656,17 +656,17 @@ namespace browserClient
 							return false;
 						}
 
-						if (currRec.modified() && currRec.getMode() == 'd' && task.getMode() == 'D')
+						if (currRec.modified() && currRec.getMode() == ConstInterface.OP_DELETE && task.getMode() == ConstInterface.TASK_MODE_DELETE)
 						{
 							return true;
 						}
 						
-						if (task.getLevel() == 'T' && !evt.inForceDel())
+						if (task.getLevel() == ConstInterface.TASK_LEVEL_TASK && !evt.inForceDel())
 						{
 							return false;
 						}
 													
-						if (task.getLevel() == 'C')
+						if (task.getLevel() == ConstInterface.TASK_LEVEL_CONTROL)
 						{
 							task.setInRecordSuffix(true); 
 							task.setDirection(1); 
@@ -681,7 +681,7 @@ namespace browserClient
 						}
 						
 						hasVerify = task.checkProp(233, !REAL_ONLY);
-						if (hasVerify && currRec.getMode() != 'd' && task.getMode() != 'C')
+						if (hasVerify && currRec.getMode() != ConstInterface.OP_DELETE && task.getMode() != ConstInterface.TASK_MODE_CREATE)
 						{
 							if (ctrl == null)
 							{
@@ -714,11 +714,11 @@ namespace browserClient
 						}
 						task.setCurrVerifyCtrl(null);
 
-						task.setLevel('T');
+						task.setLevel(ConstInterface.TASK_LEVEL_TASK);
 						recCheckSuffix = task.checkProp(206, !REAL_ONLY);
 						selectAllowed = task.checkProp(200, !REAL_ONLY);
 						
-						if (task.getMode() == 'E' && !recCheckSuffix && !currRec.modified() && !selectAllowed)
+						if (task.getMode() == ConstInterface.TASK_MODE_QUERY && !recCheckSuffix && !currRec.modified() && !selectAllowed)
 						{
 							return false;
 						}
@@ -726,7 +726,7 @@ namespace browserClient
 						{
 							if (!selectAllowed || !task.inSelect())
 							{
-								if (currRec.getMode() == 'd')
+								if (currRec.getMode() == ConstInterface.OP_DELETE)
 								{
 									break;
 								}
@@ -734,14 +734,14 @@ namespace browserClient
 							}
 						}
 						
-						if (task.getMode() == 'D' || !currRec.modified() || updateConfirmed(task))
+						if (task.getMode() == ConstInterface.TASK_MODE_DELETE || !currRec.modified() || updateConfirmed(task))
 						{
 							break;
 						}
 						return false;
 					
 					case EVENT_CTRL_PREFIX:
-						if (task.getLevel() == 'T')
+						if (task.getLevel() == ConstInterface.TASK_LEVEL_TASK)
 						{
 							handleInternalEvent(task, EVENT_REC_PREFIX);
 							if (stopExecutionFlag)
@@ -750,14 +750,14 @@ namespace browserClient
 							}
 						}
 
-						if (lastFocusedCtrl != null && lastFocusedCtrl.getTask().getLevel() == 'C')
+						if (lastFocusedCtrl != null && lastFocusedCtrl.getTask().getLevel() == ConstInterface.TASK_LEVEL_CONTROL)
 						{
 							if (ctrl != lastFocusedCtrl)
 							{
 							    handleInternalEvent(lastFocusedCtrl, EVENT_CTRL_SUFFIX);
                                 if (stopExecutionFlag)
 								{
-								    if (ctrl.getType() == 'R' || ctrl.getType() == 'C')
+								    if (ctrl.getType() == ConstInterface.CTRL_TYPE_RADIO || ctrl.getType() == ConstInterface.CTRL_TYPE_CHECKBOX)
 								    {
 								        ctrl.resetPrevVal();
                                         ctrl.refreshDisplay();
@@ -779,7 +779,7 @@ namespace browserClient
 						    }
 						    else if (!lastFocusedCtrl.invoke())
 							{
-								bool bResult = form.moveInRow('N');
+								bool bResult = form.moveInRow(ConstInterface.MOVE_DIRECTION_NEXT);
 								if (!bResult)
 								{
 									throw new System.ApplicationException(clientManager.getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
@@ -801,7 +801,7 @@ namespace browserClient
 						    }
 						}   
 						
-						task.setLevel('C');
+						task.setLevel(ConstInterface.TASK_LEVEL_CONTROL);
 						ctrl.setStyle(false, false);
 						ctrl.setKeyStrokeOn(false);
 						ctrl.setModifiedByUser(false); // we enter a control
@@ -814,7 +814,7 @@ namespace browserClient
 						{
 							return false;
 						}
-						if (task.getLevel() != 'C')
+						if (task.getLevel() != ConstInterface.TASK_LEVEL_CONTROL)
 						{
 							return false;
 						}
@@ -905,7 +905,7 @@ namespace browserClient
 				return;
 			}
 
-			if (evt.getType() == 'U')
+			if (evt.getType() == ConstInterface.EVENT_TYPE_USER)
 			{
 				evt = new RunTimeEvent(evt.getUserEvent(), evt);
 			}
@@ -914,7 +914,7 @@ namespace browserClient
 			{
 				pushRtEvent(evt);
 
-				if (evt.getType() == 'I' && !evt.isImmediate())
+				if (evt.getType() == ConstInterface.EVENT_TYPE_INTERNAL && !evt.isImmediate())
 				{
 					MGData currMGD = task.getMGData();
 					CommandsTable serverCmdsTab = currMGD.getServerCmdsTab();
@@ -933,67 +933,67 @@ namespace browserClient
 
 						case 65:
 							if (form != null)
-								form.moveInView('R', 'N');
+								form.moveInView(ConstInterface.MOVE_UNIT_ROW, ConstInterface.MOVE_DIRECTION_NEXT);
 							break;
 
 						case 64:
 							if (form != null)
-								form.moveInView('R', 'P');
+								form.moveInView(ConstInterface.MOVE_UNIT_ROW, ConstInterface.MOVE_DIRECTION_PREV);
 							break;
 
 						case 67:
 							if (form != null)
-								form.moveInView('P', 'N');
+								form.moveInView(ConstInterface.MOVE_UNIT_PAGE, ConstInterface.MOVE_DIRECTION_NEXT);
 							break;
 
 						case 66:
 							if (form != null)
-								form.moveInView('P', 'P');
+								form.moveInView(ConstInterface.MOVE_UNIT_PAGE, ConstInterface.MOVE_DIRECTION_PREV);
 							break;
 
 						case 70:
 							if (form != null)
-								form.moveInView('P', 'B');
+								form.moveInView(ConstInterface.MOVE_UNIT_PAGE, ConstInterface.MOVE_DIRECTION_BEGIN);
 							break;
 
 						case 71:
 							if (form != null)
-								form.moveInView('P', 'E');
+								form.moveInView(ConstInterface.MOVE_UNIT_PAGE, ConstInterface.MOVE_DIRECTION_END);
 							break;
 
 						case 72:
 							if (form != null)
-								form.moveInView('T', 'B');
+								form.moveInView(ConstInterface.MOVE_UNIT_TABLE, ConstInterface.MOVE_DIRECTION_BEGIN);
 							break;
 
 						case 73:
 							if (form != null)
-								form.moveInView('T', 'E');
+								form.moveInView(ConstInterface.MOVE_UNIT_TABLE, ConstInterface.MOVE_DIRECTION_END);
 							break;
 
 						case 9:
 							if (form != null)
-								form.moveInField('B');
+								form.moveInField(ConstInterface.MOVE_DIRECTION_BEGIN);
 							break;
 
 						case 10:
 							if (form != null)
-								form.moveInField('E');
+								form.moveInField(ConstInterface.MOVE_DIRECTION_END);
 							break;
 
 						case 68:
 							if (form != null)
-								form.moveInRow('B');
+								form.moveInRow(ConstInterface.MOVE_DIRECTION_BEGIN);
 							break;
 
 						case 69:
 							if (form != null)
-								form.moveInRow('E');
+								form.moveInRow(ConstInterface.MOVE_DIRECTION_END);
 							break;
 
 						case 61:
 							if (form != null)
-								form.moveInField('N');
+								form.moveInField(ConstInterface.MOVE_DIRECTION_NEXT);
 							break;
 
 						case 63:
@@ -1001,7 +1001,7 @@ namespace browserClient
 							{
 								task.setFlowMode(1);
 								task.setDirection(1);
-								form.moveInRow('N');
+								form.moveInRow(ConstInterface.MOVE_DIRECTION_NEXT);
 								task.setFlowMode(0);
 								task.setDirection(0);
 							}
@@ -1012,14 +1012,14 @@ namespace browserClient
 							{
 								task.setFlowMode(1);
 								task.setDirection(Task.FLOW_BACK);
-								form.moveInRow('P');
+								form.moveInRow(ConstInterface.MOVE_DIRECTION_PREV);
 								task.setFlowMode(0);
 								task.setDirection(0);
 							}
 							break;
 
 						case 77:
-							if (task.getMode() != 'C')
+							if (task.getMode() != ConstInterface.TASK_MODE_CREATE)
 							{
 								break;
 							}
@@ -1041,7 +1041,7 @@ namespace browserClient
 						    break;
 
 						case 36: // delete the current record
-							if (task.getMode() != 'M' || !dataView.hasMainTable())
+							if (task.getMode() != ConstInterface.TASK_MODE_MODIFY || !dataView.hasMainTable())
 							{
 								return;
 							}
@@ -1074,15 +1074,15 @@ namespace browserClient
 							
 							char currRecMode = currRec.getMode();
 							currRec.clearMode();
-							currRec.setMode('d'); // before task suffix so modes in records are updated 
-							if (currRecMode == 'i')
+							currRec.setMode(ConstInterface.OP_DELETE); // before task suffix so modes in records are updated 
+							if (currRecMode == ConstInterface.OP_INSERT)
 							{
 								currRec.setSendToServer(false);
 							}
 
 							if (currRec.modified())
 							{
-								task.setProp(197, 'M');
+								task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 								handleInternalEvent(task, EVENT_REC_SUFFIX);
 								if (stopExecutionFlag)
 								{
@@ -1101,7 +1101,7 @@ namespace browserClient
 								}
 							}
 							
-							task.setProp(197, 'D');
+							task.setProp(197, ConstInterface.TASK_MODE_DELETE);
 							handleInternalEvent(task, EVENT_REC_SUFFIX);
 							if (stopExecutionFlag)
 							{
@@ -1114,13 +1114,13 @@ namespace browserClient
 								currRec.setMode(currRecMode);
 								
 								setStopExecution(false);
-								task.setProp(197, 'M');
+								task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 								handleInternalEvent(task, EVENT_REC_PREFIX);
 								setStopExecution(true, false);
 								return;
 							}
 							
-							if (currRecMode == 'i')
+							if (currRecMode == ConstInterface.OP_INSERT)
 							{
 								currRec.clearMode();
 								currRec.setMode(currRecMode);
@@ -1142,7 +1142,7 @@ namespace browserClient
 									dataView.setCurrRec(tmpRec.getId(), false);
 									if (dataView.getSize() == 1)
 									{
-										task.setProp(197, 'C');
+										task.setProp(197, ConstInterface.TASK_MODE_CREATE);
 									}
 								}
 							}
@@ -1156,11 +1156,11 @@ namespace browserClient
 						    task.setInCreateLine(true);
 						    try
 						    {
-			                    if (task.getMode() != 'E' && task.checkProp(202, REAL_ONLY))
+			                    if (task.getMode() != ConstInterface.TASK_MODE_QUERY && task.checkProp(202, REAL_ONLY))
 							    {
-							        if (task.getOriginalTaskMode() != 'M' || clientManager.getEnvironment().allowCreateInModifyMode(task.getCompIdx()))
+							        if (task.getOriginalTaskMode() != ConstInterface.TASK_MODE_MODIFY || clientManager.getEnvironment().allowCreateInModifyMode(task.getCompIdx()))
 							        {
-								        if (task.getLevel() == 'C') // suffix for validations
+								        if (task.getLevel() == ConstInterface.TASK_LEVEL_CONTROL) // suffix for validations
 								        {
 										    task.setDirection(1);
 										    handleInternalEvent(task.getLastParkedCtrl(), EVENT_CTRL_SUFFIX);
@@ -1171,7 +1171,7 @@ namespace browserClient
 									        }
 								        }
 								        
-								        if (task.getMode() == 'C' && currRec != null && !currRec.modified())
+								        if (task.getMode() == ConstInterface.TASK_MODE_CREATE && currRec != null && !currRec.modified())
 								        {
 							                if (task.checkProp(206, !REAL_ONLY))
 							                {
@@ -1184,7 +1184,7 @@ namespace browserClient
 							                }
 							                else
 							                {
-							                    if (task.getLevel() == 'R')
+							                    if (task.getLevel() == ConstInterface.TASK_LEVEL_RECORD)
 							                    {
 							                        handleInternalEvent(task.getLastParkedCtrl(), EVENT_CTRL_PREFIX);
 							                    }
@@ -1192,7 +1192,7 @@ namespace browserClient
 							                }
 								        }
 								        
-								        if (task.getLevel() == 'R') // record already was stored
+								        if (task.getLevel() == ConstInterface.TASK_LEVEL_RECORD) // record already was stored
 								        {
 								            inStore = false;
 								            handleInternalEvent(task, EVENT_REC_SUFFIX);
@@ -1209,7 +1209,7 @@ namespace browserClient
 								        if (!stopExecution())
 								        {
 								            handleInternalEvent(task, EVENT_REC_PREFIX);
-		                    			    if(!stopExecution() && form!=null)form.moveInRow('B');
+		                    			    if(!stopExecution() && form!=null)form.moveInRow(ConstInterface.MOVE_DIRECTION_BEGIN);
 								        }
 							        }
 						        }
@@ -1222,7 +1222,7 @@ namespace browserClient
 
 						case 33: // cancel
 							origMode = task.getMode();
-							if (origMode=='E' || currRec.updated())
+							if (origMode == ConstInterface.TASK_MODE_QUERY || currRec.updated())
 							{
 								break;
 							}
@@ -1236,7 +1236,7 @@ namespace browserClient
 								guiManager.setMagicEvent(true);
 							}
 							
-							if (task.transactionFailed('P'))
+							if (task.transactionFailed(ConstInterface.TRANS_RECORD_PREFIX))
 							{
 								handleInternalEvent(ctrl, 387);
 							}
@@ -1245,7 +1245,7 @@ namespace browserClient
 
 							if (form != null)
 							{
-								if (origMode=='C')
+								if (origMode == ConstInterface.TASK_MODE_CREATE)
 								{
 									dataView.setPrevCurrRec();
 								}
@@ -1256,7 +1256,7 @@ namespace browserClient
 								
 								task.getLastParkedCtrl().resetPrevVal();
 								form.cancelEdit();
-								task.setLevel('T');
+								task.setLevel(ConstInterface.TASK_LEVEL_TASK);
 							}
 							
 							if (evt.isQuit())
@@ -1295,32 +1295,32 @@ namespace browserClient
 								break;
 							}
 							
-							task.setProp(197, 'E'); 
-							if (origMode != 'C')
+							task.setProp(197, ConstInterface.TASK_MODE_QUERY); 
+							if (origMode != ConstInterface.TASK_MODE_CREATE)
 							{
 								dataView.currRecCompute(REAL_ONLY);
 								
 								handleInternalEvent(task, EVENT_REC_PREFIX);
 								
 								ctrl.invoke();
-								form.refreshDisplay('C'); 
+								form.refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC); 
 							}
 							else
 							{
 								handleInternalEvent(task, 295);
 								
-								if (!dataView.isEmpty() && dataView.getCurrRec().getMode() != 'i')
+								if (!dataView.isEmpty() && dataView.getCurrRec().getMode() != ConstInterface.OP_INSERT)
 								{
-									task.setProp(197, 'E');
+									task.setProp(197, ConstInterface.TASK_MODE_QUERY);
 								}
 								else
 								{
-									task.setProp(197, 'C');
+									task.setProp(197, ConstInterface.TASK_MODE_CREATE);
 								}
 
-								form.refreshDisplay('C');
+								form.refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC);
 							}
-							task.setOriginalTaskMode('E');
+							task.setOriginalTaskMode(ConstInterface.TASK_MODE_QUERY);
 							break;
 
 						case 30:
@@ -1337,9 +1337,9 @@ namespace browserClient
 								break;
 							}
 							
-							task.setProp(197, 'M');
+							task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 
-							if (origMode != 'C')
+							if (origMode != ConstInterface.TASK_MODE_CREATE)
 							{
 								dataView.currRecCompute(REAL_ONLY);
 								
@@ -1351,18 +1351,18 @@ namespace browserClient
 							{
 								handleInternalEvent(task, 295);
 								
-								if (!dataView.isEmpty() && dataView.getCurrRec().getMode() != 'i')
+								if (!dataView.isEmpty() && dataView.getCurrRec().getMode() != ConstInterface.OP_INSERT)
 								{
-									task.setProp(197, 'M');
+									task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 								}
 								else
 								{
-									task.setProp(197, 'C');
+									task.setProp(197, ConstInterface.TASK_MODE_CREATE);
 								}
 
-								form.refreshDisplay('C');
+								form.refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC);
 							}
-							task.setOriginalTaskMode('M');
+							task.setOriginalTaskMode(ConstInterface.TASK_MODE_MODIFY);
 							break;
 
 						case 42: 
@@ -1397,7 +1397,7 @@ namespace browserClient
 						case 295:
 						    task.setInRefreshRecords(true);
 						    
-							if (internalCode == 295 && task.getMode() == 'C' && !task.checkProp(201, REAL_ONLY))
+							if (internalCode == 295 && task.getMode() == ConstInterface.TASK_MODE_CREATE && !task.checkProp(201, REAL_ONLY))
 							{
 								handleInternalEvent(task, 14);
 							}
@@ -1449,11 +1449,11 @@ namespace browserClient
 										form.restoreOldCurrRow(0);
 									}
 
-									if (internalCode == 293 && task.getMode() != 'E' && !task.getAfterRetry())
+									if (internalCode == 293 && task.getMode() != ConstInterface.TASK_MODE_QUERY && !task.getAfterRetry())
 									{
-										if (task.getMode() == 'C')
+										if (task.getMode() == ConstInterface.TASK_MODE_CREATE)
 										{
-											task.setProp(197, 'M');
+											task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 											task.getDataView().getCurrRec().setOldRec();
 										}
 										
@@ -1514,7 +1514,7 @@ namespace browserClient
 							break;
 					}
 				}
-				else if (evt.getType() == 'S')
+				else if (evt.getType() == ConstInterface.EVENT_TYPE_SYSTEM)
 				{
 					ctrl.isRepeatable();
 					bool bAllowRepeat = ctrl.checkProp(71, !REAL_ONLY);
@@ -1635,7 +1635,7 @@ namespace browserClient
 							        // delete, insert, backspace, escape and caps lock are not reported
 							        if (eventCode != ConstInterface.KEY_DELETE && eventCode != ConstInterface.KEY_INSERT && eventCode != ConstInterface.KEY_BACK && eventCode != ConstInterface.KEY_ESC && eventCode != ConstInterface.KEY_CAPS_LOCK && modifier == ConstInterface.MODIFIER_NONE)
 							        {
-							            if (ctrl.getField() != null && ctrl.getField().getType() == 'N')
+							            if (ctrl.getField() != null && ctrl.getField().getType() == ConstInterface.DATA_TYPE_NUMERIC)
 								        {
                                             // period or numpad decimal
                                             if (eventCode == ConstInterface.KEY_POINT1 || eventCode == ConstInterface.KEY_POINT2)
@@ -1647,7 +1647,7 @@ namespace browserClient
 										        }
 									        }
 								        }
-							            if (ctrl.getType() != 'B' && ctrl.getType() != 'H')
+							            if (ctrl.getType() != ConstInterface.CTRL_TYPE_BUTTON && ctrl.getType() != ConstInterface.CTRL_TYPE_HYPERTEXT)
 							            {
 								            ctrl.setKeyStrokeOn(true);
 							            }
@@ -1682,7 +1682,7 @@ namespace browserClient
 				return;
 			}
 			
-			if (evt.getType() == 'I')
+			if (evt.getType() == ConstInterface.EVENT_TYPE_INTERNAL)
 			{
 				Form form;
 				DataView dataView = task.getDataView();
@@ -1724,7 +1724,7 @@ namespace browserClient
 					
 						if (stopExecutionFlag)
 						{
-							if (currRec != null && currRec.getMode() == 'd')
+							if (currRec != null && currRec.getMode() == ConstInterface.OP_DELETE)
 							{
 								currRec.clearMode();
 							}
@@ -1742,35 +1742,35 @@ namespace browserClient
 							break;
 
 						recModified = currRec.modified();
-						recDeleted = currRec.getMode() == 'd';
+						recDeleted = currRec.getMode() == ConstInterface.OP_DELETE;
 						recCreated = currRec.isNewRec();
 						recPrecheck = task.checkProp(206, !REAL_ONLY);
 						task.checkProp(233, !REAL_ONLY);
 						singleSelect = task.checkProp(200, !REAL_ONLY);
 						
-						if ((recDeleted && task.getMode() == 'D') || (!recDeleted && (recModified || recPrecheck)))
+						if ((recDeleted && task.getMode() == ConstInterface.TASK_MODE_DELETE) || (!recDeleted && (recModified || recPrecheck)))
 						{
-							currRec.setMode('u');
+							currRec.setMode(ConstInterface.OP_UPDATE);
 							dataView.addCurrToModified();
-							if (recModified && (task.getMode() == 'E') && currRec.realModified() && (!clientManager.getEnvironment().allowUpdateInQueryMode(task.getCompIdx())))
+							if (recModified && (task.getMode() == ConstInterface.TASK_MODE_QUERY) && currRec.realModified() && (!clientManager.getEnvironment().allowUpdateInQueryMode(task.getCompIdx())))
 							{
 								dataView.cancelEdit(true, false);
 								guiManager.writeToStatus(clientManager.getMessageString(MsgInterface.RT_STR_UPDATE_IN_QUERY));
 								guiManager.beep();
-								ctrl.getForm().refreshDisplay('C');
+								ctrl.getForm().refreshDisplay(ConstInterface.TASK_REFRESH_CURR_REC);
 							}
 						}
 
-						if (!recDeleted || task.getMode() == 'D')
+						if (!recDeleted || task.getMode() == ConstInterface.TASK_MODE_DELETE)
 						{
 							if (!dataView.recInModifiedTab(currRec.getId()))
 							{
 								currRec.clearFlagsHistory();
 							}
 
-							task.checkAndCommit(evt.reversibleExit(), 'P');
+							task.checkAndCommit(evt.reversibleExit(), ConstInterface.TRANS_RECORD_PREFIX);
 					
-							if (task.transactionFailed('P'))
+							if (task.transactionFailed(ConstInterface.TRANS_RECORD_PREFIX))
 							{
 								try
 								{
@@ -1794,7 +1794,7 @@ namespace browserClient
 							    }
 							    if (!stopExecutionFlag)
 							    {
-								    task.setLevel('T');
+								    task.setLevel(ConstInterface.TASK_LEVEL_TASK);
 							    }
 								currRec.resetUpdated();
 							    currRec.resetModified();
@@ -1823,7 +1823,7 @@ namespace browserClient
 							}
 						}
 
-						if (!task.transactionFailed('P') && !task.isAborting() && task.evalEndCond(ConstInterface.END_COND_EVAL_AFTER))
+						if (!task.transactionFailed(ConstInterface.TRANS_RECORD_PREFIX) && !task.isAborting() && task.evalEndCond(ConstInterface.END_COND_EVAL_AFTER))
 						{
 							task.endTask(true, false);
 						}
@@ -1844,7 +1844,7 @@ namespace browserClient
 						ctrl.refreshPrompt();
 						
 						form = ctrl.getForm();
-						form.moveInField('E');
+						form.moveInField(ConstInterface.MOVE_DIRECTION_END);
 						guiManager.setSelect(ctrl);
 						clientManager.setReturnToCtrl(ctrl);
 						
@@ -1871,7 +1871,7 @@ namespace browserClient
 						}
 						guiManager.setUnselect(ctrl);
 
-						task.setLevel('R');
+						task.setLevel(ConstInterface.TASK_LEVEL_RECORD);
 						
 						if (!task.evalEndCond(ConstInterface.END_COND_EVAL_IMMIDIATE))
 						{
@@ -1881,7 +1881,7 @@ namespace browserClient
 						break;
 
 					case 1002:
-						task.setLevel(' ');
+						task.setLevel(ConstInterface.TASK_LEVEL_NONE);
 						break;
 
 					default: 
@@ -2091,11 +2091,11 @@ namespace browserClient
 		{
 			Control ctrl;
 			DataView dataView = task.getDataView();
-			task.setProp(197, 'M');
+			task.setProp(197, ConstInterface.TASK_MODE_MODIFY);
 			task.getForm().delCurrRec();
 			if (dataView.getCurrRecIdx() >= 0)
 			{
-				if (dataView.getCurrRec().getMode() != 'd')
+				if (dataView.getCurrRec().getMode() != ConstInterface.OP_DELETE)
 				{
 					if (!inForceDel)
 					{
@@ -2422,7 +2422,7 @@ namespace browserClient
 				return false;
 
 			// Check if it a former internal event
-			if (lastEvent.getType() == 'I')
+			if (lastEvent.getType() == ConstInterface.EVENT_TYPE_INTERNAL)
 			{
 				switch (lastEvent.getInternalCode())
 				{
