@@ -403,19 +403,19 @@ namespace browserClient
 						//send load event to our event processor
 						System.String loadNumber = null;
 
-						System.Object ame = owner.GetType().InvokeMember("number", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
+						System.Object numberProp = owner.GetType().InvokeMember("number", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
 
-						if (ame == null || ame.Equals(System.DBNull.Value))
+						if (numberProp == null || numberProp.Equals(System.DBNull.Value))
 						{
 							loadNumber = null;
 						}
-						else if (ame is System.String)
+						else if (numberProp is System.String)
 						{
-							loadNumber = (System.String) ame;
+							loadNumber = (System.String) numberProp;
 						}
 						else
 						{
-							loadNumber = "" + ((System.Int32) ame);
+							loadNumber = "" + ((System.Int32) numberProp);
 						}
 
 
@@ -524,9 +524,9 @@ namespace browserClient
 								// need to toggle it twice because once it's clicked
 								// it shows another 'click' event is fired
 								mshtml.IHTMLSelectElement elemSl = (mshtml.IHTMLSelectElement) srcElem;
-								bool tmp = elemSl.disabled;
-								elemSl.disabled = !tmp;
-								elemSl.disabled = tmp;
+								bool disabled = elemSl.disabled;
+								elemSl.disabled = !disabled;
+								elemSl.disabled = disabled;
 							}
 						}
 
@@ -883,14 +883,14 @@ namespace browserClient
 		
 		private JSeventDetails getPendingUnload()
 		{
-			JSeventDetails str;
+			JSeventDetails pending;
 			lock (pendingUnloadEvents.SyncRoot)
 			{
 				if (pendingUnloadEvents.Count > 0)
 				{
-					str = (JSeventDetails) pendingUnloadEvents[0];
+					pending = (JSeventDetails) pendingUnloadEvents[0];
 					pendingUnloadEvents.RemoveAt(0);
-					return str;
+					return pending;
 				}
 			}
 			return null;
@@ -1206,8 +1206,7 @@ namespace browserClient
 		/// </param>
 		private bool isMagicSpecial(System.String name)
 		{
-			bool ret = name != null && (name.Equals(ConstInterface.MG_VCR) || name.Equals(ConstInterface.MG_EDIT) || name.Equals(ConstInterface.MG_CANCEL) || name.Equals(ConstInterface.MG_EXIT) || name.Equals(ConstInterface.MG_QUIT));
-			return ret;
+			return name != null && (name.Equals(ConstInterface.MG_VCR) || name.Equals(ConstInterface.MG_EDIT) || name.Equals(ConstInterface.MG_CANCEL) || name.Equals(ConstInterface.MG_EXIT) || name.Equals(ConstInterface.MG_QUIT));
 		}
 
 		/// <summary>
@@ -1416,8 +1415,7 @@ namespace browserClient
 			{
 				if (wndRef.document.activeElement != null)
 				{
-					mshtml.IHTMLElement2 act = (mshtml.IHTMLElement2)wndRef.document.activeElement;
-					(act).focus();
+					((mshtml.IHTMLElement2)wndRef.document.activeElement).focus();
 				}
 				else
 				{
@@ -1470,13 +1468,13 @@ namespace browserClient
 			
 			for (int i = 0; i < nPending; i++)
 			{
-				JSeventDetails tmpEvent = getPendingUnload();
-				if (tmpEvent.winNum > 0)
+				JSeventDetails pending = getPendingUnload();
+				if (pending.winNum > 0)
 				{
-					bool ret = callProcessEvent(tmpEvent.type, tmpEvent.ctrlName, tmpEvent.value_Renamed, tmpEvent.ctrlNumber, tmpEvent.tskId, "" + tmpEvent.winNum , tmpEvent.modifierKey, tmpEvent.keyCode, tmpEvent.winNum);
+					bool ret = callProcessEvent(pending.type, pending.ctrlName, pending.value_Renamed, pending.ctrlNumber, pending.tskId, "" + pending.winNum , pending.modifierKey, pending.keyCode, pending.winNum);
 					if (ret)
 					{
-						clientManager.setWindowsArrayElement(tmpEvent.winNum, null);
+						clientManager.setWindowsArrayElement(pending.winNum, null);
 					}
 				}
 			}
@@ -1515,11 +1513,11 @@ namespace browserClient
 							{
 								mshtml.IHTMLElement activeElem = wndata.getWinRef().document.activeElement;
 								activeCtrlNumber = getElementNumber(activeElem);
-								System.Object tmpName = activeElem.getAttribute("name", 0);
+								System.Object nameAttr = activeElem.getAttribute("name", 0);
 								activeCtrlTskId = activeElem.getAttribute("tsk", 0) as System.String;
-								if (activeCtrlNumber != null && tmpName is System.String)
+								if (activeCtrlNumber != null && nameAttr is System.String)
 								{
-									activeCtrlName = (System.String) tmpName;
+									activeCtrlName = (System.String) nameAttr;
 									isActiveCtrlParkable = isParkable(activeCtrlName, winNum, activeCtrlTskId);
 								}
 							}

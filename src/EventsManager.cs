@@ -155,7 +155,7 @@ namespace browserClient
 			Task pCntxtTask = null;
 			Control currCtrl = task.getLastParkedCtrl();
 			
-			KeyboardItem currEvent;
+			KeyboardItem currKbdItm;
 			bool overRidedEventSet = false;
 			bool propagate;
 			bool rcBefore; // indicates return code of common handler before
@@ -211,8 +211,8 @@ namespace browserClient
 							{
 								if (rtEvt.getType() == ConstInterface.EVENT_TYPE_SYSTEM)
 								{
-									currEvent = clientManager.getCurrKbdItm();
-									if (currEvent != null && currEvent.equals(rtEvt.getKbdItm()))
+									currKbdItm = clientManager.getCurrKbdItm();
+									if (currKbdItm != null && currKbdItm.equals(rtEvt.getKbdItm()))
 										guiManager.setMagicEvent(true);
 								}
 
@@ -423,8 +423,7 @@ namespace browserClient
 				Control srcEvtCtrl = rtEvt.getCtrl();
 				if (srcEvtCtrl != null && srcEvtCtrl.getField() != null)
 				{
-					Field currField = srcEvtCtrl.getField();
-					currField.updateDisplay();
+					srcEvtCtrl.getField().updateDisplay();
 				}
 			}
 		}
@@ -1524,7 +1523,7 @@ namespace browserClient
 					int eventCode = keyPressed.getKeyCode();
 					char modifier = keyPressed.getModifier();
 					
-					RunTimeEvent newEvt = new RunTimeEvent((Event) evt, evt);
+					RunTimeEvent newEvt = new RunTimeEvent(evt, evt);
 					
 					switch (eventCode)
 					{
@@ -1729,10 +1728,10 @@ namespace browserClient
 								currRec.clearMode();
 							}
 							setStopExecution(false);
-							Control ctrl1 = task.getLastParkedCtrl();
-							if (null != ctrl1 || !task.isSubForm())
+							Control lastParkedCtrl = task.getLastParkedCtrl();
+							if (null != lastParkedCtrl || !task.isSubForm())
 							{
-								handleInternalEvent(ctrl1, EVENT_CTRL_PREFIX);
+								handleInternalEvent(lastParkedCtrl, EVENT_CTRL_PREFIX);
 							}
 							setStopExecution(true, false);
 							break;
@@ -2394,8 +2393,7 @@ namespace browserClient
 
 		protected internal virtual void pushRtEvent(RunTimeEvent rtEvt)
 		{
-			object addedEventInLst = rtEvt;
-			rtEvents.Push(addedEventInLst);
+			rtEvents.Push(rtEvt);
 		}
 
 		protected internal virtual RunTimeEvent popRtEvent()
