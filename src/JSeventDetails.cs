@@ -51,11 +51,11 @@ namespace browserClient
 
             if (type.Equals("external"))
             {
-                ArrayList arrayList;
+                ArrayList tokens;
                 // For external events, ctrlNumber holds the argument count rather than a control
                 // number, and int.Parse throws if it is not a number.
                 int num = int.Parse(ctrlNumber);
-                arrayList = new ArrayList(num);
+                tokens = new ArrayList(num);
                 int iEnd = value_Renamed.Length;
                 int j = 0, k = 0; //j is end of current token, and k is its beginning
                 int i = 0;
@@ -68,9 +68,9 @@ namespace browserClient
                         // An empty token is stored as a single space, so "a,,b" yields "a", " ",
                         // "b".
                         if (k == j)
-                            arrayList.Add(" ");
+                            tokens.Add(" ");
                         else
-                            arrayList.Add(value_Renamed.Substring(k, j - k));
+                            tokens.Add(value_Renamed.Substring(k, j - k));
                         // Moves past the comma so the next token starts on the character after it.
                         k = j = j + 1;
                     }
@@ -83,19 +83,19 @@ namespace browserClient
                     if (++i == value_Renamed.Length)
                     {
                         if (c == ',')
-                            arrayList.Add(" ");
+                            tokens.Add(" ");
                         else
-                            arrayList.Add(value_Renamed.Substring(k, j - k));
+                            tokens.Add(value_Renamed.Substring(k, j - k));
                     }
                 }
-                XMLparser.searchAndReplace(arrayList, ConstInterface.HTML_COMMA, ",");
+                XMLparser.searchAndReplace(tokens, ConstInterface.HTML_COMMA, ",");
                 values = new String[num];
                 i = 0;
                 // Copies the first num tokens, and any tokens beyond that are dropped; values
                 // missing from a shorter list stay null.
-                while (i < num && i < arrayList.Count)
+                while (i < num && i < tokens.Count)
                 {
-                    values[i] = (string)arrayList[i];
+                    values[i] = (string)tokens[i];
                     i++;
                 }
             }
@@ -103,7 +103,6 @@ namespace browserClient
             {
                 values = null;
             }
-            return;
         }
     }
 }

@@ -22,12 +22,12 @@ namespace browserClient
             maxSize = size;
         }
 
-        public virtual Object get(bool immidiate)
+        public virtual Object get(bool immediate)
         {
             lock (this)
             {
                 Object obj = null;
-                if (immidiate && queueVec.Count == 0)
+                if (immediate && queueVec.Count == 0)
                     return null;
                 // Loops rather than testing once, because PulseAll wakes every waiter and another
                 // consumer may take the item first; interrupts are ignored and waiting resumes.
@@ -71,8 +71,7 @@ namespace browserClient
         {
             lock (this)
             {
-                ArrayList vec = queueVec;
-                vec.RemoveRange(0, (vec.Count));
+                queueVec.RemoveRange(0, queueVec.Count);
                 Monitor.PulseAll(this);
             }
         }

@@ -172,7 +172,7 @@ namespace browserClient
 		/// <returns> true for the tab key, alone or with shift</returns>
 		protected internal virtual bool isTabMovement()
 		{
-			return type == ConstInterface.EVENT_TYPE_SYSTEM && kbdItm != null && kbdItm.getKeyCode() == 9 &&
+			return type == ConstInterface.EVENT_TYPE_SYSTEM && kbdItm != null && kbdItm.getKeyCode() == ConstInterface.KEY_TAB &&
 				(kbdItm.getModifier() == ConstInterface.MODIFIER_NONE || kbdItm.getModifier() == ConstInterface.MODIFIER_SHIFT);
 		}
 
