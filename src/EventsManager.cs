@@ -2233,7 +2233,7 @@ namespace browserClient
 			if (srcCtl != null && dstCtrl != null)
 			{
                 if (form.ctrlTabOrderIdx(srcCtl) > form.ctrlTabOrderIdx(dstCtrl))
-                    direction = -1;                
+                    direction = Task.FLOW_BACK;                
 			}
 			
 			if (dstCtrl == null)
