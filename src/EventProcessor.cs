@@ -98,7 +98,7 @@ namespace browserClient
 			// only if -the user didn't cancel it
 			if (getDoNullify(numberWnd))
 			{
-				bool condNullifyProcessed = callProcessEvent(ConstInterface.UNLOAD, null, "" , null, null, "" + numberWnd , ' ', null, numberWnd) ;
+				bool condNullifyProcessed = callProcessEvent(ConstInterface.UNLOAD, null, "" , null, null, "" + numberWnd , ConstInterface.MODIFIER_NONE, null, numberWnd) ;
 				if (save_numberWnd > 0)
 				{
 					if (condNullifyProcessed)
@@ -127,11 +127,11 @@ namespace browserClient
 					type = evt.srcElement.tagName;
 				}
 				type = type.ToUpper();
-				if (evt.keyCode == 27)
+				if (evt.keyCode == ConstInterface.KEY_ESC)
 				{
 					if (type.Equals("") || type.Equals(ConstInterface.CTRL_HTMLTYPE_TEXT) || type.Equals(ConstInterface.CTRL_HTMLTYPE_TEXTAREA) || type.Equals(ConstInterface.CTRL_HTMLTYPE_PASSWORD) || type.Equals(ConstInterface.CTRL_HTMLTYPE_DIV) || type.Equals(ConstInterface.CTRL_HTMLTYPE_ANCHOR))
 					{
-						evt.keyCode = 35;
+						evt.keyCode = ConstInterface.KEY_END;
 					}
 				}
 			}
@@ -178,7 +178,7 @@ namespace browserClient
 					
 					// send the name and number of the button to the ClientManager.  This will be processed
 					// in the method handleMagicButt()
-					callProcessEvent(type, name, "" + num , "", tsk, "" + winNum , ' ', null, winNum);
+					callProcessEvent(type, name, "" + num , "", tsk, "" + winNum , ConstInterface.MODIFIER_NONE, null, winNum);
 
 				}
 				else if (type.Equals(ConstInterface.MOUSEOVER) || type.Equals(ConstInterface.MOUSEMOVE))
@@ -362,7 +362,7 @@ namespace browserClient
 						System.String imgNumber = getElementNumber(srcElem);
 						System.String imgTsk = srcElem.getAttribute("tsk", 0) as System.String;
 						System.String imgValue = srcElem.getAttribute("value", 0) as System.String;
-						callProcessEvent(type, imgName, imgValue, imgNumber, imgTsk, "" + winNum, ' ', null, winNum);
+						callProcessEvent(type, imgName, imgValue, imgNumber, imgTsk, "" + winNum, ConstInterface.MODIFIER_NONE, null, winNum);
 					}
 					return true;
 				}
@@ -403,25 +403,25 @@ namespace browserClient
 						//send load event to our event processor
 						System.String loadNumber = null;
 
-						System.Object ame = owner.GetType().InvokeMember("number", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
+						System.Object numberProp = owner.GetType().InvokeMember("number", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
 
-						if (ame == null || ame.Equals(System.DBNull.Value))
+						if (numberProp == null || numberProp.Equals(System.DBNull.Value))
 						{
 							loadNumber = null;
 						}
-						else if (ame is System.String)
+						else if (numberProp is System.String)
 						{
-							loadNumber = (System.String) ame;
+							loadNumber = (System.String) numberProp;
 						}
 						else
 						{
-							loadNumber = "" + ((System.Int32) ame);
+							loadNumber = "" + ((System.Int32) numberProp);
 						}
 
 
 						winNum = (int) owner.GetType().InvokeMember("numberWnd", System.Reflection.BindingFlags.GetProperty, null, owner, new System.Object[]{});
 
-						callProcessEvent(type, null, "", null, null, loadNumber, ' ', null, winNum);
+						callProcessEvent(type, null, "", null, null, loadNumber, ConstInterface.MODIFIER_NONE, null, winNum);
 					}
 					
 					return true;
@@ -524,9 +524,9 @@ namespace browserClient
 								// need to toggle it twice because once it's clicked
 								// it shows another 'click' event is fired
 								mshtml.IHTMLSelectElement elemSl = (mshtml.IHTMLSelectElement) srcElem;
-								bool tmp = elemSl.disabled;
-								elemSl.disabled = !tmp;
-								elemSl.disabled = tmp;
+								bool disabled = elemSl.disabled;
+								elemSl.disabled = !disabled;
+								elemSl.disabled = disabled;
 							}
 						}
 
@@ -542,7 +542,7 @@ namespace browserClient
 				//now process the event on the window receiving focus
 				
 				System.String name, value, htmlType;
-				char altCtrlShift = ' ';
+				char altCtrlShift = ConstInterface.MODIFIER_NONE;
 				int keyVal = - 1;
 
 				if (srcElem == null)
@@ -682,23 +682,23 @@ namespace browserClient
 				if (type.Equals(ConstInterface.KEYDOWN))
 				{
 					keyVal = evt.keyCode;
-					if ((keyVal >= 16 && keyVal <= 18) || keyVal == 144 || keyVal == 145 || keyVal == 19 || keyVal == 12 || keyVal == 255)
+					if ((keyVal >= ConstInterface.KEY_SHIFT && keyVal <= 18) || keyVal == ConstInterface.KEY_NUM_LOCK || keyVal == ConstInterface.KEY_SCROLL_LOCK || keyVal == ConstInterface.KEY_PAUSE_LOCK || keyVal == ConstInterface.KEY_5_NUM_PAD_NO_LOCK || keyVal == ConstInterface.KEY_255_RADEON_BUG)
 					{
 						//IE, Don't process if it is just a shift or it's control, alt or the key pad.
 						//Win and shift by themselves so ignore the keys and just on if they are involved 
 						// with another key.  i.e. shift-3.
 						return true;
 					}
-					if (evt.altKey) altCtrlShift = 'A';
-					else if (evt.ctrlKey) altCtrlShift = 'C';
-					else if (evt.shiftKey) altCtrlShift = 'S';
-					else altCtrlShift = ' ';
+					if (evt.altKey) altCtrlShift = ConstInterface.MODIFIER_ALT;
+					else if (evt.ctrlKey) altCtrlShift = ConstInterface.MODIFIER_CTRL;
+					else if (evt.shiftKey) altCtrlShift = ConstInterface.MODIFIER_SHIFT;
+					else altCtrlShift = ConstInterface.MODIFIER_NONE;
 				}
 
 
 				if (type.Equals(ConstInterface.MOUSEUP) || type.Equals(ConstInterface.MOUSEDOWN))
 				{
-					if (evt.button == 2)
+					if (evt.button == ConstInterface.RIGHT_BUTTON_PRESSED)
 					{
 						System.String buttType = htmlType;
 						if (buttType == null || buttType.Equals(ConstInterface.EMPTY_STR))
@@ -811,11 +811,11 @@ namespace browserClient
 
 				if (isReadOnly && type.Equals(ConstInterface.KEYDOWN))
 				{
-					if (altCtrlShift == 'C')
+					if (altCtrlShift == ConstInterface.MODIFIER_CTRL)
 					{
 						//if the control and the C or control and the insert keys are pressed let it
 						//default..we need to do this to allow copy
-						if (evt.keyCode == 67 || evt.keyCode == 45)
+						if (evt.keyCode == 67 || evt.keyCode == ConstInterface.KEY_INSERT)
 						{
 							return true;
 						}
@@ -828,7 +828,7 @@ namespace browserClient
 					//tab key pressed on select -> send MG_NEXT_KEY that is really tab
 					if (htmlType.Equals(ConstInterface.CTRL_HTMLTYPE_SELECT) || htmlType.Equals(ConstInterface.CTRL_HTMLTYPE_SELECT_ONE))
 					{
-						if (evt.keyCode == 9)
+						if (evt.keyCode == ConstInterface.KEY_TAB)
 						{
 							return false;
 						}
@@ -883,14 +883,14 @@ namespace browserClient
 		
 		private JSeventDetails getPendingUnload()
 		{
-			JSeventDetails str;
+			JSeventDetails pending;
 			lock (pendingUnloadEvents.SyncRoot)
 			{
 				if (pendingUnloadEvents.Count > 0)
 				{
-					str = (JSeventDetails) pendingUnloadEvents[0];
+					pending = (JSeventDetails) pendingUnloadEvents[0];
 					pendingUnloadEvents.RemoveAt(0);
-					return str;
+					return pending;
 				}
 			}
 			return null;
@@ -945,7 +945,7 @@ namespace browserClient
 
 			wd = guiManager.getWindowsArrayElement(numberWnd);
 
-			if (seconds != 9876)
+			if (seconds != ConstInterface.OPENWIN_TIMER)
 			{
 				//only process the timer event if we are not inside of an open window
 				//stop all timers on the opening window
@@ -978,8 +978,8 @@ namespace browserClient
 			if (!isIdleTimer)
 			{
 				//use the numberWnd as the current event window in the timer
-				callProcessEvent(ConstInterface.TIMER, "", "" + seconds, "", "", "" + numberWnd, ' ', "", numberWnd);
-				if (seconds == 9876)
+				callProcessEvent(ConstInterface.TIMER, "", "" + seconds, "", "", "" + numberWnd, ConstInterface.MODIFIER_NONE, "", numberWnd);
+				if (seconds == ConstInterface.OPENWIN_TIMER)
 				{
 					wd.setInOpenWinTimer(false);
 				}
@@ -1005,7 +1005,7 @@ namespace browserClient
 
 				if (!aborting)
 				{
-					callProcessEvent(ConstInterface.TIMER, "idle", "" + seconds, "", "", "" + savCurrWnd, ' ', "", numberWnd);
+					callProcessEvent(ConstInterface.TIMER, "idle", "" + seconds, "", "", "" + savCurrWnd, ConstInterface.MODIFIER_NONE, "", numberWnd);
 				}
 
 				//not only execute the timers but send an idle event also
@@ -1041,7 +1041,7 @@ namespace browserClient
 							int prkngCtrHtmlIndex = guiManager.getctrlHtmlIdByName(tsk.getForm(), ctrlName);
 							if (prkngCtrHtmlIndex != - 1)
 							{
-								ret = (System.Boolean) guiManager.callCSCommand(55, new object[]{prkngCtrHtmlIndex}, num);
+								ret = (System.Boolean) guiManager.callCSCommand(ConstInterface.C_CMD_IS_PARKABLE, new object[]{prkngCtrHtmlIndex}, num);
 							}
 							return ret;
 						}
@@ -1061,7 +1061,7 @@ namespace browserClient
 								int prkngCtrHtmlIndex = guiManager.getctrlHtmlIdByName(tsk.getForm(), ctrlName);
 								if (prkngCtrHtmlIndex != - 1)
 								{
-									ret = (System.Boolean) guiManager.callCSCommand(55, new object[]{prkngCtrHtmlIndex}, num);
+									ret = (System.Boolean) guiManager.callCSCommand(ConstInterface.C_CMD_IS_PARKABLE, new object[]{prkngCtrHtmlIndex}, num);
 									return ret;
 								}
 							}
@@ -1206,8 +1206,7 @@ namespace browserClient
 		/// </param>
 		private bool isMagicSpecial(System.String name)
 		{
-			bool ret = name != null && (name.Equals(ConstInterface.MG_VCR) || name.Equals(ConstInterface.MG_EDIT) || name.Equals(ConstInterface.MG_CANCEL) || name.Equals(ConstInterface.MG_EXIT) || name.Equals(ConstInterface.MG_QUIT));
-			return ret;
+			return name != null && (name.Equals(ConstInterface.MG_VCR) || name.Equals(ConstInterface.MG_EDIT) || name.Equals(ConstInterface.MG_CANCEL) || name.Equals(ConstInterface.MG_EXIT) || name.Equals(ConstInterface.MG_QUIT));
 		}
 
 		/// <summary>
@@ -1416,8 +1415,7 @@ namespace browserClient
 			{
 				if (wndRef.document.activeElement != null)
 				{
-					mshtml.IHTMLElement2 act = (mshtml.IHTMLElement2)wndRef.document.activeElement;
-					(act).focus();
+					((mshtml.IHTMLElement2)wndRef.document.activeElement).focus();
 				}
 				else
 				{
@@ -1470,13 +1468,13 @@ namespace browserClient
 			
 			for (int i = 0; i < nPending; i++)
 			{
-				JSeventDetails tmpEvent = getPendingUnload();
-				if (tmpEvent.winNum > 0)
+				JSeventDetails pending = getPendingUnload();
+				if (pending.winNum > 0)
 				{
-					bool ret = callProcessEvent(tmpEvent.type, tmpEvent.ctrlName, tmpEvent.value_Renamed, tmpEvent.ctrlNumber, tmpEvent.tskId, "" + tmpEvent.winNum , tmpEvent.modifierKey, tmpEvent.keyCode, tmpEvent.winNum);
+					bool ret = callProcessEvent(pending.type, pending.ctrlName, pending.value_Renamed, pending.ctrlNumber, pending.tskId, "" + pending.winNum , pending.modifierKey, pending.keyCode, pending.winNum);
 					if (ret)
 					{
-						clientManager.setWindowsArrayElement(tmpEvent.winNum, null);
+						clientManager.setWindowsArrayElement(pending.winNum, null);
 					}
 				}
 			}
@@ -1503,7 +1501,7 @@ namespace browserClient
 
 			// the active control is not looked up for the window name timer event
 			// while no window is being opened
-			if (!(type.Equals(ConstInterface.TIMER) && val != null && val.Equals("9876") && guiManager.getOpenWinState() == 'N'))
+			if (!(type.Equals(ConstInterface.TIMER) && val != null && val.Equals(ConstInterface.OPENWIN_TIMER_STR) && guiManager.getOpenWinState() == ConstInterface.OPENWIN_STATE_NONE))
 			{
 				if (type.Equals(ConstInterface.TIMER) || type.Equals(ConstInterface.MOUSEOVER) || type.Equals(ConstInterface.MOUSEDOWN) || type.Equals(ConstInterface.MOUSEUP) || type.Equals(ConstInterface.MOUSEOUT) || type.Equals(ConstInterface.MOUSEMOVE))
 				{
@@ -1515,11 +1513,11 @@ namespace browserClient
 							{
 								mshtml.IHTMLElement activeElem = wndata.getWinRef().document.activeElement;
 								activeCtrlNumber = getElementNumber(activeElem);
-								System.Object tmpName = activeElem.getAttribute("name", 0);
+								System.Object nameAttr = activeElem.getAttribute("name", 0);
 								activeCtrlTskId = activeElem.getAttribute("tsk", 0) as System.String;
-								if (activeCtrlNumber != null && tmpName is System.String)
+								if (activeCtrlNumber != null && nameAttr is System.String)
 								{
-									activeCtrlName = (System.String) tmpName;
+									activeCtrlName = (System.String) nameAttr;
 									isActiveCtrlParkable = isParkable(activeCtrlName, winNum, activeCtrlTskId);
 								}
 							}
