@@ -119,9 +119,9 @@ namespace browserClient
             if (task.isAborting()) return;
 
             int parentThreadId; // parent thread id for all refresh operations           
-            Record curDataStructure = dv.getCurrRec();            
+            Record currRec = dv.getCurrRec();            
 
-            if (curDataStructure.inCompute() && !curDataStructure.isNewRec())
+            if (currRec.inCompute() && !currRec.isNewRec())
                 return;
             lock (this)
             {
@@ -408,15 +408,15 @@ namespace browserClient
 
         private void moveInView(char unit, char direction, bool returnToControl)
         {
-            int move, tmpCurrTblRow = currTblRow;
+            int move, oldCurrTblRow = currTblRow;
             int currTblRecId = int.MinValue, tmpCurrTblRecId;
 
             char currMode = ' ';
 
-            bool tmpMoveByTab = clientManager.setMoveByTab(false);
+            bool savedMoveByTab = clientManager.setMoveByTab(false);
             try
             {                                            				// view was moved in <field> code of OnLeave
-                Record tmpRec = dv.getCurrRec();
+                Record oldRec = dv.getCurrRec();
 
                 if (unit == 'T')                                		// top/bottom => view was moved to top or to bottom by user.
                 {
@@ -509,7 +509,7 @@ namespace browserClient
                             if (eventsManager.stopExecution())
                             {
                                 dv.restoreTopRecIdx();
-                                restoreOldCurrRow(tmpCurrTblRow);
+                                restoreOldCurrRow(oldCurrTblRow);
                                 return;
                             }
 
@@ -525,7 +525,7 @@ namespace browserClient
                                     if (eventsManager.stopExecution())
                                     {
                                         dv.restoreTopRecIdx();
-                                        restoreOldCurrRow(tmpCurrTblRow);
+                                        restoreOldCurrRow(oldCurrTblRow);
                                         return;
                                     }
                                 }
@@ -541,7 +541,7 @@ namespace browserClient
                                     if (eventsManager.stopExecution())
                                     {
                                         dv.restoreTopRecIdx();
-                                        restoreOldCurrRow(tmpCurrTblRow);
+                                        restoreOldCurrRow(oldCurrTblRow);
                                         return;
                                     }
                                     try
@@ -555,7 +555,7 @@ namespace browserClient
                             else
                             {
                                 dv.restoreTopRecIdx();
-                                restoreOldCurrRow(tmpCurrTblRow);
+                                restoreOldCurrRow(oldCurrTblRow);
                                 if (unit == 'R' && direction == 'N')
                                     eventsManager.handleInternalEvent(task, 37);
                                 return;
@@ -571,15 +571,15 @@ namespace browserClient
 
                         currTblRecId = dv.getCurrRec().getId();
 
-                        setCurrRow(tmpCurrTblRow + move, true, false);
+                        setCurrRow(oldCurrTblRow + move, true, false);
                         if (!dv.recExistsById(currTblRecId))
                         {
                             if (!(move <= 0 && currMode == 'C'))
                             {
-                                if (!(move != -1 || dv.recExists(dv.getTopRecIdx() + tmpCurrTblRow)))
-                                    clientManager.logit("skipped setcurrRow for row " + tmpCurrTblRow);
+                                if (!(move != -1 || dv.recExists(dv.getTopRecIdx() + oldCurrTblRow)))
+                                    clientManager.logit("skipped setcurrRow for row " + oldCurrTblRow);
                                 else
-                                    setCurrRow(tmpCurrTblRow, false, false);
+                                    setCurrRow(oldCurrTblRow, false, false);
                             }
                             refreshDisplay('F');
                         }
@@ -590,21 +590,21 @@ namespace browserClient
                     {
                         if (dv.recExistsById(currTblRecId))
                         {
-                            restoreOldCurrRow(tmpCurrTblRow);
+                            restoreOldCurrRow(oldCurrTblRow);
                             if (currMode == 'C')
                             {
                                 task.setProp(197, 'C');
-                                tmpRec.clearMode();
-                                tmpRec.setMode('i');
-                                tmpRec.setNewRec();
+                                oldRec.clearMode();
+                                oldRec.setMode('i');
+                                oldRec.setNewRec();
                             }
                             refreshDisplay('C');
                             guiManager.setSelect(task.getLastParkedCtrl());
                         }
                         else
                         {
-                            if (currMode == 'C' && tmpCurrTblRow > 0)
-                                restoreOldCurrRow(tmpCurrTblRow - 1);
+                            if (currMode == 'C' && oldCurrTblRow > 0)
+                                restoreOldCurrRow(oldCurrTblRow - 1);
 
                             refreshDisplay('F');
                         }
@@ -644,29 +644,29 @@ namespace browserClient
             }
             finally
             {
-                clientManager.setMoveByTab(tmpMoveByTab);
+                clientManager.setMoveByTab(savedMoveByTab);
             }
         }
 
         private void afterMoveInView(bool returnToControl)
         {
-            Control tempCtrl;
+            Control lastParkedCtrl;
             bool invokedOk = false;
 
             eventsManager.handleInternalEvent(task, 1003);
 
             if (returnToControl)
             {
-                tempCtrl = task.getLastParkedCtrl();
-                if (tempCtrl != null)
+                lastParkedCtrl = task.getLastParkedCtrl();
+                if (lastParkedCtrl != null)
                 {
-                    invokedOk = tempCtrl.invoke();											// field refresh after OnEnter/OnLeave
+                    invokedOk = lastParkedCtrl.invoke();											// field refresh after OnEnter/OnLeave
                     if (!invokedOk)
                     {
                         invokedOk = moveInRow('N');
                         if (!invokedOk)
                         {
-                            throw new ApplicationException(clientManager.getMessageString(1077));
+                            throw new ApplicationException(clientManager.getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
                         }
                     }
                 }
@@ -850,7 +850,7 @@ namespace browserClient
 
         protected internal virtual void delCurrRec()
         {
-            bool tmpRefreshTable = isLineMode() && dv.getTopRecIdx() == dv.getCurrRecIdx();
+            bool currRecWasTop = isLineMode() && dv.getTopRecIdx() == dv.getCurrRecIdx();
             dv.removeCurrRec();
             if (dv.isEmpty() && !task.isTryingToStop())
             {
@@ -865,7 +865,7 @@ namespace browserClient
             }
             if (!dv.isEmpty())
             {
-                if (tmpRefreshTable)
+                if (currRecWasTop)
                     dv.setTopRecIdx(dv.getCurrRecIdx());
 
                 if (isLineMode())
@@ -1199,7 +1199,7 @@ namespace browserClient
 
             invokedOk = moveToFirstParkableCtrl(ctrl, moveByTab);
             if (!invokedOk)
-                throw new ApplicationException(clientManager.getMessageString(1077));
+                throw new ApplicationException(clientManager.getMessageString(MsgInterface.RT_STR_CRSR_CANT_PARK));
         }
 
         private bool moveToFirstParkableCtrl(Control ctrl, bool moveByTab)
