@@ -531,7 +531,7 @@ namespace browserClient
 				DataView view = task.getDataView();
 				Record rec = view.getCurrRec();
 				int dcId = rec.getDcId(ditidx);
-				DcValues emptyDc = null;
+				DcValues dcValues = null;
 				int line = repeatable ? form.getCurrRow() : 0;
 				if (line < 0)
 				{
@@ -540,8 +540,8 @@ namespace browserClient
 
 				if (form.formRefreshed() || isForceRefresh)
 				{
-					emptyDc = view.getDcValues(dcId);
-					guiManager.setOptionsToSelectCtrl(this, getDispVals(line), emptyDc.getDispVals(), cmdsBuf);
+					dcValues = view.getDcValues(dcId);
+					guiManager.setOptionsToSelectCtrl(this, getDispVals(line), dcValues.getDispVals(), cmdsBuf);
 					rangeChanged = true;
 				}
 			}
@@ -926,7 +926,7 @@ namespace browserClient
 			int commaPos = valueStr.IndexOf(",");
 			if (commaPos > 0)
 			{
-				int parentIdx = Int32.Parse(valueStr.Substring(0, (commaPos) - (0)));
+				int parentIdx = Int32.Parse(valueStr.Substring(0, commaPos));
 				int idx = Int32.Parse(valueStr.Substring(commaPos + 1));
 				this.field = task.getField(parentIdx, idx, true);
 			}
@@ -1260,14 +1260,14 @@ namespace browserClient
 			DataView view = task.getDataView();
 			Record rec = view.getCurrRec();
 			int dcId = rec.getDcId(ditidx);
-			DcValues empty = null;
+			DcValues dcValues = null;
 			if (dcId == - 2)
 				return clientManager.getEmptyChoice();
 			if (dcId > - 1)
 			{
-				empty = view.getDcValues(dcId);
+				dcValues = view.getDcValues(dcId);
 			}
-			return empty;
+			return dcValues;
 		}
 
 
@@ -1617,12 +1617,12 @@ namespace browserClient
 
 		private void computeChoice(int line)
 		{
-			String[] regSrc1 = {"\\\\", "\\-", "\\,"};
-			String[] regDest1 = {"XX", "XX", "XX"};
+			String[] escapes = {"\\\\", "\\-", "\\,"};
+			String[] escapeMasks = {"XX", "XX", "XX"};
 			DataView view = task.getDataView();
 			Record rec = view.getCurrRec();
 			int dcId = rec.getDcId(ditidx);
-			DcValues empty = view.getDcValues(dcId);
+			DcValues dcValues = view.getDcValues(dcId);
 			int dcRef = getDcRef();
 			String rangeExpStr = null;
 			String dispRange = "";
@@ -1633,7 +1633,7 @@ namespace browserClient
 			{
 			if (choiceLinks[line] == null || (isDataCtrl() && dcRef != dcId))
 			{
-				string[] dispValsArray = empty.getDispVals();
+				string[] dispValsArray = dcValues.getDispVals();
 				//compute only once or if data control and area has changed
 				Property dispRangeProp = this.getProp(303);
 				Property rangeProp = getProp(45);
@@ -1688,7 +1688,7 @@ namespace browserClient
 					choiceDisps[line][i] = token;
 				}
 
-				string newRangeStr = xmlParser.searchAndReplace(dispRange, regSrc1, regDest1);
+				string newRangeStr = xmlParser.searchAndReplace(dispRange, escapes, escapeMasks);
 				PIC localPic = pic;
 				if (field == null)
 				{
@@ -1698,10 +1698,10 @@ namespace browserClient
 					}
 				}
 
-				int i2 = 0;
+				int entryIdx = 0;
 				firstPosition = 0;
 				lastPosition = 0;
-				for (; i2 < noOfEntries; i2++)
+				for (; entryIdx < noOfEntries; entryIdx++)
 				{
 					lastPosition = firstPosition;
 					//find comma
@@ -1712,7 +1712,7 @@ namespace browserClient
 						valStr = dispStr = "";
 					else if (lastPosition == - 1)
 					{
-						if (i2 != noOfEntries - 1)
+						if (entryIdx != noOfEntries - 1)
 						{
 							choiceDisps[line] = choiceLinks[line] = new String[0];
 							throw new System.ApplicationException("in Control.computeChoice : " + "Number of value options does not match number of display items for control " + getName());
@@ -1726,8 +1726,8 @@ namespace browserClient
 					}
 					else
 					{
-						dispStr = dispRange.Substring(firstPosition, (lastPosition) - (firstPosition));
-						valStr = newRangeStr.Substring(firstPosition, (lastPosition) - (firstPosition));
+						dispStr = dispRange.Substring(firstPosition, lastPosition - firstPosition);
+						valStr = newRangeStr.Substring(firstPosition, lastPosition - firstPosition);
 					}
 					firstPosition = lastPosition + 1;
 					switch (dataType)
@@ -1757,7 +1757,7 @@ namespace browserClient
 								dispStr = noEscapedDispStr.ToString();
 							}
 							dispStr = guiManager.makeValueOptions(dispStr);
-							choiceLinks[line][i2] = dispStr;
+							choiceLinks[line][entryIdx] = dispStr;
 							break;
 
 						case 'D': 
@@ -1770,12 +1770,12 @@ namespace browserClient
 								else
 									localPic = PIC.buildPicture(dataType, dispStr, task.getCompIdx(), clientManager);
 							}
-							choiceLinks[line][i2] = displayConvertor.disp2mg(dispStr.Trim(), dispRange, localPic, task.getCompIdx());
-							choiceNums[line][i2] = new NUM_TYPE(choiceLinks[line][i2], clientManager);
+							choiceLinks[line][entryIdx] = displayConvertor.disp2mg(dispStr.Trim(), dispRange, localPic, task.getCompIdx());
+							choiceNums[line][entryIdx] = new NUM_TYPE(choiceLinks[line][entryIdx], clientManager);
 							break;
 
 						case 'B': 
-							choiceLinks[line][i2] = "" + (1 - i2);
+							choiceLinks[line][entryIdx] = "" + (1 - entryIdx);
 							break;
 
 						default: 

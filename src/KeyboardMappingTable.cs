@@ -61,9 +61,9 @@ namespace browserClient
         protected internal virtual int getAction(KeyboardItem chkItm)
         {
             // Linear search in XML order; the first equal item wins, and -1 means no mapping.
-            for (int multplierIndx = 0; multplierIndx < kbdMap.Count; multplierIndx++)
+            for (int i = 0; i < kbdMap.Count; i++)
             {
-                KeyboardItem kbdItm = (KeyboardItem)kbdMap[multplierIndx];
+                KeyboardItem kbdItm = (KeyboardItem)kbdMap[i];
                 if (kbdItm.equals(chkItm))
                 {
                     return kbdItm.getAction();
@@ -76,9 +76,9 @@ namespace browserClient
         {
             // Reverse lookup; if several keys share actionCode, the earliest is returned,
             // otherwise null.
-            for (int multplierIndx = 0; multplierIndx < kbdMap.Count; multplierIndx++)
+            for (int i = 0; i < kbdMap.Count; i++)
             {
-                KeyboardItem kbdItm = (KeyboardItem)kbdMap[multplierIndx];
+                KeyboardItem kbdItm = (KeyboardItem)kbdMap[i];
                 if (kbdItm.getAction() == actionCode)
                 {
                     return kbdItm;

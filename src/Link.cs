@@ -31,10 +31,9 @@ namespace browserClient
 		private YesNoExp cond;
 		private string lastFetchRecPos;
         /// <summary>
-        /// Id of the task field that receives the found flag, looked up through task.getField; not
-        /// to be confused with the local and parameter named retVal in the methods below.
+        /// Id of the task field that receives the found flag, looked up through task.getField.
         /// </summary>
-        private int retVal = -1;
+        private int retFieldId = -1;
 
         /// <summary>
         /// Built lazily on the first getLinkedRecord call from the link fields that have a range,
@@ -124,7 +123,7 @@ namespace browserClient
                     // Both condition attributes feed the same cond object.
                     cond.setVal(task, attrVal);
                 } else if (attrName.Equals(ConstInterface.MG_ATTR_RET_VAL)) {
-                    retVal = XMLparser.getInt(attrVal);
+                    retFieldId = XMLparser.getInt(attrVal);
                 } else {
                     clientManager.writeErrorToLog("in Link.initElements unrecognized attribute " + attrName);
                 }
@@ -215,9 +214,7 @@ namespace browserClient
                 curFld.invalidate(true, false);
             }
 
-            // Uses the field this.retVal, the found-flag field id, while the parameter retVal
-            // holds the value to write.
-            Field retField = task.getField(this.retVal);
+            Field retField = task.getField(retFieldId);
             if (retField != null)
             {
                 curRec.setFieldValue(retField.getId(), (retVal == true) ? "1" : "0", false); 
@@ -244,7 +241,7 @@ namespace browserClient
 
             // When no found-flag field is configured, getField is expected to return null and the
             // flag write is skipped.
-            Field retField = task.getField(this.retVal);
+            Field retField = task.getField(retFieldId);
             if (retField != null) 
             {
                 currRec.setFieldValue(retField.getId(), (retVal == true) ? "1" : "0", false); 
@@ -267,6 +264,6 @@ namespace browserClient
         /// <summary>
         /// Returns the same field that copyLinkFldToRec and initRec write the found flag into.
         /// </summary>
-        protected internal Field getRetField() { return task.getField(retVal); }
+        protected internal Field getRetField() { return task.getField(retFieldId); }
 	}
 }

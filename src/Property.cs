@@ -157,7 +157,7 @@ namespace browserClient
 		{
 			int iEnd;
 			ArrayList tokensVector;
-			String strAux;
+			String propXml;
 			
 			iEnd = xmlParser.getXMLdata().IndexOf(ConstInterface.TAG_TERM, xmlParser.getCurrIndex());
 			if (parentObj == null && parentRef != null)
@@ -168,8 +168,8 @@ namespace browserClient
 			
 			if (iEnd != - 1 && iEnd < xmlParser.getXMLdata().Length)
 			{
-				strAux = xmlParser.getXMLsubstring(iEnd);
-				xmlParser.add2CurrIndex(strAux.IndexOf(ConstInterface.MG_TAG_PROP) + ConstInterface.MG_TAG_PROP.Length);
+				propXml = xmlParser.getXMLsubstring(iEnd);
+				xmlParser.add2CurrIndex(propXml.IndexOf(ConstInterface.MG_TAG_PROP) + ConstInterface.MG_TAG_PROP.Length);
 				
 				tokensVector = XMLparser.getTokens(xmlParser.getXMLsubstring(iEnd), ConstInterface.XML_ATTR_DELIM);
 				clientManager.writeDevToLog("in Prop.FillData(): " + tokensVector.ToString());
@@ -557,7 +557,7 @@ namespace browserClient
 			String url;
 			int line;
 			PIC ctrlPic;
-			String frm;
+			String formPropVal;
 			GUICommands tempGuiCmds;
 			Control parentTable;
 			Property tableVisibleProp, hyperlinkProp;
@@ -958,32 +958,32 @@ namespace browserClient
 						
 						case PROP_LEFT: 
 							
-							frm = getFormPropVal(form, PROP_TOP, "0");
+							formPropVal = getFormPropVal(form, PROP_TOP, "0");
 							
-							values = new Object[]{1, Int32.Parse(value_Renamed), Int32.Parse(frm)};
+							values = new Object[]{1, Int32.Parse(value_Renamed), Int32.Parse(formPropVal)};
 							cmdsBuf.addCSCommand(CMD_SET_DIV_POS, values);
 							break;
 						
 						
 						case PROP_TOP: 
 							
-							frm = getFormPropVal(form, PROP_LEFT, "0");
+							formPropVal = getFormPropVal(form, PROP_LEFT, "0");
 							
-							values = new Object[]{1, Int32.Parse(frm), Int32.Parse(value_Renamed)};
+							values = new Object[]{1, Int32.Parse(formPropVal), Int32.Parse(value_Renamed)};
 							cmdsBuf.addCSCommand(CMD_SET_DIV_POS, values);
 							break;
 						
 						
 						case PROP_WIDTH: 
 							
-							frm = getFormPropVal(form, PROP_HEIGHT, null);
+							formPropVal = getFormPropVal(form, PROP_HEIGHT, null);
 							
-							if (frm == null)
+							if (formPropVal == null)
 							{
-								frm = guiManager.getFormSize(PROP_HEIGHT);
+								formPropVal = guiManager.getFormSize(PROP_HEIGHT);
 							}
 							
-							values = new Object[]{3, Int32.Parse(value_Renamed), Int32.Parse(frm)};
+							values = new Object[]{3, Int32.Parse(value_Renamed), Int32.Parse(formPropVal)};
 							if (form.formRefreshed())
 							{
 								cmdsBuf.addCSCommand(CMD_SET_DIV_POS, values);
@@ -999,14 +999,14 @@ namespace browserClient
 						
 						case PROP_HEIGHT: 
 							
-							frm = getFormPropVal(form, PROP_WIDTH, null);
+							formPropVal = getFormPropVal(form, PROP_WIDTH, null);
 							
-							if (frm == null)
+							if (formPropVal == null)
 							{
-								frm = guiManager.getFormSize(PROP_WIDTH);
+								formPropVal = guiManager.getFormSize(PROP_WIDTH);
 							}
 							
-							values = new Object[]{3, Int32.Parse(frm), Int32.Parse(value_Renamed)};
+							values = new Object[]{3, Int32.Parse(formPropVal), Int32.Parse(value_Renamed)};
 							if (form.formRefreshed())
 							{
 								cmdsBuf.addCSCommand(CMD_SET_DIV_POS, values);
@@ -1127,20 +1127,20 @@ namespace browserClient
 			// number of chars that are large enough for any GUI number
 			bool isStringAppended = false;
 			StyleExtraInfo styleExtraInfo = (StyleExtraInfo) extraInfo;
-			StringBuilder tempString;
+			StringBuilder stylesString;
 			
 			if (styleExtraInfo == null)
-				tempString = new StringBuilder(externalStyle.Length);
+				stylesString = new StringBuilder(externalStyle.Length);
 			else
 			{
 				size = styleExtraInfo.getSize();
-				tempString = new StringBuilder(externalStyle.Length + size * STYLE_CONST_LENGTH);
+				stylesString = new StringBuilder(externalStyle.Length + size * STYLE_CONST_LENGTH);
 			}
 
 			// when there is already external style - add it here
 			if (externalStyle.Length > 0)
 			{
-				tempString.Append(externalStyle);
+				stylesString.Append(externalStyle);
 				isStringAppended = true;
 			}
 
@@ -1150,12 +1150,12 @@ namespace browserClient
 				for (i = 0; i < size; i++)
 				{
 					if (isStringAppended)
-						tempString.Append("; ");
+						stylesString.Append("; ");
 					else
 						isStringAppended = true;
 					
-					tempString.Append(styleExtraInfo.getStyle(i));
-					tempString.Append(": ");
+					stylesString.Append(styleExtraInfo.getStyle(i));
+					stylesString.Append(": ");
 					
 					buf = styleExtraInfo.getArgVal(i, expType, expSize);
 					if (buf != null && buf.Length == STYLE_CONST_LENGTH && buf.StartsWith("FF"))
@@ -1171,10 +1171,10 @@ namespace browserClient
 						}
 					}
 					
-					tempString.Append(buf);
+					stylesString.Append(buf);
 				}
 			}
-			return tempString.ToString();
+			return stylesString.ToString();
 		}
 		
 		private void  addCommands(GUICmdsCollection cmds, Task task)
@@ -1424,11 +1424,11 @@ namespace browserClient
 				{
 					if (str[0] == 'S')
 					{
-						frame = str.Substring(2, (comma) - (2));
+						frame = str.Substring(2, comma - 2);
 					}
 					else
 					{
-						frmExp = task.getExpById(Int32.Parse(str.Substring(2, (comma) - (2))));
+						frmExp = task.getExpById(Int32.Parse(str.Substring(2, comma - 2)));
 					}
 				}
 				
